@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace GameCore.UI.ArenaPanel {
+	public class UIArenaEnemySwipe: MonoBehaviour {
+
+		void OnSwipe() {
+
+		}
+
+	}
+
+}
