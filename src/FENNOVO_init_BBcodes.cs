@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using UnityEngine.UI;
 
 /// <summary>
 /// Turns a UILabel's text into generated child elements through an FENNOVOLabel when it contains markup

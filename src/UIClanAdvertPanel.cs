@@ -3,7 +3,6 @@ using GameCore.UI.Animations;
 using GameCore.Tools;
 using I2.Loc;
 using GameCore.Data;
-using GameCore.Multi;
 using GameCore.UI.Common;
 using GameCore.UI.MainMenu;
 using System;

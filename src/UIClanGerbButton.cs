@@ -4,7 +4,6 @@ using GameCore.Data;
 using GameCore.Common;
 using GameCore.UI.Animations;
 using GameCore.UI.Common;
-using GameCore.Managers;
 
 using I2.Loc;
 

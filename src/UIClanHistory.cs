@@ -5,7 +5,6 @@ using GameCore.Common;
 using GameCore.UI.Animations;
 using GameCore.UI.Common;
 using GameCore.UI.Clan;
-using GameCore.Managers;
 using GameCore.Data;
 
 public class UIClanHistory : MonoBehaviour,UIRootNode

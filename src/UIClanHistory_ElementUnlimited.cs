@@ -1,14 +1,10 @@
 using System.Collections.Generic;
 using GameCore.Common;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
-using Holoville.HOTween.Plugins;
 using UnityEngine;
 using GameCore.Tools;
 
 using GameCore.UI.Clan;
 using GameCore.Data;
-using GameCore.Enums;
 
 public class UIClanHistory_ElementUnlimited : FENNOVO_UnlimitedList_Element
 {

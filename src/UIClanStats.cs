@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using GameCore.Common;
-using GameCore.Data.NetworkOpenUDID;
 using GameCore.Data;
 using GameCore.Tools;
 using GameCore.Net;
@@ -9,7 +8,6 @@ using GameCore.UI;
 using GameCore.UI.Tooltip;
 using I2.Loc;
 using GameCore.UI.Common;
-using GameCore.UI.Prefabs;
 using GameCore.UI.Profile;
 
 

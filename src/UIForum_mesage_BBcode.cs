@@ -2,14 +2,9 @@ using UnityEngine;
 using GameCore.Common;
 using GameCore.Data;
 using GameCore.Net;
-using GameCore.Net.App;
-using GameCore.Net.RequestsClasses;
 using GameCore.Tools;
 using GameCore.UI.Common;
-using GameCore.UI.Logo;
 using GameCore.UI.Maniken;
-using GameCore.UI.RItems;
-using GameCore.UI.Top;
 using GameCore.UI;
 using GameCore.UI.Forum;
 

@@ -4,7 +4,7 @@ using GameCore.Common;
 using GameCore.UI.Maniken;
 using GameCore.Data;
 using GameCore.UI.Animations;
-using TestUnloadTextures;
+using static TestUnloadTextures;
 using System;
 
 /// <summary>

@@ -1,10 +1,5 @@
-using GameCore.Arena;
-using GameCore.Clan;
 using GameCore.Common;
 using GameCore.Data;
-using GameCore.Network;
-using GameCore.Network.Packets;
-using GameCore.Network.Packets.Request;
 using GameCore.Tools;
 using GameCore.Tools.Memory;
 using GameCore.UI;

@@ -5,27 +5,8 @@ using System.Collections.Generic;
 using GameCore.UI;
 using GameCore.Data;
 using GameCore.Common;
-using GameCore.Config;
-using GameCore.UI.Dialog;
-using GameCore.Fight.Gameplay;
 using GameCore.UI.Reward;
-using GameCore.UI.Popup;
-using GameCore.Fight;
-using GameCore.UI.ShopPopup;
 using GameCore.UI.Fight;
-using GameCore.FightArena;
-using GameCore.UI.EnchantmentPopup;
-using GameCore.UI.LairDialog;
-using GameCore.UI.TravelManagment;
-using GameCore.UI.Achievement;
-using GameCore.Commands;
-using GameCore.Pvp;
-using GameCore.UI.Pvp;
-using GameCore.UI.WorldQuest;
-using GameCore.World;
-using GameCore.Analytics;
-using GameCore.Fight.Bosses;
-using GameCore.UI.Inventory;
 using GameState = GameCore.Common.StateMachine.GameState;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using EvnoNor;
 using GameCore;
-using SimpleJSON;
 using System;
 using GameCore.Common;
 using GameCore.Net;

@@ -1,14 +1,11 @@
 using UnityEngine;
 using EvnoNor;
 using GameCore;
-using SimpleJSON;
 using System;
 using GameCore.Common;
 using GameCore.Net;
-using GameCore.UI.Community;
 using GameCore.UI;
 using GameCore.UI.ProfileMain;
-using G_Karta_Luboviy.Scripts;
 
 namespace EvnoNor
 {

@@ -219,7 +219,7 @@ namespace MiniJSON {
         /// The default applies only when the key is absent. A present null still goes through the
         /// getter and yields false, 0 or an empty string.
         /// </summary>
-        public bool DefGetBool(string key, bool def)
+        public bool DefGetBool(string key, bool def = false)
         {
             if (ContainsKey(key))
             {
@@ -231,7 +231,7 @@ namespace MiniJSON {
             }
         }
 
-        public int DefGetInt(string key, int def)
+        public int DefGetInt(string key, int def = 0)
         {
             if (ContainsKey(key))
             {

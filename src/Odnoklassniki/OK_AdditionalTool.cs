@@ -297,7 +297,7 @@ namespace Odnoklassniki
 					userNameValue = userInfo.firstName + " " + userInfo.lastName;
 
 					// ok social update params
-					GameCore.Common.ActionManager.RequestAdd(() => GameCore.Common.ActionManager.Request<GameCore.Net.SocialMenuRequest>().SendAttachToken("ok", OK.AccessToken, GameCore.Net.SocialMenuRequest.SocialType.OK));
+					GameCore.Common.ActionManager.RequestAdd(() => GameCore.Common.ActionManager.Request<GameCore.Net.SocialMenuRequest>().SendAttachToken("ok", OK.AccessToken, GameCore.Net.SocialMenuRequest.SocialType.OK, null));
 				}), new[] {
 					OKUserInfo.Field.first_name,
 					OKUserInfo.Field.last_name

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using DigitalRuby.ThunderAndLightning;
 using GameCore.Common;
 using GameCore.UI;
 using GameCore.UI.Common;

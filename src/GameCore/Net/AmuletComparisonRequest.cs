@@ -6,13 +6,10 @@ using UnityEngine;
 using GameCore.Data;
 using GameCore.UI;
 using GameCore.UI.AmuletComparison;
-using GameCore.UI.Transition;
-using GameCore.UI.Scene;
 using GameCore.UI.Common;
-using GameCore.UI.Scene.PlayerInfo;
 
 using GameCore.Common;
-using GameCore.Common.StateMachine;
+using static GameCore.Common.StateMachine;
 using MiniJSON;
 
 namespace GameCore.Net

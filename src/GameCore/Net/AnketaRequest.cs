@@ -4,14 +4,11 @@ using System.Text;
 using GameCore.Data;
 using GameCore.UI;
 using GameCore.UI.Clan;
-using GameCore.UI.BonusPanel;
 using GameCore.UI.CommonPanel;
-using GameCore.UI.Wheel;
 using GameCore.UI.Anketa;
-using GameCore.UI.DailyGifting;
 
 using GameCore.Common;
-using GameCore.Common.StateMachine;
+using static GameCore.Common.StateMachine;
 using MiniJSON;
 
 using UnityEngine;

@@ -9,7 +9,6 @@ using GameCore.UI.Fight;
 using I2.Loc;
 using GameCore.UI;
 using GameCore.UI.MainMenu;
-using GameCore.Events;
 using GameCore.UI.Tooltip;
 
 namespace GameCore.Net

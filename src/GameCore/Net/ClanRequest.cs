@@ -868,7 +868,7 @@ namespace GameCore.Net
 				{
 					if (response.ContainsKey("success"))
 					{
-						UITooltip.Show("Вы успешно покинули клан");
+						UI.Tooltip.UITooltip.Show("Вы успешно покинули клан");
 						Debug.Log("Вы успешно покинули клан");
 						ActionManager.Instance.State.state = StateMachine.GameState.MainMenu;
 						

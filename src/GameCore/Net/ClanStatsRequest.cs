@@ -1,7 +1,6 @@
 using UnityEngine;
 using MiniJSON;
 using GameCore.Data;
-using GameCore.Common.Echo;
 using GameCore.UI;
 
 namespace GameCore.Net

@@ -5,10 +5,8 @@ using System.Collections.Generic;
 using MiniJSON;
 using GameCore.Data;
 using GameCore.Common;
-using GameCore.Common.Echo;
 using GameCore.Tools;
 using GameCore.UI;
-using Utils.JSON;
 
 namespace GameCore.Net
 {

@@ -4,13 +4,11 @@ using System.Text;
 
 using GameCore.Data;
 using GameCore.Common;
-using GameCore.Common.Echo;
 using GameCore.Tools;
 using GameCore.UI;
 using GameCore.UI.QuestLog;
 using UnityEngine;
 using MiniJSON;
-using Utils.JSON;
 
 namespace GameCore.Net {
     public class DailyQuestRequest : MonoBehaviour {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using GameCore.Common;
-using UnityEngine.SceneManagement;
 using GameCore.Tools;
 using GameCore.UI;
 using GameCore.UI.Forum;

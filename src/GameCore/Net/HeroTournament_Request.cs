@@ -597,13 +597,13 @@ namespace GameCore.Net
                                 if ((pdata.phase != 3) || (pdata.tornUserData.status == 6) || (pdata.tornUserData.status == 5))
                                 {
                                     var gg_fight_data = FillFightData(pdata, rc.id, true);
-                                    UIFightPvpArena.Set(UIFightPvpArena.BattleType.Turnament, gg_fight_data, isSendWait: true);
+                                    UIFightPvpArena.Set(UIFightPvpArena.BattleType.Turnament, gg_fight_data, isFinished: true);
                                 }
                                 //рапорт одиночника
                                 else if ((pdata.phase == 3) && ((pdata.tornUserData.status == 3) || (pdata.tornUserData.status == 4)) )//(Рапортовщик=3)
 								{
                                     var gg_fight_data = FillFightData(pdata, rc.id, true);
-                                    UIFightPvpArena.Set(UIFightPvpArena.BattleType.Turnament, gg_fight_data, isSendWait: true);
+                                    UIFightPvpArena.Set(UIFightPvpArena.BattleType.Turnament, gg_fight_data, isFinished: true);
 								}
 							}
 

@@ -11,7 +11,6 @@ using GameCore.UI.Login;
 using GameCore.Common;
 using I2.Loc;
 
-using OK;
 
 namespace GameCore.Net
 {

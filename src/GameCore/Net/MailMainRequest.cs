@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using GameCore;
 using GameCore.Data;
 using GameCore.Common;
-using GameCore.UI.ExchangeWindow;
-using GameCore.UI.PartsWindow;
 using GameCore.UI.Mail;
 using GameCore.UI.Mail_main;
 using GameCore.UI;

@@ -9,7 +9,6 @@ using GameCore.Common;
 using GameCore.UI;
 using GameCore.UI.Mail;
 using GameCore.Net;
-using GameCore.UI.Mail.BlackList;
 using System.Linq;
 
 namespace GameCore.Net{

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using GameCore;
 using GameCore.Data;
 using GameCore.Common;
-using GameCore.UI.ExchangeWindow;
-using GameCore.UI.PartsWindow;
 using GameCore.UI;
 
 using MiniJSON;

@@ -301,7 +301,7 @@ namespace GameCore.Net
                                 // The centre mark is set before "id" is read, so an id on the
                                 // centre cell replaces it.
                                 if ((y == 2) && (x == 2)) {
-                                    panelData.cells[y, x].item = (int) UIMaze_Map.Items.IsCenter;
+                                    panelData.cells[y, x].item = 99;
                                 }
                                 if (cell_info.ContainsKey("c"))
                                 {
@@ -333,7 +333,7 @@ namespace GameCore.Net
                                 // Stores where the door is. Whether it opens follows the top-level
                                 // "canOpen", not the cell. If there are several doors, the last
                                 // one wins.
-                                if (panelData.cells[y, x].item == (int)UIMaze_Map.Items.Door)
+                                if (panelData.cells[y, x].item == 7)
                                 {
                                     panelData.xDoor = x;
                                     panelData.yDoor = y;

@@ -9,7 +9,6 @@ using GameCore.Common;
 using GameCore.UI;
 using GameCore.Net;
 using GameCore.UI.Fight;
-using GameCore.UI.Message;
 using ClanQuest = GameCore.UI.ClanQuest;
  
 namespace GameCore.Net

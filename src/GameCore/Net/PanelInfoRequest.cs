@@ -5,10 +5,8 @@ using MiniJSON;
 using UnityEngine;
 using GameCore.Common;
 using GameCore.Data;
-using UI.Labirint.Notification;
 using I2.Loc;
 using GameCore.UI;
-using GameCore.Tools.Consts;
 using GameCore.UI.PanelInfo;
 
 namespace GameCore.Net

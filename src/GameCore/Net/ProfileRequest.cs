@@ -2,12 +2,11 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using MiniJSON;
-using UnityEngine.SceneManagement;
 
 using GameCore.Data;
 using GameCore.UI;
 using GameCore.UI.Profile;
-using GameCore.Common.StateMachine;
+using static GameCore.Common.StateMachine;
 using GameCore.Common;
 using GameCore.Tools;
 

@@ -3,7 +3,7 @@ using MiniJSON;
 using UnityEngine;
 using GameCore.Data;
 using GameCore.Common;
-using GameCore.Common.StateMachine;
+using static GameCore.Common.StateMachine;
 using GameCore.UI;
 using GameCore.UI.ProfileSettings;
 

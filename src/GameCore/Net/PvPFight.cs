@@ -5,13 +5,11 @@ using System.Collections.Generic;
 using GameCore.UI.PvP;
 using MiniJSON;
 using GameCore.Common;
-using GameCore.Common.PvPControl;
 using GameCore.UI;
 using GameCore.UI.Fight;
-using GameCore.Common.StateMachine;
+using static GameCore.Common.StateMachine;
 using System;
 using GameCore.UI.FightMain_PVP;
-using GameCore.Equipment;
 
 namespace GameCore.Net
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using GameCore.Common;
-using GameCore.Common.StateMachine;
+using static GameCore.Common.StateMachine;
 using GameCore.UI.PvP;
 using GameCore.Data;
 

@@ -6,12 +6,9 @@ using GameCore.Data;
 using GameCore.UI.FightMain_PVP;
 using GameCore.UI.BattleForLands;
 using GameCore.Common;
-using GameCore.Common.ColiseyControl;
-using GameCore.Common.StateMachine;
-using GameCore.Equipment;
+using static GameCore.Common.StateMachine;
 using GameCore.UI.Fight;
 using MiniJSON;
-using GameCore.Common.PvPControl;
 
 namespace GameCore.Net
 {

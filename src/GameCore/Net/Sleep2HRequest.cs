@@ -5,7 +5,6 @@ using GameCore.Tools;
 using GameCore.Data;
 using GameCore.UI;
 using MiniJSON;
-using GameCore.Common.Data;
 
 namespace GameCore.Net
 {

@@ -4,14 +4,9 @@ using System.Collections;
 using GameCore.Common;
 using GameCore.Data;
 using GameCore.UI;
-using GameCore.PVP;
 using MiniJSON;
 using GameCore.Tools;
-using GameCore.UI.UI_PVP_Teams;
-using GameCore.Platforms;
-using GameCore.UI.UICommon.Utility;
 using GameCore.UI.Notification;
-using GameCore.Data.sUser.sShtat;
 
 namespace GameCore.Net
 {

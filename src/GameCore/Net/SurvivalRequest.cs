@@ -3,7 +3,6 @@ using System.Collections;
 using GameCore.Common;
 using GameCore.Data;
 using GameCore.UI;
-using GameCore.PVP;
 using MiniJSON;
 
 namespace GameCore.Net

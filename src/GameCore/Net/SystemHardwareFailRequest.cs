@@ -4,7 +4,6 @@ using GameCore.Common;
 using GameCore.Data;
 using GameCore.UI;
 using GameCore.Tools;
-using GameCore.Platforms;
 
 namespace GameCore.Net
 {

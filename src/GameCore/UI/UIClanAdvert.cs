@@ -6,7 +6,6 @@ using GameCore.UI.Maniken;
 using GameCore.UI.MainMenu;
 using GameCore.UI.Animations;
 using GameCore.UI.Common;
-using GameCore.Multi;
 using System;
 using System.Collections;
 

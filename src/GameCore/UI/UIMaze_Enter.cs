@@ -1,8 +1,7 @@
 using UnityEngine;
 using GameCore.Common;
 using GameCore.Data;
-using GameCore.Common.StateMachine;
-using GameCore.Data.Business;
+using static GameCore.Common.StateMachine;
 using GameCore.UI.Common;
 
 namespace GameCore.UI

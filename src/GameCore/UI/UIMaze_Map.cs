@@ -1,13 +1,12 @@
 #region
 using System;
 using GameCore.Common;
-using GameCore.Common.StateMachine;
+using static GameCore.Common.StateMachine;
 using GameCore.Data;
 using GameCore.Net;
 using GameCore.Tools;
 using GameCore.Tools.Memory;
 using GameCore.UI.Animations;
-using GameCore.UI.Avatar;
 using GameCore.UI.CommonPanel;
 using GameCore.UI.MainMenu;
 using GameCore.UI.Tooltip;

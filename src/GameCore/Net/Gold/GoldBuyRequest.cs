@@ -73,7 +73,7 @@ namespace GameCore.Net.Gold
                     //неправильные данные, нужно просто потребить
                     Log.Write("purchace fatal error");
                     ActionManager.Instance.ShowError("Покупка не может быть завершена. Обратитьсь в службу поддержки.");
-                    Prime31.GoogleIAB.consumeProduct(product_id);
+                    global::Prime31.GoogleIAB.consumeProduct(product_id);
                 }else if(error.ContainsKey("message"))
                 {
                     ActionManager.Instance.ShowError(error.GetString("message"));
@@ -85,7 +85,7 @@ namespace GameCore.Net.Gold
                 var success = response.GetObject("success");
 
                 // Consumed only after the server confirms.
-                Prime31.GoogleIAB.consumeProduct(product_id);
+                global::Prime31.GoogleIAB.consumeProduct(product_id);
 
                     // Per-player counter, lowered by one per confirmed purchase. A missing key
                     // reads as 0, so the first decrement gives -1.

@@ -325,7 +325,7 @@ namespace GameCore.Tools.Memory
                         AssetBundle bundle = www.assetBundle;
 			
                         // Load all assets.
-                        Object[] assets = bundle.LoadAllAssets();
+                        Object[] assets = bundle.LoadAllAssets<Object>();
                         foreach (Object prefab in assets)
                         {
                             GameObject Profab_obj = NGUITools.AddChild(parent_obj, (GameObject)prefab );

@@ -3,9 +3,7 @@ namespace GameCore.Tools.Memory {
     using UnityEngine;
     using System.Collections.Generic;
     using GameCore.Common;
-    using GameCore.Common.Engines.Gui2D;
     using GameCore.Data;
-    using GameCore.MsgSystem;
 
     /// <summary>
     /// Awake also runs in the editor, so the static getters work there once instance is set.

@@ -1,7 +1,6 @@
 using GameCore.Common;
 using GameCore.Data;
 using GameCore.UI.Common;
-using NGUITools = NGUITools;
 using UnityEngine;
 
 namespace GameCore.UI.BattleForLands

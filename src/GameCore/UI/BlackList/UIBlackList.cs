@@ -1,6 +1,5 @@
 using GameCore.Data;
 using GameCore.UI.Common;
-using GameCore.UI.Control;
 using System.Collections.Generic;
 using UnityEngine;
 

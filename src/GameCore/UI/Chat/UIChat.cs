@@ -6,9 +6,7 @@ namespace GameCore.UI.Chat
     using GameCore.Tools.FENNOVO;
     using GameCore.UI.Common;
     using I2.Loc;
-    using Galvaro.Tables;
     using EvnoNor;
-    using Galvaro.UnlimitedList;
     using System;
     using System.Collections.Generic;
     using System.Text;

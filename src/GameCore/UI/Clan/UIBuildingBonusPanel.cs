@@ -23,8 +23,8 @@ namespace GameCore.UI.Clan
 		public UILabel allText;
 		[UnityEngine.SerializeField]
 		private UI2DSprite buildIcon;
-		private GameCore.Data.BuildBonus build_bonus;
-		private GameCore.Data.BuildingType type;
+		private BuildBonus build_bonus;
+		private BuildingType type;
 		public UILabel buildLevel;
 		public UnityEngine.GameObject buildLevelPanel;
 		/// <summary>
@@ -70,7 +70,7 @@ namespace GameCore.UI.Clan
 		{
 			return GameCore.Common.ActionManager.Instance.State.GetSceneComponent<UIClanBuildingPanel>().PastBonusCount(str, bonus);
 		}
-		public void Set(GameCore.Data.BuildBonus info)
+		public void Set(BuildBonus info)
 		{
 			build_bonus = info;
 			string textColor = activeColor;
@@ -92,7 +92,7 @@ namespace GameCore.UI.Clan
 			}
 			// build_id is 1-based, while BuildingType and the icons array are 0-based: build_id 1
 			// maps to type 0 and icons[0].
-			GameCore.Data.BuildingType type = (GameCore.Data.BuildingType)(info.build_id - 1);
+			BuildingType type = (BuildingType)(info.build_id - 1);
 			allText.text = textColor + UIClanBuildingPanel.GetBuildingName(type);
 			if(info.in_progress && info.level < 1)
 			{
@@ -107,11 +107,11 @@ namespace GameCore.UI.Clan
 			string str = string.Empty;
 			if(info.level > 0)
 			{
-				str = PastBonusValueCount(UIClanBuildingPanel.GetBuildingDescriptions((GameCore.Data.BuildingType)(info.build_id - 1)), info.bonus);
+				str = PastBonusValueCount(UIClanBuildingPanel.GetBuildingDescriptions((BuildingType)(info.build_id - 1)), info.bonus);
 			}
 			else
 			{
-				str = PastBonusValueCount(UIClanBuildingPanel.GetBuildingDescriptionsUnbuild((GameCore.Data.BuildingType)(info.build_id - 1)), info.bonus);
+				str = PastBonusValueCount(UIClanBuildingPanel.GetBuildingDescriptionsUnbuild((BuildingType)(info.build_id - 1)), info.bonus);
 			}
 			// Removes this colour tag from the description so that descColor governs the whole
 			// line.

@@ -1,9 +1,7 @@
 using GameCore.Common;
 using GameCore.UI.Animations;
 using System.Collections.Generic;
-using GameCore.UI.LobbyItems;
 using GameCore.Data;
-using GameCore.Multi;
 using GameCore.UI.Common;
 using I2.Loc;
 using GameCore.Tools;

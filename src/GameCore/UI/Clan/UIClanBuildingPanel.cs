@@ -6,9 +6,7 @@ using I2.Loc;
 
 using GameCore.UI.Animations;
 using GameCore.UI.Common;
-using GameCore.Managers;
 using GameCore.Data;
-using GameCore.Enums;
 
 
 namespace GameCore.UI.Clan

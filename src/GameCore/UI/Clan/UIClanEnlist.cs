@@ -1,14 +1,10 @@
 using System.Collections.Generic;
 using GameCore.Common;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
-using Holoville.HOTween.Plugins;
 using UnityEngine;
 
 using GameCore.Tools;
 using GameCore.UI.Animations;
 using GameCore.UI.Common;
-using GameCore.Managers;
 using GameCore.Data;
 
 namespace GameCore.UI.Clan

@@ -5,9 +5,7 @@ using GameCore.Data;
 
 using GameCore.UI.Animations;
 using GameCore.UI.Common;
-using GameCore.Managers;
 
-using GameCore.UI.Customization;
 using GameCore.Tools.Memory;
 
 namespace GameCore.UI.Clan

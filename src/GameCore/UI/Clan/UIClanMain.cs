@@ -1,28 +1,20 @@
 #pragma warning disable
 using System;
 using UnityEngine;
-using DarkTonic.MasterAudio;
 using GameCore.Common;
-using GameCore.Common.StateMachine;
-using GameCore.Core;
+using static GameCore.Common.StateMachine;
 using GameCore.Data;
-using GameCore.Data.Buildings;
-using GameCore.Net.Json;
 using GameCore.Tools;
 using GameCore.Tools.Memory;
 using GameCore.UI.Common;
 using GameCore.UI.CommonPanel;
-using GameCore.UI.Resources;
 using GameCore.UI.Tooltip;
 using FENNOVO;
 using GameCore.Net;
-using Com.Google.Code.P.Aves.SocialPackage;
 using GameCore.UI.Forum;
 using I2.Loc;
 using System.Collections.Generic;
-using Arabic.Support;
 using GameCore.UI.Animations;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 
 namespace GameCore.UI.Clan

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using GameCore.Common;
 using GameCore.Data;
-using GameCore.Data.NetworkOpenUDID;
 using GameCore.Net;
 using GameCore.Tools;
 using I2.Loc;

@@ -106,13 +106,4 @@ namespace GameCore.UI.Clan
         {
         }
     }
-
-	public enum LevelBonusType
-	{
-		exp,
-		coins,
-		locations,
-        cb_exp,
-        cb_silver
-	}
 }

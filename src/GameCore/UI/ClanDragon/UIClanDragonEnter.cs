@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using GameCore.Common;
 using GameCore.UI.Animations;
-using GameCore.EventActions;
 using GameCore.Data;
 using GameCore.Tools;
 using System;

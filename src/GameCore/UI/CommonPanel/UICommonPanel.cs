@@ -150,6 +150,14 @@ namespace GameCore.UI.CommonPanel
         }
 
         public static List<BackActionClass> listPrevState = new List<BackActionClass>();
+
+        /// <summary>
+        /// Ids for AddPrevStateElement(int); -1 is "no id", as BackActionClass.idNew defaults.
+        /// </summary>
+        public static class PrevStatesList
+        {
+            public const int OtherPlayerProfile = -1;
+        }
         public static BackActionClass LastRemovedState = new BackActionClass(GameCore.Common.StateMachine.GameState.MainMenu, 0);
         public static GameCore.Common.StateMachine.GameState lastState = GameCore.Common.StateMachine.GameState.MainMenu;
 

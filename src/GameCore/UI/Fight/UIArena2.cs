@@ -8,7 +8,6 @@ using GameCore.UI.Fight;
 using GameCore.UI.Maniken;
 using GameCore.Data;
 using GameCore.Net;
-using Devdog.InventoryPro;
 using GameCore.Tools;
 
 namespace GameCore.UI.Fight
@@ -574,7 +573,7 @@ namespace GameCore.UI.Fight
             lootAnimator.ForceCollect();
             if (panelDataMemory.targetList[0].rewItems.Count > 0)
             {
-                foreach (GameCore.UI.Fight.UIReward_v4.ItemData data in panelDataMemory.targetList[0].rewItems)
+                foreach (GameCore.UI.UIReward_v4.ItemData data in panelDataMemory.targetList[0].rewItems)
                 {
                     lootAnimator.AddItemLoot(data.item_id);
                 }

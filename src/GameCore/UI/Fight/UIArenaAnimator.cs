@@ -5,7 +5,6 @@ namespace GameCore.UI.Fight {
     using I2.Loc;
     using GameCore.Data;
     using GameCore.Common;
-    using Debug = Utils.Debug;
 
     /// <summary>
     /// Обеспечивает весь спектр анимаций первого таргета на арене (выезд, чсчезновение, удар).

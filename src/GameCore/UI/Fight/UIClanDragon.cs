@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using GameCore.Common;
 using GameCore.Data;
-using GameCore.Sounds.Ambient;
 using GameCore.Tools;
 using GameCore.UI.Animations;
 using GameCore.UI.ClanDragon;

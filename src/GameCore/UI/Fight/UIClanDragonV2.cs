@@ -622,7 +622,7 @@ namespace GameCore.UI.Fight
 				if (response.ContainsKey("logAttack"))
 				{
 					MiniJSON.JSONArray array = response.GetArray("logAttack");
-					using (IEnumerator enumerator = array.GetEnumerator())
+					using (IEnumerator<object> enumerator = array.GetEnumerator())
 					{
 						while (enumerator.MoveNext())
 						{

@@ -1714,7 +1714,7 @@ namespace GameCore.UI.Fight
 		public TweenAlpha taRedBloodOverlay;
 		public TweenAlpha taRedBloodOverlay2;
 		public TweenAlpha taBlackTotalOverlay;
-		public Tests.TestAnimation AnimLose;
+		public TestAnimation AnimLose;
 		private UITweener tweenerComponent;
 		/// <summary>
 		/// Returns 0.17 + 0.1 = 0.27 s. It sets the static flag so that the next OnEnable resets

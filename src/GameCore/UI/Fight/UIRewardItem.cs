@@ -3,7 +3,6 @@ namespace GameCore.UI.Fight {
     using Data;
     using Tools;
     using Tools.Memory;
-    using UI.Character;
     using UnityEngine;
 
     /// <summary>

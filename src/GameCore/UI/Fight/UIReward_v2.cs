@@ -8,8 +8,6 @@ namespace GameCore.UI.Fight {
     using Tools.Memory;
     using UI;
     using UI.Common;
-    using UI.Function;
-    using UI.Lair;
     using UI.Notification;
     using UnityEngine;
 

@@ -8,7 +8,7 @@ using GameCore.UI.Animations;
 using GameCore.UI.Maniken;
 using GameCore.UI.PVP_ArmyWar;
 using FENNOVO;
-using TestUnloadTextures;
+using static TestUnloadTextures;
 using UnityEngine;
 
 namespace GameCore.UI.FightMain_PVP
@@ -324,7 +324,7 @@ namespace GameCore.UI.FightMain_PVP
 				// set to null explicitly.
 				if(charParam.avatar != null)
 				{
-					ActionManager.Instance.State.TUT_Mnaiken.WearAvatar (this.enemyManikenMaster, null, charParam.avatar);
+					ActionManager.Instance.State.TUT_Mnaiken.WearAvatar (this.enemyManikenMaster, null, charParam.avatar, 1);
 					ActionManager.Instance.State.TUT_Mnaiken.GetSmallAvatar (this.enemySmallAvatarSpr, charParam.avatar);
 				}
 			}
@@ -381,7 +381,7 @@ namespace GameCore.UI.FightMain_PVP
 
 				if(charParam.avatar != null)
 				{
-					ActionManager.Instance.State.TUT_Mnaiken.WearAvatar (this.enemyManikenMaster, null, charParam.avatar);
+					ActionManager.Instance.State.TUT_Mnaiken.WearAvatar (this.enemyManikenMaster, null, charParam.avatar, 1);
 					ActionManager.Instance.State.TUT_Mnaiken.GetSmallAvatar (this.enemySmallAvatarSpr, charParam.avatar);
 
 					// This flag selects the hit-point table used by StartArrowAnimation.
@@ -1048,7 +1048,7 @@ namespace GameCore.UI.FightMain_PVP
 			// The new avatar is put on before the old enemy slides out, so loading overlaps the
 			// exit animation. The wait on is_updated further down covers whatever loading time is
 			// still left.
-			this.manikenClass = ActionManager.Instance.State.TUT_Mnaiken.WearAvatar(this.enemyManikenMaster, null, newAvatar);
+			this.manikenClass = ActionManager.Instance.State.TUT_Mnaiken.WearAvatar(this.enemyManikenMaster, null, newAvatar, 1);
 			// Steps through avatarsList and wraps back to 0. An empty list leaves the index at 0.
 			this.avatarCur += 1;
 			

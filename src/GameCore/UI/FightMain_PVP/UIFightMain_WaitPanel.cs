@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using GameCore.Data;
 using GameCore.Tools;
-using UnityEngine.SocialPlatforms;
 using GameCore.UI.Animations;
 using I2.Loc;
 using System;

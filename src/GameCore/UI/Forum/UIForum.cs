@@ -7,7 +7,6 @@ using GameCore.Data;
 using System.Collections.Generic;
 using GameCore.Tools.FENNOVO;
 using GameCore.UI.Common;
-using GameCore.UI.Map;
 using GameCore.UI.Tooltip;
 using EvnoNor;
 

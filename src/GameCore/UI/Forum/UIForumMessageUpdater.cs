@@ -1,8 +1,5 @@
 using GameCore.Net;
-using GameCore.UI.Dialog;
-using GameCore.Net.RequestsClasses;
 using GameCore.UI.Common;
-using GameCore.Net.App;
 using GameCore.Common;
 using GameCore.UI.Forum;
 

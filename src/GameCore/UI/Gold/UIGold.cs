@@ -7,11 +7,8 @@ using GameCore.Net;
 using GameCore.Tools;
 using I2.Loc;
 using UnityEngine;
-using GameCore.UI.ResourceTransitionManager;
-using GameCore.UI.Dialog;
 using Prime31;
 using GameCore.Data;
-using GameCore.Net.RequestsClasses;
 using GameCore.UI.Maniken;
 
 
@@ -79,7 +76,7 @@ namespace GameCore.UI.Gold
                 item_list[i].Set(panel_data.price[i]);
             }
             
-            IABModule.RequestProductData(ids_to_click.ToArray(), new Action<List<Prime31.IAPProduct>>(DrawPurchaseList));
+            IABModule.RequestProductData(ids_to_click.ToArray(), new Action<List<global::Prime31.IAPProduct>>(DrawPurchaseList));
         }
 
         public void Close()
@@ -110,14 +107,14 @@ namespace GameCore.UI.Gold
             }
         }
 
-        private void DrawPurchaseList(List<Prime31.IAPProduct> list)
+        private void DrawPurchaseList(List<global::Prime31.IAPProduct> list)
         {
 			if (list != null)
             {
             }
         }
         
-        static int CompareProducts(Prime31.IAPProduct a, Prime31.IAPProduct b)
+        static int CompareProducts(global::Prime31.IAPProduct a, global::Prime31.IAPProduct b)
         {
             if (a == null && b == null)
                 return 0;

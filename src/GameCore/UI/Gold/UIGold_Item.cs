@@ -1,7 +1,6 @@
 using GameCore.Common;
 using GameCore.Data;
 using GameCore.Tools;
-using GameCore.UI.Dialog;
 using I2.Loc;
 using System;
 using System.Collections;

@@ -1,11 +1,8 @@
 using GameCore.Common;
 using GameCore.Data;
 using GameCore.Net;
-using GameCore.Net.RequestsClasses;
 using GameCore.Tools;
 using GameCore.UI.Common;
-using GameCore.UI.Dialog;
-using GameCore.UI.ResourceTransitionManager;
 using System.Collections.Generic;
 using UnityEngine;
 

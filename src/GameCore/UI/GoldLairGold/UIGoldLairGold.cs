@@ -1,8 +1,7 @@
 using GameCore.Data;
 using GameCore.Net;
-using GameCore.Net.RequestsClasses;
+using GameCore.Common;
 using GameCore.UI.Common;
-using GameCore.UI.ResourceTransitionManager;
 using UnityEngine;
 
 namespace GameCore.UI.GoldLairGold

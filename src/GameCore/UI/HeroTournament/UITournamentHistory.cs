@@ -1,6 +1,5 @@
 using UnityEngine;
 using GameCore.Common;
-using GameCore.Common.Ui;
 using GameCore.Data;
 using GameCore.Tools;
 using GameCore.Net;

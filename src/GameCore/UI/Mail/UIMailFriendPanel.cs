@@ -1,7 +1,6 @@
 using GameCore.Common;
 using GameCore.Net;
 using GameCore.UI.Common;
-using SimpleJSON;
 using System.Collections.Generic;
 using UnityEngine;
  

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using I2.Loc;
 using GameCore.Common;
 using GameCore.Net;
-using GameCore.GUIUtils;
 
 namespace GameCore.UI.Mail_main
 {

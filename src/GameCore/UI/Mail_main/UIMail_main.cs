@@ -217,7 +217,7 @@ namespace GameCore.UI.Mail_main
 				
 				if (Table.V_last_index > -1 && !UList.transform.parent.GetComponent<UIScrollView>().isDragging)
 				{
-					int Diff_pos = Table.items[0].V_top - Table.items[Table.V_last_index].V_bottom;
+					int Diff_pos = (int)(Table.items[0].V_top - Table.items[Table.V_last_index].V_bottom);
 					if (Diff_pos < Table.transform.parent.GetComponent<UIPanel>().baseClipRegion.w)
 					{
 						UList.Reposition(1, 0);
@@ -245,8 +245,8 @@ namespace GameCore.UI.Mail_main
 				// 600 gives V_goto_pos -280.
 				if (UList.CheckCanGoto(V_goto_my, 20, 0))
 				{
-					int Table_size = Table.DiffDistance();
-					int Scroll_size = UList.V_scroll_top_x - UList.V_scroll_bottom_x;
+					int Table_size = (int)Table.DiffDistance();
+					int Scroll_size = (int)(UList.V_scroll_top_x - UList.V_scroll_bottom_x);
 					if (Table_size > Scroll_size)
 					{
 						Debug.Log("Пружиним к " + V_goto_my.ToString() + "  от " + UList.prev_goto_check.ToString() + "  до " + UList.post_goto_check.ToString());

@@ -6,7 +6,6 @@ using GameCore.Tools;
 using Odnoklassniki;
 using GameCore.Net;
 using GameCore.UI.Common;
-using GameCore.Model.Fight;
 using GameCore.UI.Tooltip;
 using GameCore.UI.Fight;
 using I2.Loc;

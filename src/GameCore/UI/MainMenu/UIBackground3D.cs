@@ -6,7 +6,6 @@ using GameCore.Tools;
 using Odnoklassniki;
 using GameCore.Net;
 using GameCore.UI.Common;
-using GameCore.UI.Character;
 
 namespace GameCore.UI.MainMenu
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using GameCore.Common;
 using GameCore.Data;
 using GameCore.UI;
-using GameCore.Common.Net;
 using GameCore.Tools;
 using GameCore.Net;
 using I2.Loc;

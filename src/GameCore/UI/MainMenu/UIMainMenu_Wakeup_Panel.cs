@@ -7,7 +7,6 @@ using I2.Loc;
 using GameCore.UI.Fight;
 using GameCore.Tools.Memory;
 using GameCore.Tools;
-using GameCore.Net.RequestData;
 
 namespace GameCore.UI.MainMenu
 {

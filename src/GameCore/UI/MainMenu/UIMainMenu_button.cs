@@ -1,12 +1,10 @@
 using UnityEngine;
 using GameCore.Common;
-using Common;
 using GameCore.Data;
 using GameCore.Net;
 using GameCore.UI.Tooltip;
 using GameCore.Tools;
 
-using JsonFx;
 
 using GameCore.UI.Fight;
 

@@ -6,8 +6,6 @@ using GameCore.UI.Notification;
 using GameCore.Data;
 using I2.Loc;
 using UnityEngine;
-using UnityEngine.UI;
-using UnityEngine.Sprites;
 using com.playGenesis.VkUnityPlugin;
 using VKUser = com.playGenesis.VkUnityPlugin.VKUser;
 

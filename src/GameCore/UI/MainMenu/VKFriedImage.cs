@@ -1,8 +1,6 @@
 using UnityEngine;
 
 
-using odnoklassniki.app;
-using odnoklassniki;
 
 using GameCore.UI.Common;
 using GameCore.UI.MainMenu;

@@ -4,7 +4,7 @@ using I2.Loc;
 
 using GameCore.Common;
 using GameCore.Data;
-using GameCore.Data.Player;
+using static GameCore.Data.Player;
 using GameCore.Tools;
 using GameCore.UI.Common;
 using GameCore.UI.Tooltip;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using I2.Loc;
 using MiniJSON;
 using GameCore.Data;
-using GameCore.Data.Player;
+using static GameCore.Data.Player;
 using GameCore.Tools;
 
 namespace GameCore.UI.PVP_ArmyWar
@@ -211,7 +211,7 @@ public class UI_PVP_ArmyWarWaitPanel : MonoBehaviour
 		for (int i = 0; i < 4; i ++)
 		{
 			objStatLines[i].transform.Find("Gerb").GetComponent<UI2DSprite>().sprite2D = UI.PVP_ArmyWar.UI_PVP_ArmyWar.Inst.SprSmallGerbs[i];
-			objStatLines[i].transform.Find("Name").GetComponent<UILabel>().text = UI.PVP_ArmyWar.UI_PVP_ArmyWar.GetArmyName(i, false);
+			objStatLines[i].transform.Find("Name").GetComponent<UILabel>().text = UI.PVP_ArmyWar.UI_PVP_ArmyWar.GetArmyName(i, false, false);
 		}
 	}
 	void OnEnable()

@@ -16,7 +16,7 @@ public class UI_PVP_ArmyWar_History : MonoBehaviour
 	{
 		// winnerId is 1-based. When it is missing, the first army is shown.
 		sprGerb.sprite2D = UI_PVP_ArmyWar.Inst.Gerbs[response.DefGetInt("winnerId", 1)-1].sprite2D;
-		labelWinnerArmy.text = UI.PVP_ArmyWar.UI_PVP_ArmyWar.GetArmyName(response.DefGetInt("winnerId", 1)-1, false);
+		labelWinnerArmy.text = UI.PVP_ArmyWar.UI_PVP_ArmyWar.GetArmyName(response.DefGetInt("winnerId", 1)-1, false, false);
 		labelDate.text = Tools.StringTools.ReturnDate(response.DefGetInt("startTime", 0));
 		int countHeroes = response.DefGetInt("countUsers", 0);
 		int countClans = response.DefGetInt("countClans", 0);

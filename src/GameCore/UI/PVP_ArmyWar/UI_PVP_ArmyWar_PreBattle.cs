@@ -2,7 +2,7 @@ using UnityEngine;
 using I2.Loc;
 using MiniJSON;
 using GameCore.Data;
-using GameCore.Data.Player;
+using static GameCore.Data.Player;
 
 namespace GameCore.UI.PVP_ArmyWar
 {

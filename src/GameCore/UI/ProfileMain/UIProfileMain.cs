@@ -7,7 +7,6 @@ using I2.Loc;
 using GameCore.Tools.Memory;
 using GameCore.Common;
 using GameCore.Data;
-using GameCore.Network;
 using GameCore.UI.Tooltip;
 using GameCore.UI.ShopMain;
 using GameCore.UI.CommonPanel;

@@ -248,10 +248,10 @@ namespace GameCore.UI.ProfileMain
             showEditButton = data.me;
             UpdateAboutTextField(data.about);
             L_info_name.text = UIProfileMain.ColorSpritePrefabCollection.colorCharInfoName.GetColorHash() + data.Str_name + ", " + string.Format(ScriptLocalization.Get("stats.level_0"), data.level.ToString());
-            L_info_lang.text = "[969696]" + ScriptLocalization.Get("Язык") + ": [aac1d4]" + data.lang.LangsToStringValue();
+            L_info_lang.text = "[969696]" + ScriptLocalization.Get("Язык") + ": [aac1d4]" + FENNOVO_Localization.LangsToStringValue(data.lang);
             // Requires a child at the path "Spr/L" holding a UILabel; it receives the server form
             // of the language.
-            L_info_lang.transform.Find("Spr/L").GetComponent<UILabel>().text = data.lang.LangsToServerValue();
+            L_info_lang.transform.Find("Spr/L").GetComponent<UILabel>().text = FENNOVO_Localization.LangsToServerValue(data.lang);
 
             UpdateAvatar(data.Str_avatar);
             UIProfileMain.inst.SetPanelDataFrom();
@@ -372,7 +372,7 @@ namespace GameCore.UI.ProfileMain
             ActionManager.Instance.State.TUT_Mnaiken.GetSmallAvatar(sprAvatar, ava);
         }
 
-        public void UpdatePremium(string text)
+        public void UpdatePremium(string text = null)
         {
             // A null text hides the premium line; any other text, empty included, shows it.
             L_info_premium.gameObject.SetObjActive(text != null);
@@ -422,7 +422,7 @@ namespace GameCore.UI.ProfileMain
             UIProfileMain.static_panel_data.clan_loyalty = loyal;
             
             // Requires a UIProfileMain_LoyalityUpgrade on the same GameObject.
-            GetComponent<UIProfileMain_LoyalityUpgrade>().SetData(nextVal, price, loyal);
+            GetComponent<UIProfileMain_LoyalityUpgrade>().SetData(nextVal, price, loyal, true);
         }
         
         public void SetButtonsEvents()

@@ -4,7 +4,6 @@ using GameCore.Common;
 using GameCore.Tools;
 using GameCore.Tools.Memory;
 using GameCore.UI.ShopMain;
-using GameCore.UI.Messages;
 using GameCore.UI.Tooltip;
 using I2.Loc;
 
@@ -688,7 +687,7 @@ namespace GameCore.UI.ProfileMain
 			// = 300 it sits at y = 335.
 			Obj_panel_item_info_TS.transform.Find ("background").transform.localPosition = Vector3.up * (370 + back_balance) / 2;
 
-			FENNOVO_SortItemInfo _FENNOVO = Obj_panel_item_info.transform.GetChild (0).GetChild (0).GetComponent<FENNOVO_SortItemInfo> ();
+			FENNOVO_VerticalSortingTool _FENNOVO = Obj_panel_item_info.transform.GetChild (0).GetChild (0).GetComponent<FENNOVO_VerticalSortingTool> ();
 			_FENNOVO.SortItems ();
 		}
 		
@@ -697,7 +696,7 @@ namespace GameCore.UI.ProfileMain
 		/// object's colour and paints it white. Passing null only restores. Any object passed must
 		/// have a "Border2" child.
 		/// </summary>
-		public void ActivateObjBorder(GameObject Obj_to_activate)
+		public void ActivateObjBorder(GameObject Obj_to_activate = null)
 		{		
 			
 			if (Obj_activated != null)

@@ -172,7 +172,7 @@ namespace GameCore.UI.PvP
                 SetEnter(panel_data);
 
                 UIFlyingTextAnimation.Create(building.gameObject, building.gameObject, flying_text_prefab, Localization.Get("You_leave_queue"),
-                    new Color32(224, 222, 137, 255), Vector3.zero, new Vector3(0, 100, 0));
+                    new Color32(224, 222, 137, 255), Vector3.zero, new Vector3(0, 100, 0), 1);
             }
         }
 

@@ -1,6 +1,5 @@
 using GameCore.Common;
 using GameCore.Data;
-using GameCore.Data.Jsons;
 using GameCore.Tools;
 using GameCore.Tools.Memory;
 using GameCore.UI.Animations;
@@ -283,7 +282,7 @@ namespace GameCore.UI.QuestLog {
                 {                                                               //А потом анимируем закрытие задания и открытие награды
                     GameObject d = IdObjNotReadyToComplete[q.id];
                     if (d != null) {
-                        list.GetComponent<UITable_Galvaro>().Init_SoftDelete(d.gameObject, animation_delay:0, animation_time:0.4f);
+                        list.GetComponent<UITable_Galvaro>().Init_SoftDelete(d.gameObject, V_delay_time:0, V_time:0.4f);
                     }
                 }
         }

@@ -6,7 +6,6 @@ using GameCore.UI.Notification;
 using GameCore.Tools;
 using GameCore.Tools.Memory;
 using GameCore.UI.Tooltip;
-using GameCore.UI.Components;
 using GameCore.UI.Common;
 
 namespace GameCore.UI.QuestLog
@@ -113,14 +112,14 @@ namespace GameCore.UI.QuestLog
 
             // Clamps the chapter number on the caller's object too, so later Complete and Set
             // calls compare against the clamped value.
-            if (data.number > GameCore.Data.Player.chapter_id_max)
-                data.number = GameCore.Data.Player.chapter_id_max;
+            if (data.number > GameCore.Data.Player.get_chapter_id_max)
+                data.number = GameCore.Data.Player.get_chapter_id_max;
 
             panel_data = data;
 
             // Both the placeholders and the overlay rows are cleared before rebuilding; otherwise
             // rows from the previous call would stay on screen.
-            List.GetComponent<UITable_Galvaro>().DeleteAll();
+            List.GetComponent<UITable_Galvaro>().DeleteAll(true);
             foreach (Transform child in listOverlay.transform)            
                 Destroy(child.gameObject);            
 
@@ -395,7 +394,7 @@ namespace GameCore.UI.QuestLog
 
         private void OnDisable()
         {
-            List.GetComponent<UITable_Galvaro>().DeleteAll();
+            List.GetComponent<UITable_Galvaro>().DeleteAll(true);
             IconCollection.UnloadQuestTypeSprite();
             foreach (Transform child in listOverlay.transform)
                 Destroy(child.gameObject);
@@ -495,7 +494,7 @@ namespace GameCore.UI.QuestLog
                           Obj_element.GetComponent<UIQuest>().OnComplete();
                       });
 
-                List.GetComponent<UITable_Galvaro>().Add(Obj, number++, false);
+                List.GetComponent<UITable_Galvaro>().Add(Obj, number++, false, true);
                 Obj_element.GetComponent<FENNOVO_Scroll_ClonMover>().SetTarget(Obj.transform);
                 // A duplicate quest id throws here, because Dictionary.Add rejects an existing
                 // key.

@@ -2,16 +2,12 @@ using UnityEngine;
 using System.Collections.Generic;
 using GameCore.UI.Common;
 using GameCore.Data;
-using GameCore.UI.IdentityDemo;
 using GameCore.UI.Gold;
 using GameCore.UI.Fight;
 using GameCore.UI.CommonPanel;
 using GameCore.Tools;
 using GameCore.Common;
-using GameCore.Presentation;
-using GameCore.Data.Locations;
 using GameCore.UI.SpeakBubble;
-using GameCore.UI.VIP;
 using I2.Loc;
 
 

@@ -4,7 +4,6 @@ using GameCore.UI.Social;
 using GameCore.Common;
 using GameCore.Net;
 using GameCore.Tools;
-using Godlands.Loading;
 using GameCore.UI.Notification;
 using com.playGenesis.VkUnityPlugin;
 using I2.Loc;

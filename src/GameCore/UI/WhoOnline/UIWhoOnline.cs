@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using GameCore.UI.Stuff;
 using GameCore.UI.Common;
 using GameCore.Common;
 using GameCore.Tools;

@@ -2,7 +2,6 @@ using UnityEngine;
 using GameCore.Tools;
 using GameCore.Data;
 using GameCore.Common;
-using GameCore.UI.Stuff;
 
 namespace GameCore.UI.WhoOnline
 {
