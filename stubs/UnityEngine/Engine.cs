@@ -716,7 +716,16 @@ namespace UnityEngine
                 {
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))
                         continue;
-                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !typeof(Object).IsAssignableFrom(f.FieldType))
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false))
+                        continue;
+                    // Unity never leaves a serialized curve null.
+                    if (f.FieldType == typeof(AnimationCurve))
+                    {
+                        if (f.GetValue(c) == null)
+                            f.SetValue(c, new AnimationCurve());
+                        continue;
+                    }
+                    if (!typeof(Object).IsAssignableFrom(f.FieldType))
                         continue;
                     // Unity's null: a component made with `new` is empty too.
                     if ((Object)f.GetValue(c) != null)
