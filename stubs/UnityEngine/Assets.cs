@@ -34,7 +34,8 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
+        // A blank sprite shows a blank texture.
+        public Texture2D texture { get; private set; } = new Texture2D();
         public Rect rect { get; private set; }
         public Rect textureRect => rect;
         public Vector2 pivot { get; private set; }

@@ -7,6 +7,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -725,6 +726,14 @@ namespace UnityEngine
                             f.SetValue(c, new AnimationCurve());
                         continue;
                     }
+                    // Array slots that the prefab would have wired.
+                    if (f.GetValue(c) is Array array && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()))
+                    {
+                        for (int i = 0; i < array.Length; i++)
+                            if ((Object)array.GetValue(i) == null)
+                                array.SetValue(MakePlaceholder(f.FieldType.GetElementType(), f.Name + i, c.attachedGameObject, depth + 1), i);
+                        continue;
+                    }
                     if (!typeof(Object).IsAssignableFrom(f.FieldType))
                         continue;
                     // Unity's null: a component made with `new` is empty too.
@@ -737,9 +746,16 @@ namespace UnityEngine
             }
         }
 
+        internal static Transform SupplyChild(GameObject go, string name) =>
+            ((GameObject)MakePlaceholder(typeof(GameObject), name, go, go.placeholderDepth + 1)).transform;
+
         // A blank object of that type named name: a child of parent for GameObject and component types.
         static Object MakePlaceholder(Type type, string name, GameObject parent, int depth)
         {
+            // An abstract component type (a UITweener field) gets the first concrete one of its kind.
+            if (type.IsAbstract && typeof(Component).IsAssignableFrom(type))
+                type = type.Assembly.GetTypes().Where(t => type.IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters)
+                    .OrderBy(t => t.FullName, StringComparer.Ordinal).FirstOrDefault() ?? type;
             if (type.IsAbstract)
                 return null;
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))

@@ -78,7 +78,7 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-        internal Component AddComponent(Type type) => Engine.AddComponent(this, type, null);
+        public Component AddComponent(Type type) => Engine.AddComponent(this, type, null);
 
         public T GetComponent<T>()
         {

@@ -143,7 +143,13 @@ namespace UnityEngine
 
         public int childCount => children.Count;
 
-        public Transform GetChild(int index) => children[index];
+        // A placeholder supplies the child that the prefab would have carried.
+        public Transform GetChild(int index)
+        {
+            while (attachedGameObject.isPlaceholder && index >= children.Count)
+                Engine.SupplyChild(attachedGameObject, "child" + children.Count);
+            return children[index];
+        }
 
         // A path of child names separated by '/', inactive children included.
         public Transform Find(string path)
@@ -160,6 +166,8 @@ namespace UnityEngine
                         break;
                     }
                 }
+                if (next == null && current.attachedGameObject.isPlaceholder)
+                    next = Engine.SupplyChild(current.attachedGameObject, part);
                 if (next == null)
                     return null;
                 current = next;

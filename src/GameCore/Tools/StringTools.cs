@@ -38,26 +38,21 @@ namespace GameCore.Tools
 
         /// <summary>
         /// The two largest units with their short names: "2d 05h", "1h 05m", "5m 03s", or only
-        /// "42s" under a minute. Zero or less gives "0s".
+        /// "42s" under a minute. Zero or less gives "0s". From one hour on it is
+        /// SecondsToLongCooldown.
         /// </summary>
         public static string SecondsToTwoCount(int seconds)
         {
+            if (seconds >= 3600)
+            {
+                return SecondsToLongCooldown(seconds);
+            }
             if (seconds < 0)
             {
                 seconds = 0;
             }
-            int days = seconds / 86400;
-            int hours = seconds / 3600 % 24;
-            int minutes = seconds / 60 % 60;
+            int minutes = seconds / 60;
             int secs = seconds % 60;
-            if (days > 0)
-            {
-                return string.Format("{0}{1} {2:00}{3}", days, UnitDays, hours, UnitHours);
-            }
-            if (hours > 0)
-            {
-                return string.Format("{0}{1} {2:00}{3}", hours, UnitHours, minutes, UnitMinutes);
-            }
             if (minutes > 0)
             {
                 return string.Format("{0}{1} {2:00}{3}", minutes, UnitMinutes, secs, UnitSeconds);

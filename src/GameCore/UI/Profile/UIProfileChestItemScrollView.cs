@@ -9,7 +9,7 @@ namespace GameCore.UI.Profile
 	/// The chest list: icon, name, grind and level, the rune bonus when the item carries a rune, and
 	/// a mark on items better than the worn ones. A tap opens the item's page.
 	/// </summary>
-	public class UIProfileChestItemScrollView : MonoBehaviour
+	public class UIProfileChestItemScrollView : UIProfileIconGrid
 	{
 		public class ItemInfo
 		{
@@ -25,29 +25,24 @@ namespace GameCore.UI.Profile
 			public Texture2D texture;
 		}
 
-		public UIGrid grid;
-		public UIScrollView scrollView;
 		public UITexture item_prefab;
 		public UITexture rune_prefab;
 		public GameObject best_prefab;
 
 		public void Set(List<ItemInfo> items)
 		{
-			foreach (Transform child in grid.transform)
-			{
-				Destroy(child.gameObject);
-			}
-			int num = 0;
+			Clear();
 			foreach (ItemInfo info in items)
 			{
-				UITexture icon = NGUITools.AddChild(grid.gameObject, item_prefab.gameObject).GetComponent<UITexture>();
-				icon.mainTexture = info.texture;
-				icon.name = (num++).ToString("000");
-				UILabel label = NGUITools.AddMissingComponent<UILabel>(NGUITools.AddChild(icon.gameObject));
-				label.text = StringTools.GetRarityColor_string(info.quality, true) + info.name + "[-]"
+				string text = StringTools.GetRarityColor_string(info.quality, true) + info.name + "[-]"
 					+ (info.grind > 0 ? " +" + info.grind : string.Empty)
 					+ "\n" + ScriptLocalization.item_level + " " + info.level + "/" + info.level_max
 					+ (info.rune_bonus > 0 ? "\n+" + info.rune_bonus + "%" : string.Empty);
+				int id = info.id;
+				UITexture icon = AddIcon(item_prefab, info.texture, text, delegate()
+				{
+					UIProfile.Send(r => r.SendItemView(id));
+				});
 				if (info.rune_texture != null)
 				{
 					UITexture rune = NGUITools.AddChild(icon.gameObject, rune_prefab.gameObject).GetComponent<UITexture>();
@@ -58,15 +53,9 @@ namespace GameCore.UI.Profile
 				{
 					NGUITools.AddChild(icon.gameObject, best_prefab).SetActive(true);
 				}
-				int id = info.id;
-				EventDelegate.Add(NGUITools.AddMissingComponent<UIButton>(icon.gameObject).onClick, delegate()
-				{
-					UIProfile.Send(r => r.SendItemView(id));
-				});
 				icon.gameObject.SetActive(true);
 			}
-			grid.Reposition();
-			scrollView.ResetPosition();
+			Reposition();
 		}
 	}
 }

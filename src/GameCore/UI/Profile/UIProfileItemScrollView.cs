@@ -9,7 +9,7 @@ namespace GameCore.UI.Profile
 	/// The list of worn items on the outfit page: icon, name, upgrade and level. A tap opens the
 	/// item's page.
 	/// </summary>
-	public class UIProfileItemScrollView : MonoBehaviour
+	public class UIProfileItemScrollView : UIProfileIconGrid
 	{
 		public class ItemInfo
 		{
@@ -22,35 +22,23 @@ namespace GameCore.UI.Profile
 			public Texture2D texture;
 		}
 
-		public UIGrid grid;
-		public UIScrollView scrollView;
 		public UITexture item_prefab;
 
 		public void Set(List<ItemInfo> items)
 		{
-			foreach (Transform child in grid.transform)
-			{
-				Destroy(child.gameObject);
-			}
-			int num = 0;
+			Clear();
 			foreach (ItemInfo info in items)
 			{
-				UITexture icon = NGUITools.AddChild(grid.gameObject, item_prefab.gameObject).GetComponent<UITexture>();
-				icon.mainTexture = info.texture;
-				icon.name = (num++).ToString("000");
-				UILabel label = NGUITools.AddMissingComponent<UILabel>(NGUITools.AddChild(icon.gameObject));
-				label.text = StringTools.GetRarityColor_string(info.quality, true) + info.name + "[-]"
+				string text = StringTools.GetRarityColor_string(info.quality, true) + info.name + "[-]"
 					+ (info.upgrade > 0 ? " +" + info.upgrade : string.Empty)
 					+ "\n" + ScriptLocalization.item_level + " " + info.level + "/" + info.level_max;
 				int id = info.id;
-				EventDelegate.Add(NGUITools.AddMissingComponent<UIButton>(icon.gameObject).onClick, delegate()
+				AddIcon(item_prefab, info.texture, text, delegate()
 				{
 					UIProfile.Send(r => r.SendItemView(id));
-				});
-				icon.gameObject.SetActive(true);
+				}).gameObject.SetActive(true);
 			}
-			grid.Reposition();
-			scrollView.ResetPosition();
+			Reposition();
 		}
 	}
 }

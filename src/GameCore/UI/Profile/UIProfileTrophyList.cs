@@ -8,7 +8,7 @@ namespace GameCore.UI.Profile
 	/// <summary>
 	/// The player's trophies, each with its icon, name and bonuses. A tap opens the trophy's page.
 	/// </summary>
-	public class UIProfileTrophyList : MonoBehaviour, UIRootNode
+	public class UIProfileTrophyList : UIProfileIconGrid, UIRootNode
 	{
 		public class TrophyInfo
 		{
@@ -21,34 +21,21 @@ namespace GameCore.UI.Profile
 			public Texture2D icon;
 		}
 
-		public UIGrid grid;
-		public UIScrollView scrollView;
 		public UITexture trophy_prefab;
 		public GameObject Label_empty;
 
 		public void Set(List<TrophyInfo> list)
 		{
-			foreach (Transform child in grid.transform)
-			{
-				Destroy(child.gameObject);
-			}
-			int num = 0;
+			Clear();
 			foreach (TrophyInfo info in list)
 			{
-				UITexture icon = NGUITools.AddChild(grid.gameObject, trophy_prefab.gameObject).GetComponent<UITexture>();
-				icon.mainTexture = info.icon;
-				icon.name = (num++).ToString("000");
-				UILabel label = NGUITools.AddMissingComponent<UILabel>(NGUITools.AddChild(icon.gameObject));
-				label.text = info.name + "\n" + BonusText(info);
 				int id = info.id;
-				EventDelegate.Add(NGUITools.AddMissingComponent<UIButton>(icon.gameObject).onClick, delegate()
+				AddIcon(trophy_prefab, info.icon, info.name + "\n" + BonusText(info), delegate()
 				{
 					UIProfile.Send(r => r.SendTrophyView(id));
-				});
-				icon.gameObject.SetActive(true);
+				}).gameObject.SetActive(true);
 			}
-			grid.Reposition();
-			scrollView.ResetPosition();
+			Reposition();
 			GeneralPrefs.SetObjActive(Label_empty, list.Count == 0);
 		}
 

@@ -41,30 +41,11 @@ namespace GameCore.UI.Shop
 
         public void Set(List<ItemInfo> items)
         {
-            while (items_list.Count < items.Count)
+            UIShopRows.Show(items_list, items, grid, item_prefab, (row, info) =>
             {
-                GameObject row = NGUITools.AddChild(grid.gameObject, item_prefab);
-                items_list.Add(row.GetComponent<UIShopRuneItem>());
-            }
-
-            for (int i = 0; i < items_list.Count; i++)
-            {
-                if (i < items.Count)
-                {
-                    ItemInfo info = items[i];
-                    items_list[i].Set(info.id, info.name, info.icon, info.quality, info.level, info.level_max, info.rune_bonus, info.rune_icon, info.grind);
-                    UIButton button = items_list[i].GetComponent<UIButton>();
-                    button.onClick.Clear();
-                    EventDelegate.Add(button.onClick, () => { OnItem(info.id); });
-                    items_list[i].gameObject.SetActive(true);
-                }
-                else
-                {
-                    items_list[i].gameObject.SetActive(false);
-                }
-            }
-
-            grid.Reposition();
+                row.Set(info.id, info.name, info.icon, info.quality, info.level, info.level_max, info.rune_bonus, info.rune_icon, info.grind);
+                UIShopRows.SetClick(row, () => { OnItem(info.id); });
+            });
             scroll_view.ResetPosition();
         }
 

@@ -29,7 +29,7 @@ namespace GameCore.UI.Shop
         public UIGrid grid;
         public UIButton button_back;
 
-        List<GameObject> rows = new List<GameObject>();
+        List<Transform> rows = new List<Transform>();
 
         void Awake()
         {
@@ -41,40 +41,21 @@ namespace GameCore.UI.Shop
         /// </summary>
         public void Set()
         {
-            foreach (GameObject row in rows)
+            foreach (Transform row in rows)
             {
-                row.SetActive(false);
+                row.gameObject.SetActive(false);
             }
         }
 
         public void Set(PanelData data)
         {
-            while (rows.Count < data.infos.Count)
+            UIShopRows.Show(rows, data.infos, grid, category_prefab, (row, info) =>
             {
-                rows.Add(NGUITools.AddChild(grid.gameObject, category_prefab));
-            }
-
-            for (int i = 0; i < rows.Count; i++)
-            {
-                if (i < data.infos.Count)
-                {
-                    ItemCategoryInfo info = data.infos[i];
-                    Transform row = rows[i].transform;
-                    row.Find("Icon").GetComponent<UITexture>().mainTexture = info.icon;
-                    row.Find("Name").GetComponent<UILabel>().text = info.name;
-                    row.Find("Description").GetComponent<UILabel>().text = info.description;
-                    UIButton button = rows[i].GetComponent<UIButton>();
-                    button.onClick.Clear();
-                    EventDelegate.Add(button.onClick, () => { OnCategory(info.id); });
-                    rows[i].SetActive(true);
-                }
-                else
-                {
-                    rows[i].SetActive(false);
-                }
-            }
-
-            grid.Reposition();
+                row.Find("Icon").GetComponent<UITexture>().mainTexture = info.icon;
+                row.Find("Name").GetComponent<UILabel>().text = info.name;
+                row.Find("Description").GetComponent<UILabel>().text = info.description;
+                UIShopRows.SetClick(row, () => { OnCategory(info.id); });
+            });
         }
 
         void OnCategory(int category_id)

@@ -76,30 +76,11 @@ namespace GameCore.UI.Shop
             set_price_label.text = data.set_price.ToString();
             set_icon.mainTexture = data.set_icon;
 
-            while (items_list.Count < data.item_infos.Count)
+            UIShopRows.Show(items_list, data.item_infos, grid, item_prefab, (row, info) =>
             {
-                GameObject row = NGUITools.AddChild(grid.gameObject, item_prefab);
-                items_list.Add(row.GetComponent<UIShopItemFrame>());
-            }
-
-            for (int i = 0; i < items_list.Count; i++)
-            {
-                if (i < data.item_infos.Count)
-                {
-                    ItemInfo info = data.item_infos[i];
-                    items_list[i].Set(info.id, info.name, info.quality_id, info.level, info.level_max, info.price, info.icon);
-                    UIButton button = items_list[i].GetComponent<UIButton>();
-                    button.onClick.Clear();
-                    EventDelegate.Add(button.onClick, () => { OnItem(info.id); });
-                    items_list[i].gameObject.SetActive(true);
-                }
-                else
-                {
-                    items_list[i].gameObject.SetActive(false);
-                }
-            }
-
-            grid.Reposition();
+                row.Set(info.id, info.name, info.quality_id, info.level, info.level_max, info.price, info.icon);
+                UIShopRows.SetClick(row, () => { OnItem(info.id); });
+            });
         }
 
         void OnItem(int item_id)
