@@ -1,24 +1,47 @@
 // The game's first scene, loaded as Unity would load it (Unity is not rebuilt and the scene file is not
 // written): the objects that the code looks up, with the project's own components, wired where the code
-// takes them by reference; every other field that the scene would have wired gets a blank placeholder
+// takes them by reference; the arrays and the parts of the tree that the screens' prefabs carry
+// (SizeArrays, WireScene); every other field that the scene would have wired gets a blank placeholder
 // (Engine.FillPlaceholders). Then frames run. The host program and the tests use it.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using com.playGenesis.VkUnityPlugin;
+using EvnoNor;
+using GameCore;
 using GameCore.Common;
 using GameCore.Tools.FENNOVO;
 using GameCore.Tools.Memory;
 using GameCore.UI;
 using GameCore.UI.Animations;
 using GameCore.UI.BattleForLands;
+using GameCore.UI.Best;
+using GameCore.UI.BlackList;
+using GameCore.UI.Chat;
+using GameCore.UI.Clan;
+using GameCore.UI.ClanDragon;
 using GameCore.UI.Common;
 using GameCore.UI.CommonPanel;
+using GameCore.UI.FightMain_PVP;
+using GameCore.UI.Fight;
+using GameCore.UI.Forum;
+using GameCore.UI.Gold;
+using GameCore.UI.HeroTournament;
+using GameCore.UI.Loading;
 using GameCore.UI.Mail_main;
 using GameCore.UI.MainMenu;
+using GameCore.UI.Maniken;
+using GameCore.UI.PVP_ArmyWar;
+using GameCore.UI.PVP_Survival;
 using GameCore.UI.ProfileMain;
+using GameCore.UI.QuestLog;
+using GameCore.UI.ShopMain;
+using GameCore.UI.Social;
+using GameCore.UI.Tickets;
+using GameCore.UI.Tooltip;
 using I2.Loc;
 using UnityEngine;
 
@@ -45,9 +68,20 @@ namespace Host
                 typeof(UIProfileMain_WearItems), typeof(UIProfileMain_trophies) } },
             { typeof(UIMail_main), new[] { typeof(UIMail_Gifts) } },
             { typeof(UI_BattleForLands), new[] { typeof(UI_BattleForLands_Battle), typeof(UI_BattleForLands_History),
-                typeof(UI_BattleForLands_Map), typeof(UI_BattleForLands_WindowEnter), typeof(UI_BattleForLands_WindowWatching) } },
-            { typeof(UIFightPvpArena), new[] { typeof(FENNOVO_log_list_2), typeof(TweenPosition) } },
+                typeof(UI_BattleForLands_Map), typeof(UI_BattleForLands_WindowEnter), typeof(UI_BattleForLands_WindowWatching), typeof(TweenScale) } },
+            { typeof(UIFightPvpArena), new[] { typeof(FENNOVO_log_list_2), typeof(TweenPosition), typeof(PvpBattleAnimationManager),
+                typeof(PvpBattleLogManager), typeof(FightPVPcomponent) } },
+            { typeof(UIFightMain_PVP), new[] { typeof(TweenScale) } },
+            { typeof(UI_PVP_Survival), new[] { typeof(TweenScale) } },
+            { typeof(UI_PVP_ArmyWar), new[] { typeof(TweenScale) } },
+            { typeof(UIHeroTournament), new[] { typeof(UIHeroTournament_Watching), typeof(UIHeroTournament_Waiting) } },
             { typeof(UIBackground), new[] { typeof(FENNOVO_Scroller), typeof(Collider) } },
+            { typeof(UIClanMain), new[] { typeof(FENNOVO_Scroller) } },
+            { typeof(UIClanStats), new[] { typeof(TweenShowManager) } },
+            { typeof(UIClanBonusPanel), new[] { typeof(TweenShowManager) } },
+            { typeof(UIClanAdvertPanel), new[] { typeof(TweenShowManager) } },
+            { typeof(UISocialMenu_v2), new[] { typeof(UISocialMenu_VKontakte), typeof(UISocialMenu_Odnoklassniki), typeof(UISocialMenu_Facebook) } },
+            { typeof(UIArena2), new[] { typeof(UIArenaAnimator) } },
         };
 
         /// <summary>Points the client at a server: GAME_SERVER replaces the origin of the addresses in appdata.json.</summary>
@@ -80,11 +114,17 @@ namespace Host
 
             GameObject audio = Root("AudioManager", typeof(AudioManager));
             GameObject notUnloaded = Root("scenes_not_unload");
-            Child(notUnloaded, "Loading", typeof(UILoading));
+            GameObject loading = Child(notUnloaded, "Loading", typeof(UILoading));
+            // The connection error cover over the loading screen (a panel of its own).
+            Child(loading, "ConnectionError", typeof(UIPanel), typeof(UILoadingConnectionError));
+
+            // The NGUI root with its camera and the tooltip (a panel of its own).
+            GameObject uiRoot = Root("UI Root", typeof(UIRoot));
+            Child(uiRoot, "Camera", typeof(Camera));
+            Child(uiRoot, "Tooltip", typeof(UIPanel), typeof(UITooltip));
 
             // One object a screen in the pool: StateMachine finds them by their UIRootNode type; they
             // stay hidden until it shows them.
-            GameObject uiRoot = Root("UI Root");
             GameObject pool = Child(uiRoot, "Scenes");
             foreach (Type screen in ScreenTypes())
             {
@@ -96,24 +136,37 @@ namespace Host
             GameObject main = Root("ActionManager",
                 typeof(ActionManager), typeof(StateMachine), typeof(RequestPool), typeof(FENNOVO_Paralax),
                 typeof(AnimationCurvesCollection), typeof(FENNOVO_Armor_icons_pool), typeof(IconCollection),
-                typeof(FENNOVO_trophies_collection), typeof(FENNOVO_BBcodes), typeof(FENNOVOLabel), typeof(FENNOVO_loader));
+                typeof(FENNOVO_trophies_collection), typeof(FENNOVO_BBcodes), typeof(FENNOVOLabel), typeof(FENNOVO_loader), typeof(FENNOVO_boss_pool));
             Child(main, "Localizations", typeof(FENNOVO_Localization), typeof(SetLanguage));
             Child(main, "VkApi", typeof(VkApi), typeof(Downloader));
             Child(main, "FENNOVO_bb_label_pool");
+            // The store's product list (UIGold.Set reads it) and the purchase's waiting dialog.
+            Child(main, "PurchaseDataCollector", typeof(PurchaseDataCollector));
+            Child(main, "PaymentProgressDialog", typeof(PaymentProgressDialog));
+            // The player's avatars (full and mini), which StateMachine keeps.
+            GameObject avatars = Root("Maniken", typeof(TestUnloadTextures));
 
             StateMachine state = main.GetComponent<StateMachine>();
             main.GetComponent<ActionManager>().UI_root = uiRoot;
             state.Tr_scenes_pools = new Transform[] { pool.transform };
             state.CommonPanels = pool.transform.Find(typeof(UICommonPanel).Name).gameObject;
             state.request_pool = main.GetComponent<RequestPool>();
-            // The scene's one promo-sale icon and its place.
-            IconCollection icons = main.GetComponent<IconCollection>();
-            icons.sprPromoSaleIcons = new Sprite[1];
-            icons.v2PromoSalePos = new Vector2[1];
+            state.TUT_Mnaiken = avatars.GetComponent<TestUnloadTextures>();
+            SizeArrays(main, pool.transform);
 
-            GameObject[] roots = { audio, notUnloaded, uiRoot, main };
+            GameObject[] roots = { audio, notUnloaded, uiRoot, main, avatars };
             foreach (GameObject root in roots)
                 Engine.FillPlaceholders(root);
+            WireScene(uiRoot, pool.transform);
+            // Each mannequin's prefab sets its gender.
+            foreach (GameObject root in roots)
+                foreach (UIManikenMasterNGUI master in root.GetComponentsInChildren<UIManikenMasterNGUI>(true))
+                {
+                    if (master.maniken_man != null)
+                        master.maniken_man.Gender = "man";
+                    if (master.maniken_woman != null)
+                        master.maniken_woman.Gender = "woman";
+                }
             foreach (GameObject root in roots)
                 root.SetActive(true);
 
@@ -122,6 +175,246 @@ namespace Host
             scene.ScenesPool = pool.transform;
             scene.lastState = state.state;
             return scene;
+        }
+
+        /// <summary>
+        /// The arrays and lists that the scene and the screens' prefabs fill, sized as the code indexes
+        /// them; set before the placeholders, so that each slot gets one and Awake sees them.
+        /// </summary>
+        static void SizeArrays(GameObject main, Transform pool)
+        {
+            // IconCollection: one promo-sale icon and its place; the sprite sets that the code indexes
+            // (qualities and leagues, runes, trophies, clan arms, clan dragons).
+            IconCollection icons = main.GetComponent<IconCollection>();
+            icons.sprPromoSaleIcons = new Sprite[1];
+            icons.v2PromoSalePos = new Vector2[1];
+            icons.quality_sprites = new Sprite[5];
+            icons.rune_sprites = new Sprite[1];
+            icons.trophy_small_list = new Sprite[1];
+            icons.clan_herb_sprites = new Sprite[3];
+            icons.clan_dragons_icons = new Sprite[5];
+            icons.clan_dragons_colors = new Color[5];
+            icons.boss_sprites = new Sprite[4];
+
+            // BB codes: the smile tags (the chat and forum smile buttons take the first three).
+            main.GetComponent<FENNOVO_BBcodes>().listSmilesTags.AddRange(new[] { ":)", ":(", ";)" });
+
+            // Main menu: a colour for each clan dragon.
+            Screen<UIMainMenu>(pool).ColorsDragons = new Color[4];
+
+            // Settings: the gender icons, a man's and a woman's (plain and chosen).
+            UISettingsPanel settings = Screen<UISettingsPanel>(pool);
+            settings.man_sprites = new Sprite[2];
+            settings.woman_sprites = new Sprite[2];
+
+            // Gold shop: the pack tiles.
+            Screen<UIGold>(pool).item_list = new UIGold_Item[2];
+
+            // Maze: the map's floor, item and trap sprites.
+            UIMaze_Map maze = Screen<UIMaze_Map>(pool);
+            maze.sprMap = new UI2DSprite[6];
+            maze.sprItems = new UI2DSprite[9];
+            maze.sprTraps = new UI2DSprite[3];
+
+            // Clan: the main screen's smiles, the stats' icons, a building's level icons, the bonus
+            // panel's buildings and bonus icons, the invitation's buildings.
+            Screen<UIClanMain>(pool).smiles = new GameObject[4];
+            Screen<UIClanStats>(pool).icons = new UI2DSprite[4];
+            Screen<UIClanBuildingPanel>(pool).icons = new Sprite[5];
+            UIClanBonusPanel bonuses = Screen<UIClanBonusPanel>(pool);
+            bonuses.builds = new UIBuildingBonusPanel[5];
+            bonuses.bonusIcons = new Sprite[7];
+            Screen<UIClanInvation>(pool).builds = new UIClanBuildIcon[5];
+
+            // Clan dragon lair: the history lines and the default ones.
+            UIClanDragonEnter lair = Screen<UIClanDragonEnter>(pool);
+            lair.HistoryObjs = new GameObject[13];
+            lair.HystoryStringsDefault = new GameObject[2];
+
+            // Hero tournament: the members' figures while waiting.
+            Screen<UIHeroTournament>(pool).tpArrayMembersWait = new TweenPosition[4];
+
+            // Battle for lands: the map's castles of each land (castlesCount + 1 a land).
+            UI_BattleForLands_Map map = Screen<UI_BattleForLands>(pool).GetComponent<UI_BattleForLands_Map>();
+            map.anchorCastles_0 = new UI_BattleForLands_Castles[UI_BattleForLands_Map.castlesCount + 1];
+            map.anchorCastles_1 = new UI_BattleForLands_Castles[UI_BattleForLands_Map.castlesCount + 1];
+            map.anchorCastles_2 = new UI_BattleForLands_Castles[UI_BattleForLands_Map.castlesCount + 1];
+        }
+
+        /// <summary>
+        /// What the prefabs carry that placeholders can't give: the places in the tree where the code
+        /// reaches through transform.parent, objects inside placeholders, list rows. Runs after the
+        /// placeholders are filled and before the scene wakes.
+        /// </summary>
+        static void WireScene(GameObject uiRoot, Transform pool)
+        {
+            // Tooltip: its back collider sits in a panel of its own.
+            UITooltip tooltip = uiRoot.transform.Find("Tooltip").GetComponent<UITooltip>();
+            tooltip.back_collider.transform.SetParent(Child(tooltip.gameObject, "BackPanel", typeof(UIPanel)).transform);
+
+            // Profile: the lines of the about text; the info window's scaled part inside its panel; the
+            // item window's max-level line and title (the item's name) inside its frame, which has a
+            // table format; the merge effect; the gifts list's row.
+            UIProfileMain profile = Screen<UIProfileMain>(pool);
+            UIProfileMain_CharInfoAbout about = profile.GetComponent<UIProfileMain_CharInfoAbout>();
+            for (int i = 0; i < 4; i++)
+                about.listAboutLabels.Add(Child(profile.gameObject, "about" + i, typeof(UILabel)).GetComponent<UILabel>());
+            about.Obj_panel_char_info_TS.transform.SetParent(about.Obj_panel_char_info.transform);
+            UIProfileMain_ItemInfoWindow item = profile.GetComponent<UIProfileMain_ItemInfoWindow>();
+            item.labelItemMaxInfo.transform.SetParent(item.itemInfoFrame.transform);
+            item.L_item_name.transform.SetParent(Child(item.itemInfoFrame, "Title").transform);
+            item.itemInfoFrame.GetComponent<FENNOVO_TableFormat>();
+            profile.GetComponent<UIProfileMain_ColorSpritePrefabCollection>().JoinAnimation.AddComponent<EffectInitializer>();
+            var giftRow = new GameObject("GiftRow");
+            giftRow.SetActive(false);
+            giftRow.AddComponent<RULE_Gift>();
+            Engine.FillPlaceholders(giftRow);
+            profile.GetComponent<UIProfileMain_Gifts>().unlimitedList.prefab = giftRow;
+
+            // Black list: the rows in a grid inside a scroll view, beside the "empty" label.
+            UIBlackList blackList = Screen<UIBlackList>(pool);
+            GameObject blackPanel = Child(blackList.gameObject, "Panel");
+            blackList.List.transform.SetParent(Child(blackPanel, "ScrollView", typeof(UIScrollView)).transform);
+            blackList.List.AddComponent<UIGrid>();
+            Child(blackPanel, "Label_empty", typeof(UILabel));
+
+            // Chat: the posts inside the scroll view; the post error inside a panel of its own.
+            UIChat chat = Screen<UIChat>(pool);
+            chat.Obj_panel_anchor.transform.SetParent(chat.ScrollV.transform);
+            chat.Input_post_error.transform.SetParent(Child(chat.gameObject, "Input_error_panel").transform);
+
+            // Forum: the rows inside the scroll view; the table is the list's own.
+            UIForum forum = Screen<UIForum>(pool);
+            forum.UList.transform.SetParent(forum.ScrollV.transform);
+            forum.Table = forum.UList.GetComponent<UITable_Galvaro>();
+
+            // Best: the rows inside the scroll panel.
+            UIBest best = Screen<UIBest>(pool);
+            best.Panel_anchor.transform.SetParent(best.Panel.transform);
+
+            // Tickets: each list inside a scroll view with its panel.
+            UITickets tickets = Screen<UITickets>(pool);
+            foreach (string list in new[] { "ticketsParent", "commentParent" })
+            {
+                var parent = (Transform)typeof(UITickets).GetField(list, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tickets);
+                parent.SetParent(Child(tickets.gameObject, list + "_scroll", typeof(UIPanel), typeof(UIScrollView)).transform);
+            }
+
+            // Clan building panel: the gold label two levels under the resources frame.
+            UIClanBuildingPanel building = Screen<UIClanBuildingPanel>(pool);
+            GameObject resources = Child(building.gameObject, "resources", typeof(UIWidget));
+            building.gold.transform.SetParent(Child(resources, "gold_row").transform);
+
+            // Clan dragon lair: the door's tween rests until the door opens; the cave shows one image a dragon.
+            UIClanDragonEnter lair = Screen<UIClanDragonEnter>(pool);
+            lair.TS_door.enabled = false;
+            lair.ImageDragonCave.GetComponent<DragonsMoverScript>().DragonsSprites = new UI2DSprite[4];
+            Engine.FillPlaceholders(lair.ImageDragonCave);
+
+            // PvP arena: the wait panel's bar for each player.
+            UIFightMain_WaitPanel wait = Screen<UIFightPvpArena>(pool).waitComponent;
+            wait.players = new UIFightMain_PVP_healthbar_round[5];
+            Engine.FillPlaceholders(wait.gameObject);
+
+            // Hero tournament: the title inside a widget frame.
+            UIHeroTournament tournament = Screen<UIHeroTournament>(pool);
+            tournament.titleName.transform.SetParent(Child(tournament.gameObject, "title_frame", typeof(UIWidget)).transform);
+
+            // Shop: the "Footer" beside the close button (objFooter finds it by name); the set store's
+            // link back to the screen (a placeholder would be a second UIShopMain); the category and
+            // set-quality tiles' icons and colours; the amulet's value copies (quality, stat, exp,
+            // silver), its lines of three labels and its buy price inside its button (the code walks
+            // up to the button and the disabled one beside it); the blacksmith row's grind effect and
+            // name lines; the four premium offers, each button in its own frame with the sale badge.
+            UIShopMain shop = Screen<UIShopMain>(pool);
+            Child(shop.gameObject, "Footer");
+            UnityEngine.Object.DestroyImmediate(shop.Scene_sets.MainScr.gameObject);
+            shop.Scene_sets.MainScr = shop;
+            for (int i = 0; i < 8; i++)
+                shop.Scene_main.List_img_spr.Add(Child(shop.Scene_main.gameObject, "img" + i, typeof(UI2DSprite)).GetComponent<UI2DSprite>());
+            for (int i = 0; i < 6; i++)
+            {
+                shop.Scene_main.List_items_img_spr.Add(Child(shop.Scene_main.gameObject, "set" + i, typeof(UI2DSprite)).GetComponent<UI2DSprite>());
+                shop.Scene_main.List_items_colors.Add(Color.white);
+            }
+            UIShopMain_amulet amulet = shop.Scene_amulet;
+            amulet.Dubles = new GameObject[4];
+            for (int i = 0; i < 4; i++)
+                amulet.Dubles[i] = amulet.transform.Find("value" + i).gameObject;
+            foreach (var line in new[] { amulet.labelParamQuality, amulet.labelParamParams, amulet.labelParamExp, amulet.labelParamSilver })
+                for (int i = 0; i < 3; i++)
+                    line.listOfLabels.Add(line.transform.Find("label" + i).GetComponent<UILabel>());
+            amulet.L_buy.transform.SetParent(amulet.transform.Find("BuyPanel/Button/Positioner"));
+            shop.Scene_main.Item_grind.transform.Find("Animation2").GetComponent<EffectInitializer>();
+            UIShopGrindElementTextFormat grindName = shop.Scene_main.Item_grind.transform.Find("Label_name").GetComponent<UIShopGrindElementTextFormat>();
+            foreach (var labels in new[] { grindName.listOneLineLabels, grindName.listTwoLineLabels, grindName.listTwoLineSplitedLabels })
+                for (int i = 0; i < 2; i++)
+                    labels.Add(grindName.transform.Find("line" + labels.Count + "_" + i).GetComponent<UILabel>());
+            UIShopMain_Premium premium = shop.Scene_premium;
+            premium.buttons_buy = new FENNOVO_ExtraButton[4];
+            premium.button_labels = new UILabel[4];
+            premium.objAnimationPrefabs = new GameObject[4];
+            premium.timerValue = new[] { 3, 7, 30, 60 };
+            for (int i = 0; i < 4; i++)
+            {
+                premium.buttons_buy[i] = premium.transform.Find("offer" + i + "/Button").GetComponent<FENNOVO_ExtraButton>();
+                premium.button_labels[i] = premium.transform.Find("offer" + i + "/Label").GetComponent<UILabel>();
+                premium.objAnimationPrefabs[i] = premium.transform.Find("bought" + i).gameObject;
+            }
+
+            // Fight: the boss panel's link back to the screen (a placeholder would be a second UIFight);
+            // the maze layer that holds the maze background (the fight hides that layer outside the maze).
+            UIFight fight = Screen<UIFight>(pool);
+            UnityEngine.Object.DestroyImmediate(fight.boss_info.fight.gameObject);
+            fight.boss_info.fight = fight;
+            fight.objMazeMg.transform.SetParent(Child(fight.gameObject, "maze").transform);
+
+            // The lair bosses that come from Resources (ids 1 to 4): each prefab's hit and death sounds.
+            for (int id = 1; id <= 4; id++)
+            {
+                UIFight_BossSounds sounds = Resources.Load<GameObject>("Bosses/boss_00" + id).GetComponent<UIFight_BossSounds>();
+                sounds.listHit.Add(Resources.Load<AudioClip>("boss_hit"));
+                sounds.listDeath.Add(Resources.Load<AudioClip>("boss_death"));
+            }
+
+            // Arena: the player's bar and stats, each inside its panel.
+            UIArena2 arena = Screen<UIArena2>(pool);
+            foreach (Component part in new Component[] { arena.progressHpPlayer, arena.paramPlayerDef, arena.paramPlayerHealth, arena.paramPlayerStr })
+                InHolder(part.gameObject);
+
+            // Quests: the list in its scroll view.
+            InHolder(Screen<UIQuestLog>(pool).List);
+
+            // Daily quests: the four multiplier stars and their eight digit sprites, the list in its
+            // scroll view, and the row prefab's link back to the log.
+            UIDailyQuestsLog daily = Screen<UIDailyQuestsLog>(pool);
+            for (int i = 0; i < 4; i++)
+                daily.StarNumbers.Add(daily.gameObject.AddComponent<UI2DSprite>());
+            for (int i = 0; i < 8; i++)
+                daily.xNumbers.Add(Resources.Load<Sprite>("x" + i));
+            InHolder(daily.list);
+            UIDailyQuest dailyRow = daily.objQuestElement.GetComponent<UIDailyQuest>();
+            UnityEngine.Object.DestroyImmediate(dailyRow.mainDailyQuestUI.gameObject);
+            dailyRow.mainDailyQuestUI = daily;
+
+            // Maze: the map's key indicator inside the resource bar.
+            InHolder(Screen<UIMaze_Map>(pool).mapKeyTs.gameObject);
+        }
+
+        /// <summary>
+        /// Puts the part inside a blank part of the prefab, for the code that reaches the part's parent
+        /// and takes its parts (a scroll view, a panel).
+        /// </summary>
+        static void InHolder(GameObject part)
+        {
+            var holder = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(part.name + "_holder"));
+            holder.transform.SetParent(part.transform.parent);
+            part.transform.SetParent(holder.transform);
+        }
+
+        static T Screen<T>(Transform pool) where T : Component
+        {
+            return pool.Find(typeof(T).Name).GetComponent<T>();
         }
 
         /// <summary>Every class of the game that is a screen (implements UIRootNode), by name.</summary>

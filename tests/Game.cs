@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Reflection;
+using GameCore.Data;
+using GameCore.Tools.Memory;
+using GameCore.UI.Loading;
 using GameCore.Common;
 using Host;
 using UnityEngine;
@@ -20,9 +24,32 @@ public sealed class Game : IDisposable
     public Game(string replies)
     {
         Engine.Reset();
+        ResetStatics();
         GameScene.UsePlayerPrefs(prefs);
         server = GameScene.StartServer(Path.Combine(AppContext.BaseDirectory, "replies", replies));
         Scene = GameScene.Load();
+    }
+
+    /// <summary>
+    /// The game's statics that outlive the engine's reset, as a fresh start of the program has them:
+    /// no pooled sound sources or loaded bosses (their objects are gone), no session,
+    /// a saved player, no resend of the main menu on closing the connection error.
+    /// </summary>
+    static void ResetStatics()
+    {
+        Clear<AudioManager>("sound_list");
+        Clear<FENNOVO_boss_pool>("Dict_boss");
+        Clear<FENNOVO_boss_pool>("L_boss_id");
+        Player.phpsessid = null;
+        Player.is_saved_player = true;
+        UILoadingConnectionError.isResendMainIfEmpty = false;
+    }
+
+    /// <summary>Empties a class's private static collection.</summary>
+    static void Clear<T>(string field)
+    {
+        object collection = typeof(T).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        collection.GetType().GetMethod("Clear").Invoke(collection, null);
     }
 
     /// <summary>Runs frames until StateMachine is in that state, then one second more for the screen to settle.</summary>

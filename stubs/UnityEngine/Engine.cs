@@ -26,6 +26,7 @@ namespace UnityEngine
         static readonly List<PendingDestroy> pendingDestroys = new List<PendingDestroy>();
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         static int frame;
+        internal static int CurrentFrame => frame;
         static float fixedTime;
         static string pendingScene;
 
@@ -726,6 +727,9 @@ namespace UnityEngine
                             f.SetValue(c, new AnimationCurve());
                         continue;
                     }
+                    // Unity never leaves a serialized array null.
+                    if (f.FieldType.IsArray && f.GetValue(c) == null)
+                        f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
                     // Array slots that the prefab would have wired.
                     if (f.GetValue(c) is Array array && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()))
                     {
@@ -747,7 +751,7 @@ namespace UnityEngine
         }
 
         internal static Transform SupplyChild(GameObject go, string name) =>
-            ((GameObject)MakePlaceholder(typeof(GameObject), name, go, go.placeholderDepth + 1)).transform;
+            ((GameObject)MakePlaceholder(typeof(GameObject), name, go, 0)).transform;
 
         // A blank object of that type named name: a child of parent for GameObject and component types.
         static Object MakePlaceholder(Type type, string name, GameObject parent, int depth)
@@ -786,7 +790,7 @@ namespace UnityEngine
         {
             if (go.destroyed || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform))
                 return null;
-            return AddComponent(go, type, c => FillFields(c, go.placeholderDepth));
+            return AddComponent(go, type, c => FillFields(c, 0));
         }
 
         // A blank asset of that type (a prefab placeholder for GameObject and component types).

@@ -21,6 +21,8 @@ namespace UnityEngine
         readonly string address;
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         volatile bool done;
+        // As in Unity, a request is never done in the frame that started it.
+        readonly int startFrame = Engine.CurrentFrame;
         byte[] body;
         string failure;
         AssetBundle bundle;
@@ -58,15 +60,15 @@ namespace UnityEngine
             Finish(cached, null);
         }
 
-        public bool isDone => done;
+        public bool isDone => done && Engine.CurrentFrame > startFrame;
 
-        public string error => done ? failure : null;
+        public string error => isDone ? failure : null;
 
         public string text
         {
             get
             {
-                if (!done || body == null)
+                if (!isDone || body == null)
                     return "";
                 return new UTF8Encoding(false).GetString(body).TrimStart('\uFEFF');
             }
@@ -82,7 +84,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!done || failure != null)
+                if (!isDone || failure != null)
                     return null;
                 if (bundle == null)
                     bundle = new AssetBundle { name = address };

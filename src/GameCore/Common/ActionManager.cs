@@ -138,12 +138,12 @@ namespace GameCore.Common
 		void Awake()
 		{
 			instance = this;
-			// A request that was running on an earlier main object can no longer finish.
-			if (current_request != null)
-			{
-				List_requests.Remove(current_request);
-				current_request = null;
-			}
+			// Requests of an earlier main object can no longer finish: the queue starts empty.
+			List_requests.Clear();
+			current_request = null;
+			last_request = null;
+			V_resend_count = 0;
+			is_need_resend = false;
 			is_request_wait = false;
 			V_resend_at = 0f;
 		}

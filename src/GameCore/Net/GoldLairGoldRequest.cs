@@ -66,6 +66,7 @@ namespace GameCore.Net
 				}
 
 			}
+			ActionManager.is_request_wait = false;
 		}
     }
 }

@@ -91,6 +91,7 @@ namespace GameCore.Net {
                 }
 				
 			}
+			ActionManager.is_request_wait = false;
         }
     }
 }

@@ -149,6 +149,7 @@ namespace GameCore.Net
                 }
             }
             Debug.Log("Finish Request Other Profile");
+            ActionManager.is_request_wait = false;
         }
     }
 }

@@ -272,8 +272,8 @@ namespace GameCore.Net
             data.amulet_times = p.GetInt("amulet_times");
             data.unread_post = p.GetInt("unread_post");
             // The screen writes this count into the player's own chest badge, so another
-            // player's profile keeps the player's count.
-            data.chest_items = p.DefGetInt("chest_items", Player.highlight_chest_num);
+            // player's profile keeps the player's count, whatever the reply says.
+            data.chest_items = me ? p.DefGetInt("chest_items", Player.highlight_chest_num) : Player.highlight_chest_num;
             // No premium is a null text.
             string premium = p.GetString("premium");
             data.Str_premium = premium.Length > 0 ? premium : null;

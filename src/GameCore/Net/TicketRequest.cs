@@ -118,6 +118,7 @@ namespace GameCore.Net
                 // Error responses show nothing and leave the game state unchanged.
                 if (response.ContainsKey("error"))
                 {
+                    ActionManager.is_request_wait = false;
                     yield break;
                 }
                 // A list response ("tickets") is checked before a detail response ("ticket"). A
@@ -194,6 +195,7 @@ namespace GameCore.Net
                     }
                 }
             }           
+            ActionManager.is_request_wait = false;
         }
     }
 }

@@ -565,9 +565,10 @@ namespace GameCore.UI
 
 		void ClearLines()
 		{
+			// The rows leave the grid at once, so that the next Reposition lays out only the new ones.
 			foreach (GameObject row in lines)
 			{
-				Destroy(row);
+				NGUITools.Destroy(row);
 			}
 			lines.Clear();
 		}

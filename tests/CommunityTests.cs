@@ -1,0 +1,213 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using GameCore.Common;
+using GameCore.UI.Best;
+using GameCore.UI.Chat;
+using GameCore.UI.Forum;
+using GameCore.UI.MainMenu;
+using GameCore.UI.MarketRating;
+using GameCore.UI.Online;
+using GameCore.UI.Tickets;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Chat, forum with BB codes, ratings (best, market rating), who is online, tickets; and the rules by
+/// which FENNOVOLabel turns BB codes into NGUI colours and styles.
+/// </summary>
+public class CommunityTests
+{
+    [Fact]
+    public void TheChatButtonShowsTheServersPosts()
+    {
+        using (var game = new Game("community"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+
+            Screen<UIMainMenu>(game).OnChat();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.Chat));
+            UIChat chat = Screen<UIChat>(game);
+            Assert.Equal("Chat", chat.labelTitle.text);
+            Assert.Equal(new[] { "[251A12]      Ann: [502E10]Hello all", "[251A12]      Bob: [502E10]Hi Ann" },
+                chat.Obj_panel_anchor.transform.Cast<Transform>().Select(p => p.Find("Label_Message").GetComponent<UILabel>().text).OrderBy(t => t));
+        }
+    }
+
+    [Fact]
+    public void TheForumOpensASectionThenAThreadWhoseMessageIsDrawnFromItsBbCodes()
+    {
+        using (var game = new Game("community"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            UIForum forum = Screen<UIForum>(game);
+
+            Screen<UIMainMenu>(game).OnForum();
+            Assert.True(game.RunUntilState(StateMachine.GameState.Forum));
+            Assert.Equal("Forum", forum.NameLabel.text);
+            Click(Row(forum.UList.transform, "Text", "News"));
+            Assert.True(game.Scene.RunUntil(() => forum.NameLabel.text == "News", 5f));
+            Click(Row(forum.UList.transform, "Text", "Patch notes"));
+            Assert.True(game.Scene.RunUntil(() => forum.NameLabel.text == "Patch notes", 5f));
+
+            Transform message = Row(forum.UList.transform, "Label_PlayerName", "Admin");
+            List<UILabel> pieces = Pieces(message.Find("Label_Message").GetComponent<FENNOVOLabel>());
+            Assert.Equal("[b]New[/b] arena", string.Concat(pieces.Select(p => p.text)));
+            Assert.Equal(Color.red, pieces.Last().color);
+        }
+    }
+
+    [Fact]
+    public void TheBestListShowsThePlacesAndThePlayersOwn()
+    {
+        using (var game = new Game("community"))
+        {
+            // A saved player (the program's start value) is named in the list.
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+
+            Screen<UIMainMenu>(game).OnBest();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.Best));
+            UIBest best = Screen<UIBest>(game);
+            Assert.Equal(new[] { "1 Ann 900", "2 Hero 800", "3 Bob 700" },
+                best.Panel_anchor.GetComponentsInChildren<UIBest_element>().Select(e => e.Place.text + " " + e.Name.text + " " + e.Rating.text).OrderBy(t => t));
+            Transform mine = best.Button_GoTo.transform;
+            Assert.Equal("2 Hero 800", mine.Find("Label_place").GetComponent<UILabel>().text + " " + mine.Find("Label_name").GetComponent<UILabel>().text
+                + " " + mine.Find("Label_raiting").GetComponent<UILabel>().text);
+        }
+    }
+
+    [Fact]
+    public void AReachedLevelAsksForAMarketRatingOnTheMainMenuAndFiveStarsCloseIt()
+    {
+        using (var game = new Game("community"))
+        {
+            // Nothing in src/ calls the level check; it is the hook a level-up would call.
+            UIMarketRating.CheckRewardLevel(15);
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            UIMarketRating rating = Screen<UIMarketRating>(game);
+            Assert.True(rating.gameObject.activeSelf && rating.mainFrame.activeSelf);
+            Assert.Equal("Want to really make the game better?", rating.labelDescription.text);
+
+            EventDelegate.Execute(rating.btnRateGame[4].onClick);
+
+            Assert.False(rating.gameObject.activeSelf);
+            Assert.Equal(101, PlayerPrefs.GetInt("MarketRatingType_Counter_1001", 0));
+        }
+    }
+
+    [Fact]
+    public void WhoIsOnlineListsThePlayersWithTheirRatings()
+    {
+        using (var game = new Game("community"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+
+            Screen<UIMainMenu>(game).OnWhoOnline();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.Online));
+            UIOnline online = Screen<UIOnline>(game);
+            UILabel[] rows = online.grid.GetComponentsInChildren<UILabel>();
+            Assert.Equal(new[] { "Ann  900", "Bob  700" }, rows.Select(l => l.text));
+            Assert.Equal(online.color_online, rows[0].color);
+            Assert.Equal(online.color_offline, rows[1].color);
+            Assert.Equal("2", online.L_online_count.text);
+            Assert.Equal("1/1", online.L_page.text);
+        }
+    }
+
+    [Fact]
+    public void TheTicketsButtonListsThePlayersTicketsWithoutTheDeviceInformation()
+    {
+        using (var game = new Game("community"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+
+            Screen<UIMainMenu>(game).OnTickets();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.Ticket));
+            UITickets tickets = Screen<UITickets>(game);
+            UITicketElement ticket = Assert.Single(tickets.GetComponentsInChildren<UITicketElement>());
+            Assert.Equal("Lost my sword", ticket.transform.Find("desc").GetComponent<UILabel>().text);
+            Assert.Equal("Me", ticket.transform.Find("name").GetComponent<UILabel>().text);
+            Assert.Equal("1 / 1", Field<UILabel>(tickets, "pagingLabel").text);
+            Assert.Equal(4, UITickets.forumHelpId);
+        }
+    }
+
+    [Fact]
+    public void BbCodesBecomeNguiColoursStylesSizesLinesAndLinks()
+    {
+        using (var game = new Game("community"))
+        {
+
+            // Colour names ignore case; '#' takes hex; an unknown name and [/color] give the label's own colour.
+            List<UILabel> p = Pieces(Bb("[color=Red]a[/color][color=#00FF00]g[color=nosuch]d"));
+            Assert.Equal(new[] { "a", "g", "d" }, p.Select(l => l.text));
+            Assert.Equal(new[] { Color.red, Color.green, Color.white }, p.Select(l => l.color));
+
+            // [b] and [i] (any case) become NGUI's tags; [u] is dropped.
+            p = Pieces(Bb("[B]x[/B][i]y[/i][u]z[/u]"));
+            Assert.Equal(new[] { "[b]x[/b]", "[i]y[/i]", "z" }, p.Select(l => l.text));
+
+            // Font sizes: large above the label's own, [/font] back to it, small below.
+            p = Pieces(Bb("[font=large]L[/font]m[font=small]s"));
+            Assert.Equal(20, p[1].fontSize);
+            Assert.True(p[0].fontSize > 20 && p[2].fontSize < 20);
+
+            // [br] starts a new line object.
+            FENNOVOLabel lines = Bb("one[br]two");
+            Assert.Equal(1, lines.V_Last_object);
+            Assert.Equal("two", Assert.Single(Pieces(lines, 1)).text);
+
+            // A [url] word is clickable; a smile tag becomes a picture.
+            FENNOVOLabel link = Bb("[url=player=5]Ann[/url] :)");
+            Assert.NotNull(Pieces(link).First(l => l.text == "Ann").GetComponent<BoxCollider>());
+            Assert.Single(link.Label_objects[0].GetComponentsInChildren<UI2DSprite>());
+        }
+    }
+
+    // ---- helpers ----
+
+    static T Screen<T>(Game game) where T : MonoBehaviour, GameCore.UI.Common.UIRootNode
+    {
+        return game.Scene.State.GetSceneComponent<T>();
+    }
+
+    static T Field<T>(object owner, string name)
+    {
+        return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+    }
+
+    /// <summary>The row under list whose child label shows text.</summary>
+    static Transform Row(Transform list, string label, string text)
+    {
+        return list.Cast<Transform>().First(r => r.Find(label) != null && r.Find(label).GetComponent<UILabel>().text == text);
+    }
+
+    static void Click(Transform row)
+    {
+        EventDelegate.Execute(row.GetComponent<UIButton>().onClick);
+    }
+
+    /// <summary>A white label of font size 20 that FENNOVOLabel fills from text.</summary>
+    static FENNOVOLabel Bb(string text)
+    {
+        var go = new GameObject("Label");
+        UILabel label = go.AddComponent<UILabel>();
+        label.fontSize = 20;
+        label.width = 1000;
+        label.color = Color.white;
+        FENNOVOLabel bb = go.AddComponent<FENNOVOLabel>();
+        bb.GenerateLabelObjects(text);
+        return bb;
+    }
+
+    /// <summary>The text pieces that FENNOVOLabel made for one of its lines, non-empty, in order.</summary>
+    static List<UILabel> Pieces(FENNOVOLabel bb, int line = 0)
+    {
+        return bb.Label_objects[line].GetComponentsInChildren<UILabel>().Where(l => l.text.Length > 0).ToList();
+    }
+}

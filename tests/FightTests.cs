@@ -1,0 +1,251 @@
+using System.Collections.Generic;
+using GameCore.Common;
+using GameCore.Data;
+using GameCore.UI;
+using GameCore.UI.Fight;
+using GameCore.UI.MainMenu;
+using GameCore.UI.QuestLog;
+using GameCore.UI.Travel;
+using Host;
+using UnityEngine;
+using Xunit;
+
+public class FightTests
+{
+    static T Screen<T>(Game game) where T : MonoBehaviour, GameCore.UI.Common.UIRootNode
+    {
+        return game.Scene.State.GetSceneComponent<T>();
+    }
+
+    // The texts of the reward window's lines, in order.
+    static string[] Lines(UIReward_v4 reward)
+    {
+        var texts = new List<string>();
+        foreach (Transform row in reward.line_grid.transform)
+            texts.Add(row.GetComponent<UILabel>().text);
+        return texts.ToArray();
+    }
+
+    [Fact]
+    public void TheLairButtonOpensTheBossFightAndTheWinningBlowGivesTheReward()
+    {
+        using (var game = new Game("fight"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+
+            Screen<UIBackground>(game).OnLair();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.Fight));
+            UIFight fight = Screen<UIFight>(game);
+            Assert.Equal("Cave Troll", fight.enemy_stats.name_label.text);
+            Assert.Equal("500", fight.enemy_stats.health_label.text);
+
+            Assert.True(game.Scene.RunUntil(() => fight.get_panel_data != null, 5f));
+            fight.PunchButton();
+
+            Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 10f));
+            UIReward_v4 reward = Screen<UIReward_v4>(game);
+            Assert.Equal("Victory", reward.title_label.text);
+            Assert.Equal(new[] { "+3", "+450", "+60", "Troll Axe" }, Lines(reward));
+
+            // The boss's rebound after the victory keeps asking for the reward (a fault of UIFight,
+            // reported); the queue is static, so those requests are dropped here, not run in the
+            // next test.
+            ActionManager.UnActualizeRequests();
+        }
+    }
+
+    [Fact]
+    public void TheArenaButtonOpensTheArenaFightWhoseWinGivesTheRewardAndTheBackButtonLeavesIt()
+    {
+        using (var game = new Game("fight"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+
+            Screen<UIBackground>(game).OnArena();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.FightArena));
+            UIArena2 arena = Screen<UIArena2>(game);
+            Assert.Equal("Rival", arena.paramTargetName.text);
+            Assert.Equal("200", arena.paramTargetHealth.text);
+            Assert.Equal("1", arena.labelCounter.text);
+
+            Assert.True(game.Scene.RunUntil(() => arena.isCanAttack, 5f));
+            arena.OnAttackBtn();
+
+            Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 5f));
+            UIReward_v4 reward = Screen<UIReward_v4>(game);
+            Assert.Equal("Victory", reward.title_label.text);
+            Assert.Equal(new[] { "+120", "+15", "Victory: 1" }, Lines(reward));
+
+            game.Scene.RunUntil(() => false, 1f);
+            reward.OnClose();
+            arena.OnBackButton();
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+        }
+    }
+
+    [Fact]
+    public void TheTravelButtonResumesTheJourneysFightWhoseEndGivesTheRewardAndTheNextCaves()
+    {
+        using (var game = new Game("fight"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+
+            Screen<UIBackground>(game).OnTravel();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.TravelFight));
+            UIFightTravel fight = Screen<UIFightTravel>(game);
+            Assert.Equal("90 / 40 / 500", fight.enemy_stats.text);
+
+            Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 5f));
+            Assert.Equal("-200 rage", fight.enemy_damage.text);
+            UIReward_v4 reward = Screen<UIReward_v4>(game);
+            Assert.Equal("Victory", reward.title_label.text);
+            Assert.Equal(new[] { "+700", "+25" }, Lines(reward));
+            // The caves for the next journey: the player (strength 120) can enter the first two;
+            // the third needs more strength, and the fourth is blocked behind it.
+            UITravelDirection caves = Screen<UITravelDirection>(game);
+            Assert.True(caves.Obj_directions[0].transform.Find("0").gameObject.activeSelf);
+            Assert.True(caves.Obj_directions[1].transform.Find("1").gameObject.activeSelf);
+            Assert.True(caves.Obj_directions[2].transform.Find("lock").gameObject.activeSelf);
+            Assert.True(caves.Obj_directions[3].transform.Find("block").gameObject.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void TheQuestButtonOpensTheChapterAndAFinishedQuestIsHandedInForItsReward()
+    {
+        using (var game = new Game("fight"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+
+            Screen<UIMainMenu>(game).OnQuestLog();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.QuestLog));
+            UIQuestLog log = Screen<UIQuestLog>(game);
+            Assert.Equal("Chapter 2", log.chapter_title.text);
+            Assert.Equal("Clear the caves", log.chapter_name.text);
+            UIQuest[] rows = log.listOverlay.GetComponentsInChildren<UIQuest>();
+            Assert.Equal(new[] { "Beat the troll", "Win in the arena" }, System.Array.ConvertAll(rows, row => row.description.text));
+
+            rows[0].OnComplete();
+
+            Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 5f));
+            UIReward_v4 reward = Screen<UIReward_v4>(game);
+            Assert.Equal("Reward", reward.title_label.text);
+            Assert.Equal(new[] { "+200", "+10" }, Lines(reward));
+        }
+    }
+
+    [Fact]
+    public void TheDailyQuestButtonOpensTheDaysQuestsAndAFinishedOneIsHandedInForItsReward()
+    {
+        using (var game = new Game("fight"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+
+            Screen<UIMainMenu>(game).OnDailyQuestLog();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.DailyQuestsLog));
+            UIDailyQuestsLog log = Screen<UIDailyQuestsLog>(game);
+            Assert.Equal("[9C8055]Completed today: [59D010]3", log.todayComplete.text);
+            Assert.Equal("Double reward today (x2)", log.bubleLabel.text);
+            UIDailyQuest[] rows = log.listOverlay.GetComponentsInChildren<UIDailyQuest>();
+            Assert.Equal(new[] { "Fight the lair boss", "Win 3 arena fights" }, System.Array.ConvertAll(rows, row => row.textLine1.text));
+
+            rows[0].OnComplete();
+
+            Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 5f));
+            UIReward_v4 reward = Screen<UIReward_v4>(game);
+            Assert.Equal("Reward", reward.title_label.text);
+            Assert.Equal(new[] { "+2", "+1" }, Lines(reward));
+        }
+    }
+
+    [Fact]
+    public void TheMazeButtonOpensTheMazeDoorWhichLeadsToTheMap()
+    {
+        using (var game = new Game("fight"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+
+            Screen<UIBackground>(game).OnMaze();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.Maze));
+            UIMaze_Enter door = Screen<UIMaze_Enter>(game);
+            Assert.Equal("3", door.labelkeys.text);
+            Assert.Equal("340", door.labelHearts.text);
+
+            door.OnEnter();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.MazeMap));
+            UIMaze_Map map = Screen<UIMaze_Map>(game);
+            Assert.Equal("4", map.labelKeys.text);
+            Assert.Equal("300", map.labelHealth.text);
+        }
+    }
+
+    // The reward window's close: a tap in its first moments is ignored; closing a lair reward shows
+    // the trophy that came with it, and closing the trophy goes back to the main menu. (The fight
+    // is lost so that its reward is asked for once; see the victory's rebound in UIFight.)
+    [Fact]
+    public void ALairRewardIgnoresAnEarlyCloseAndIsFollowedByItsTrophyThenTheMainMenu()
+    {
+        using (var game = new Game("fight/lost"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            Screen<UIBackground>(game).OnLair();
+            Assert.True(game.RunUntilState(StateMachine.GameState.Fight));
+            UIFight fight = Screen<UIFight>(game);
+            fight.PunchButton();
+
+            Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 5f));
+            UIReward_v4 reward = Screen<UIReward_v4>(game);
+            Assert.Equal("Defeat", reward.title_label.text);
+            reward.OnClose();
+            Assert.True(UIReward_v4.isRewardActive);
+            Assert.Equal(new[] { "+50", "+5" }, Lines(reward));
+
+            game.Scene.RunUntil(() => false, 1f);
+            reward.OnClose();
+            Assert.True(UIReward_v4.isRewardActive);
+            Assert.Equal("Trophy: Troll Head", reward.title_label.text);
+            Assert.Equal(new[] { "+30", "+2", "+4" }, Lines(reward));
+
+            game.Scene.RunUntil(() => false, 1f);
+            reward.OnClose();
+            Assert.False(UIReward_v4.isRewardActive);
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+        }
+    }
+
+    // The admin button that moves the server's clock on (rest 2 hours): the reset goes with its
+    // time and the main menu is asked for again.
+    [Fact]
+    public void TheRestButtonSendsTheResetWithItsTimeAndReloadsTheMainMenu()
+    {
+        using (var game = new Game("fight"))
+        {
+            var requests = new List<string>();
+            System.Action<string> log = GameScene.Log;
+            GameScene.Log = line => { requests.Add(line); log(line); };
+            try
+            {
+                Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+                requests.Clear();
+
+                Screen<UIMainMenu>(game).OnRest2H();
+
+                Assert.True(game.Scene.RunUntil(() => requests.Count == 2, 5f));
+                Assert.Equal("[server] GET /api/arena/reset query={time=7190} form={} -> 200", requests[0]);
+                Assert.StartsWith("[server] GET /api query=", requests[1]);
+                Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            }
+            finally
+            {
+                GameScene.Log = log;
+            }
+        }
+    }
+}

@@ -1,0 +1,432 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using GameCore.Common;
+using GameCore.Data;
+using GameCore.Net;
+using GameCore.Tools;
+using GameCore.UI;
+using GameCore.UI.Login;
+using GameCore.UI.MainMenu;
+using GameCore.UI.Social;
+using Host;
+using UnityEngine;
+using Xunit;
+
+public class LoginTests
+{
+    [Fact]
+    public void ThePasswordLoginIsRefusedByTheDeviceCheck()
+    {
+        using (var server = new ServerLog())
+        using (var game = new Game("login/signedout"))
+        {
+            // The main menu reply says that nobody is signed in: the login screen opens.
+            Assert.True(game.RunUntilState(StateMachine.GameState.Login));
+            UILogin login = game.Scene.State.GetSceneComponent<UILogin>();
+            Assert.True(login.gameObject.activeSelf);
+            Assert.False(game.Scene.State.GetSceneComponent<UIMainMenu>().gameObject.activeSelf);
+
+            login.login_label.value = "hero";
+            login.password_label.value = "secret";
+            login.ShowLoginForm();
+            game.Scene.RunUntil(() => false, 1f);
+            Assert.True(login.login_panel.gameObject.activeSelf);
+            login.ShowLoginForm();
+            game.Scene.RunUntil(() => false, 2f);
+
+            Assert.Equal("hero", PlayerPrefs.GetString("Login"));
+            Assert.Equal(0, server.Count("/api/auth/login"));
+            Assert.Equal(0, ActionManager.RequestsInList());
+            Assert.Equal(StateMachine.GameState.Login, game.Scene.CurrentState);
+        }
+    }
+
+    [Fact]
+    public void TheNewGameButtonStartsAGameAndOpensTheMainMenu()
+    {
+        using (var replies = new RepliesCopy("login/signedout"))
+        using (var server = new ServerLog())
+        using (var game = new Game(replies.Folder))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.Login));
+            // From now on the server knows the new player's session.
+            replies.Answer("api.json", "login/api.json");
+            int sessionRequests = server.Count("GET /api query={PHPSESSID=stand-in-session}");
+
+            game.Scene.State.GetSceneComponent<UILogin>().NewGame();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            Assert.Equal(1, server.Count("POST /api/auth/start"));
+            Assert.Equal(sessionRequests + 1, server.Count("GET /api query={PHPSESSID=stand-in-session}"));
+            Assert.Equal("stand-in-session", Player.phpsessid);
+            Assert.Equal("level 12, strength 120, health 340, defense 95, gold 250, silver 15300", game.Scene.Header());
+        }
+    }
+
+    [Fact]
+    public void TheSocialLoginButtonsNeverSignIn()
+    {
+        using (var server = new ServerLog())
+        using (var game = new Game("login/signedout"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.Login));
+            UILogin login = game.Scene.State.GetSceneComponent<UILogin>();
+            int before = server.Count("[server]");
+
+            // VK never signs in, so its callback never comes: nothing is sent.
+            login.LoginVK();
+            game.Scene.RunUntil(() => false, 2f);
+            Assert.Equal(before, server.Count("[server]"));
+            Assert.Equal(StateMachine.GameState.Login, game.Scene.CurrentState);
+
+            // Odnoklassniki answers its sign-in with failure: no OK token reaches the server.
+            login.LoginOK();
+            game.Scene.RunUntil(() => ActionManager.RequestsInList() == 0 && !ActionManager.is_request_wait, 30f);
+            game.Scene.RunUntil(() => false, 1f);
+            Assert.Equal(0, server.Count("access_token"));
+            Assert.Equal(StateMachine.GameState.Login, game.Scene.CurrentState);
+        }
+    }
+
+    [Fact]
+    public void TheWakeUpButtonEndsTheCooldownsForGold()
+    {
+        using (var game = new Game("login"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            Assert.True(Player.cooldownLair.cooldown > 0);
+
+            game.Scene.State.GetSceneComponent<UIMainMenu>().OnWakeUp_Clock();
+
+            // The main menu asks for a refresh after the wake-up; the wake-up's own reply is checked.
+            Assert.True(game.Scene.RunUntil(() => Player.gold == 245, 30f));
+            Assert.Equal(0, Player.cooldownLair.cooldown);
+            Assert.Equal(StateMachine.GameState.MainMenu, game.Scene.CurrentState);
+        }
+    }
+
+    [Fact]
+    public void TheDailyChestGivesItsPrizeAndGoesOnCooldown()
+    {
+        using (var game = new Game("login"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            Assert.True(Player.ChestNumber(1).isEnabled);
+
+            // What the chest's button (UIChestRetantion.GetReward) queues.
+            ActionManager.RequestClass_add(ActionManager.RequestTypes.ChestsRequest, 1, new string[0]);
+
+            UIReward_v4 reward = game.Scene.State.GetSceneComponent<UIReward_v4>();
+            Assert.True(game.Scene.RunUntil(() => reward.gameObject.activeSelf, 30f));
+            Assert.Equal(new[] { "+5", "+300" }, reward.line_grid.transform.Cast<Transform>().Select(t => t.GetComponent<UILabel>().text).ToArray());
+            Assert.False(Player.ChestNumber(1).isEnabled);
+        }
+    }
+
+    [Fact]
+    public void TheSettingsButtonOpensTheSettingsWithThePlayersName()
+    {
+        using (var game = new Game("login"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+
+            game.Scene.State.GetSceneComponent<UIMainMenu>().ShowHideSettingsPanel();
+
+            UISettingsPanel panel = UISettingsPanel.inst;
+            Assert.True(game.Scene.RunUntil(() => panel.gameObject.activeSelf, 30f));
+            Assert.Equal("Hero", panel.input_name.value);
+            Assert.Contains("1001", panel.label_id.text);
+        }
+    }
+
+    [Fact]
+    public void TheLanguageSwitchChangesTheLanguageOnceTheServerAgrees()
+    {
+        using (var server = new ServerLog())
+        using (var game = new Game("login"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            Assert.Equal(I2.Loc.FENNOVO_Localization.Langs.English, I2.Loc.FENNOVO_Localization.currentLang);
+
+            UISettingsPanel.inst.SwitchLang();
+            Assert.True(UISwitchLang.inst.gameObject.activeSelf);
+            EventDelegate.Execute(UISwitchLang.inst.btnRU.GetComponent<FENNOVO_Button>().onClick);
+
+            Assert.True(game.Scene.RunUntil(() => I2.Loc.FENNOVO_Localization.currentLang == I2.Loc.FENNOVO_Localization.Langs.Russian, 30f));
+            Assert.Equal(1, server.Count("/api/profile/changeLang query={lang=RU}"));
+            Assert.EndsWith(I2.Loc.FENNOVO_Localization.LangsToStringValue(I2.Loc.FENNOVO_Localization.Langs.Russian), UISettingsPanel.inst.labelCurrentLang.text);
+        }
+    }
+
+    [Fact]
+    public void TheMainMenuSchedulesTheTournamentReminderAndTheSettingsTurnItOff()
+    {
+        using (var server = new ServerLog())
+        using (var game = new Game("login"))
+        {
+            // The player has allowed notifications on the device.
+            PushNotificationService.RegisterForNotif(true);
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            UIMainMenu menu = game.Scene.State.GetSceneComponent<UIMainMenu>();
+            menu.SettingsShowPushNotificationsList();
+            Assert.Contains("tournament [Tournament]", NotificationsLabel(menu).text);
+
+            UISettingsPanel.inst.SwitchTornPushStat();
+            menu.SettingsShowPushNotificationsList();
+            Assert.DoesNotContain("tournament", NotificationsLabel(menu).text);
+            Assert.False(PushNotificationService.isTournamentPushGameSettingsActive);
+
+            // The game's notify switch goes to the server.
+            ActionManager.RequestAdd(() => ActionManager.Request<LocalNotificationRequest>().SendStateNotification(0));
+            Assert.True(game.Scene.RunUntil(() => server.Count("/api/main/setNotifyEnabled query={value=0}") == 1 && ActionManager.RequestsInList() == 0, 30f));
+        }
+    }
+
+    [Fact]
+    public void TheReferrerIsReportedAndTheGooglePlayTrackWaitsForASession()
+    {
+        using (var replies = new RepliesCopy("login/signedout"))
+        using (var server = new ServerLog())
+        using (var game = new Game(replies.Folder))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.Login));
+            ActionManager.Request<CheckRefferalRequest>().Send("g-1001", "utm_source=google&utm_campaign=spring", 1);
+            ActionManager.Request<GoogleReferalRequest>().Send();
+
+            Assert.True(game.Scene.RunUntil(() => PlayerPrefs.GetInt("CheckRefferalFirst") == 1, 30f));
+            Assert.Equal(1, server.Count("/api/auth/setRefGP query={google_id=g-1001, ref=spring}"));
+            Assert.Equal(0, server.Count("/api/auth/googlePlayTrack"));
+
+            // A new game gives the session; the track goes with it.
+            replies.Answer("api.json", "login/api.json");
+            game.Scene.State.GetSceneComponent<UILogin>().NewGame();
+            Assert.True(game.Scene.RunUntil(() => server.Count("/api/auth/googlePlayTrack query={PHPSESSID=stand-in-session}") == 1, 30f));
+        }
+    }
+
+    [Fact]
+    public void ThePartnerInstallIsReportedOnce()
+    {
+        using (var server = new ServerLog())
+        using (var game = new Game("login"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            PartnerDataRequest partner = ActionManager.Request<PartnerDataRequest>();
+            string data = "{\"af_sub3\":\"spring\",\"af_sub4\":\"forum\",\"af_sub5\":\"7\"}";
+
+            partner.SendPartnerData(data, true);
+            Assert.True(game.Scene.RunUntil(() => PlayerPrefs.GetInt("firstInstall") == 1, 30f));
+            partner.SendPartnerData(data, true);
+            game.Scene.RunUntil(() => false, 1f);
+
+            Assert.Equal(1, server.Count("/api/auth/install"));
+            string line = server.First("/api/auth/install");
+            Assert.Contains("extra=spring", line);
+            Assert.Contains("partnerUrl=forum", line);
+            Assert.Contains("channelId=7", line);
+        }
+    }
+
+    static UILabel NotificationsLabel(UIMainMenu menu)
+    {
+        return menu.Panel_settings_player.transform.Find("AnchorPushNotifications/PanelPushNotifications/Label").GetComponent<UILabel>();
+    }
+
+    /// <summary>
+    /// The server stand-in's lines (one a request) while it lives. It can hold back the answers to a
+    /// path: the stand-in logs a request before it answers it.
+    /// </summary>
+    internal sealed class ServerLog : IDisposable
+    {
+        readonly List<string> lines = new List<string>();
+        readonly Action<string> previous = GameScene.Log;
+        readonly ManualResetEventSlim released = new ManualResetEventSlim(true);
+        volatile string held;
+
+        public ServerLog()
+        {
+            GameScene.Log = line =>
+            {
+                previous(line);
+                if (!line.StartsWith("[server]"))
+                    return;
+                lock (lines)
+                    lines.Add(line);
+                string part = held;
+                if (part != null && line.Contains(part))
+                    released.Wait(TimeSpan.FromSeconds(30));
+            };
+        }
+
+        public void Hold(string part)
+        {
+            released.Reset();
+            held = part;
+        }
+
+        public void Release()
+        {
+            held = null;
+            released.Set();
+        }
+
+        public int Count(string part)
+        {
+            lock (lines)
+                return lines.Count(l => l.Contains(part));
+        }
+
+        public string First(string part)
+        {
+            lock (lines)
+                return lines.First(l => l.Contains(part));
+        }
+
+        public void Dispose()
+        {
+            Release();
+            GameScene.Log = previous;
+        }
+    }
+
+    /// <summary>
+    /// A copy of a folder of replies that a test may change, where the server's answer to a path changes
+    /// during the test (the stand-in keeps no state).
+    /// </summary>
+    internal sealed class RepliesCopy : IDisposable
+    {
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "replies-" + Guid.NewGuid());
+
+        public RepliesCopy(string replies)
+        {
+            string from = Path.Combine(AppContext.BaseDirectory, "replies", replies);
+            foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                string to = Path.Combine(Folder, Path.GetRelativePath(from, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(file, to);
+            }
+        }
+
+        /// <summary>Answers path (e.g. "api.json") with the reply file of another folder under replies/.</summary>
+        public void Answer(string path, string reply)
+        {
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "replies", reply), Path.Combine(Folder, path), true);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(Folder, true);
+        }
+    }
+}
+
+public class LoginRulesTests
+{
+    [Fact]
+    public void TheQueueRunsOneRequestAtATime()
+    {
+        using (var game = new Game("login"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            Assert.True(game.Scene.RunUntil(() => ActionManager.RequestsInList() == 0, 30f));
+            int first = 0, second = 0;
+            // The first waits for its reply (is_request_wait stays set); the second answers at once.
+            ActionManager.RequestAdd(() => first++);
+            ActionManager.RequestAdd(() => { second++; ActionManager.is_request_wait = false; });
+
+            game.Scene.RunUntil(() => false, 1f);
+            Assert.Equal(1, first);
+            Assert.Equal(0, second);
+
+            ActionManager.is_request_wait = false;
+            game.Scene.RunUntil(() => false, 0.5f);
+            Assert.Equal(1, first);
+            Assert.Equal(1, second);
+            Assert.Equal(0, ActionManager.RequestsInList());
+        }
+    }
+
+    [Fact]
+    public void AReplyThatComesAfterTheQueueMovedOnIsDropped()
+    {
+        float timeout = ActionManager.V_request_timeout;
+        using (var server = new LoginTests.ServerLog())
+        using (var game = new Game("login"))
+        {
+            try
+            {
+                Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+                Assert.True(game.Scene.RunUntil(() => ActionManager.RequestsInList() == 0, 30f));
+                // The settings get no answer in time: the queue goes on to the next request.
+                server.Hold("/api/profile/settings");
+                ActionManager.V_request_timeout = 0f;
+                ActionManager.RequestClass_add(ActionManager.RequestTypes.Settings);
+                ActionManager.RequestAdd(() => ActionManager.is_request_wait = false);
+                Assert.True(game.Scene.RunUntil(() => server.Count("/api/profile/settings") == 1 && ActionManager.RequestsInList() == 0, 30f));
+
+                // The late answer is read (its player data is taken) but not shown.
+                server.Release();
+                Assert.True(game.Scene.RunUntil(() => Player.silver == 15400, 30f));
+                game.Scene.RunUntil(() => false, 1f);
+                Assert.False(UISettingsPanel.inst.gameObject.activeSelf);
+            }
+            finally
+            {
+                ActionManager.V_request_timeout = timeout;
+            }
+        }
+    }
+
+    [Fact]
+    public void ARequestWithoutAnAnswerIsSentAgainThenDropped()
+    {
+        using (var server = new LoginTests.ServerLog())
+        using (var game = new Game("login/offline"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.Login));
+
+            // The server has no answer for the new game: the request is resent V_resend_max times.
+            game.Scene.State.GetSceneComponent<UILogin>().NewGame();
+
+            Assert.True(game.Scene.RunUntil(() => server.Count("/api/auth/start") == 1 + ActionManager.V_resend_max && ActionManager.RequestsInList() == 0, 30f));
+            game.Scene.RunUntil(() => false, 3f);
+            Assert.Equal(1 + ActionManager.V_resend_max, server.Count("/api/auth/start"));
+            Assert.Equal(0, ActionManager.RequestsInList());
+            Assert.Equal(StateMachine.GameState.Login, game.Scene.CurrentState);
+        }
+    }
+
+    [Fact]
+    public void AStateChangeShowsItsScreenHidesTheOthersAndKeepsTheStateLeft()
+    {
+        using (var game = new Game("login"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            StateMachine state = game.Scene.State;
+            GameObject menu = state.GetScene("UIMainMenu");
+            GameObject login = state.GetScene("UILogin");
+            Assert.True(menu.activeSelf);
+            Assert.True(state.CommonPanels.activeSelf);
+
+            state.state = StateMachine.GameState.Login;
+            Assert.True(login.activeSelf);
+            Assert.False(menu.activeSelf);
+            Assert.False(state.CommonPanels.activeSelf);
+            Assert.Equal(StateMachine.GameState.MainMenu, StateMachine.BackState);
+
+            // The same state again changes nothing.
+            state.state = StateMachine.GameState.Login;
+            Assert.Equal(StateMachine.GameState.MainMenu, StateMachine.BackState);
+
+            state.state = StateMachine.GameState.MainMenu;
+            Assert.True(menu.activeSelf);
+            Assert.False(login.activeSelf);
+            Assert.Equal(StateMachine.GameState.Login, StateMachine.BackState);
+            Assert.Equal(StateMachine.GameState.Login, StateMachine.prevState);
+        }
+    }
+}

@@ -1,0 +1,199 @@
+using GameCore.Common;
+using GameCore.Net;
+using GameCore.UI;
+using GameCore.UI.BattleForLands;
+using GameCore.UI.Common;
+using GameCore.UI.Fight;
+using GameCore.UI.FightMain_PVP;
+using GameCore.UI.HeroTournament;
+using GameCore.UI.MainMenu;
+using GameCore.UI.PVP_ArmyWar;
+using GameCore.UI.PVP_Survival;
+using GameCore.UI.PvP;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The PvP modes as the player reaches them: the PvP lobby and fight, the hero tournament, the
+/// arena (coliseum), survival, army war and the battle for lands; then the rules of the PvP
+/// request configurator's replies.
+/// </summary>
+public class PvpTests
+{
+    static T Screen<T>(Game game) where T : MonoBehaviour, UIRootNode
+    {
+        return game.Scene.State.GetSceneComponent<T>();
+    }
+
+    [Fact]
+    public void TheLeagueRequestFillsThePvPLobbyAndEnteringStartsTheFight()
+    {
+        using (var game = new Game("pvp"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+
+            // No screen of the first commit calls these two requests; they are called as a button would.
+            ActionManager.Request<PvPLeagueRequest>().Send();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.PvPLobby));
+            UIPvPLobby lobby = Screen<UIPvPLobby>(game);
+            Assert.Equal("League 2", lobby.league_label.text);
+            Assert.Equal("Rating: 1340", lobby.rating_label.text);
+            Assert.True(lobby.quest_scroll.gameObject.activeSelf);
+            Assert.Equal("Win fights (1 of 3)", lobby.quest_description.text);
+
+            ActionManager.Request<PvPFight>().SendEnter();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.Fight));
+            Assert.True(Screen<UIFight>(game).gameObject.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void ThePvPButtonOpensTheArenaLobbyAndTheGateStartsTheArenaFight()
+    {
+        using (var game = new Game("pvp"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+
+            Screen<UIBackground>(game).OnPvP();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.PvPLobby));
+            UIFightMain_PVP lobby = Screen<UIFightMain_PVP>(game);
+            Assert.Equal("Your rating: 1340", lobby.L_rating.text);
+            Assert.Equal("League 2", lobby.L_league.text);
+
+            lobby.On_enter();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.FightPvpArena));
+            Assert.Equal("Rival", UIFightPvpArena.AnimationManager.labelEnemyName.text);
+        }
+    }
+
+    [Fact]
+    public void TheTournamentButtonOpensTheTournamentAndTheDoorSignsThePlayerIn()
+    {
+        using (var game = new Game("pvp"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+
+            Screen<UIBackground>(game).OnHeroesTournament();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.HeroTournamentMain));
+            UIHeroTournament tournament = Screen<UIHeroTournament>(game);
+            Assert.Equal("Before the start", tournament.labelTimer.text);
+            Assert.Equal("ENTER", tournament.labelDoorEnter.text);
+            Assert.Equal("Heroes: 7", tournament.labelTotalCount.text);
+            Assert.True(tournament.objBtnHistory.activeSelf);
+
+            tournament.OnEnter();
+
+            Assert.True(game.Scene.RunUntil(() => tournament.labelTotalCount.text == "Heroes: 8", 5f));
+            Assert.False(tournament.objBtnHistory.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void TheSurvivalButtonOpensTheSignUpAndTheDoorLeadsIntoTheBattle()
+    {
+        using (var game = new Game("pvp"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+
+            Screen<UIBackground>(game).OnSurvival();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.Survival));
+            UI_PVP_Survival survival = Screen<UI_PVP_Survival>(game);
+            Assert.Equal("Heroes: 5", survival.labelCounter.text);
+            Assert.True(survival.objDoorOpened.activeSelf);
+
+            EventDelegate.Execute(survival.btnDoor.onClick);
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.SurvivalBattle));
+            Assert.True(survival.PanelBattle.activeSelf);
+            Assert.Equal("Survivor", UIFightPvpArena.AnimationManager.labelEnemyName.text);
+        }
+    }
+
+    [Fact]
+    public void TheArmyWarButtonOpensTheSignUpAndTheDoorSignsThePlayerIn()
+    {
+        using (var game = new Game("pvp"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+
+            Screen<UIBackground>(game).OnArmyWar();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.ArmyWar));
+            UI_PVP_ArmyWar army = Screen<UI_PVP_ArmyWar>(game);
+            Assert.Equal("Heroes: 3", army.labelCounter.text);
+            Assert.True(army.objDoorOpened.activeSelf);
+
+            EventDelegate.Execute(army.btnDoor.onClick);
+
+            Assert.True(game.Scene.RunUntil(() => army.labelCounter.text == "Heroes: 4", 5f));
+            Assert.Equal(StateMachine.GameState.ArmyWar, game.Scene.CurrentState);
+        }
+    }
+
+    [Fact]
+    public void TheBattleForLandsButtonOpensTheMapAndACastleOpensItsWindow()
+    {
+        using (var game = new Game("pvp"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+
+            Screen<UIBackground>(game).OnBattleForLands();
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.BattleForLands));
+            UI_BattleForLands_Map map = UI_BattleForLands_Map.Inst;
+            Assert.Equal("Northland", map.labelLand_2.text);
+            UI_BattleForLands_Castles castle = map.anchorCastles_2[1];
+            Assert.Equal("Ironhold", castle.lName.text);
+            UI_BattleForLands_WindowEnter window = UI_BattleForLands_WindowEnter.Inst;
+            Assert.False(window.window.activeSelf);
+
+            EventDelegate.Execute(castle.GetComponent<FENNOVO_Button>().onClick);
+
+            Assert.True(game.Scene.RunUntil(() => window.window.activeSelf, 5f));
+            Assert.Equal("Ironhold", window.labelTitle.text);
+            Assert.Equal(StateMachine.GameState.BattleForLands, game.Scene.CurrentState);
+        }
+    }
+
+    [Fact]
+    public void APvPModeReplyThatIsAnErrorOrComesAfterLeavingOpensNothing()
+    {
+        using (var game = new Game("pvp/errors"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            UIBackground menu = Screen<UIBackground>(game);
+
+            // An error reply opens nothing and frees the queue at once.
+            menu.OnArmyWar();
+            Assert.True(game.Scene.RunUntil(() => ActionManager.RequestCount == 0 && !ActionManager.is_request_wait, 5f));
+            Assert.Equal(StateMachine.GameState.MainMenu, game.Scene.CurrentState);
+            Assert.False(Screen<UI_PVP_ArmyWar>(game).gameObject.activeSelf);
+
+            // A request waits to be sent while the screen's flash plays (as the game plays it when a
+            // battle begins); the player leaves the loading meanwhile: the reply, when it comes, is
+            // dropped and survival does not open.
+            int sent = 0;
+            System.Action<string> log = GameScene.Log;
+            GameScene.Log = line => { if (line.Contains("GET /api/survival ")) System.Threading.Interlocked.Increment(ref sent); log(line); };
+            game.Scene.State.Flash.PlayForward(StateMachine.GameState.MainMenu);
+            menu.OnSurvival();
+            Assert.True(game.Scene.RunUntil(() => ActionManager.is_request_wait, 5f));
+            Object.FindObjectOfType<UILoading>().Leave();
+            Assert.False(game.Scene.RunUntil(() => game.Scene.CurrentState == StateMachine.GameState.Survival, 3f));
+            GameScene.Log = log;
+            Assert.Equal(1, sent);
+            Assert.Equal(StateMachine.GameState.MainMenu, game.Scene.CurrentState);
+
+            // The same button then opens survival.
+            menu.OnSurvival();
+            Assert.True(game.RunUntilState(StateMachine.GameState.Survival));
+        }
+    }
+}
