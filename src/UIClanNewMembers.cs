@@ -141,9 +141,21 @@ public class UIClanNewMembers : MonoBehaviour, UIRootNode
 		}
 	}
 
+	/// <summary>
+	/// Back to the clan information when the list was opened from it, otherwise to the clan.
+	/// </summary>
 	public void OnClose()
 	{
 		AudioManager.PlaySound(AudioManager.SoundList.Close);
-		ActionManager.RequestClass_add(ActionManager.RequestTypes.Clan);
+		if (GameCore.UI.Clan.UIClanMain.fromClanInformWindow)
+		{
+			GameCore.UI.Clan.UIClanMain.fromClanInformWindow = false;
+			ActionManager.Instance.State.GetSceneComponent<GameCore.UI.Clan.UIClanMain>().ShowClanInfo();
+			gameObject.SetActive(false);
+		}
+		else
+		{
+			ActionManager.RequestClass_add(ActionManager.RequestTypes.Clan);
+		}
 	}
 }

@@ -489,7 +489,7 @@ namespace GameCore.UI
 					}
 					else if (item.kind == "level")
 					{
-						text = ScriptLocalization.item_level + ": " + item.name;
+						text = string.Format(ScriptLocalization.item_level, item.level) + ": " + item.name;
 					}
 					AddLine(text, null, Vector3.one, Vector3.zero);
 				}

@@ -36,7 +36,7 @@ namespace GameCore.UI.Profile
 			{
 				string text = StringTools.GetRarityColor_string(info.quality, true) + info.name + "[-]"
 					+ (info.grind > 0 ? " +" + info.grind : string.Empty)
-					+ "\n" + ScriptLocalization.item_level + " " + info.level + "/" + info.level_max
+					+ "\n" + string.Format(ScriptLocalization.item_level, info.level + "/" + info.level_max)
 					+ (info.rune_bonus > 0 ? "\n+" + info.rune_bonus + "%" : string.Empty);
 				int id = info.id;
 				UITexture icon = AddIcon(item_prefab, info.texture, text, delegate()

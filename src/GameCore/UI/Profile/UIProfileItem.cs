@@ -33,7 +33,7 @@ namespace GameCore.UI.Profile
 			item_texture.mainTexture = texture;
 			L_name.text = StringTools.GetRarityColor_string(quality, true) + name + "[-]";
 			L_place.text = place_holder;
-			L_level.text = ScriptLocalization.item_level + " " + level + "/" + level_max;
+			L_level.text = string.Format(ScriptLocalization.item_level, level + "/" + level_max);
 			points_bar.value = points_next > 0 ? Mathf.Clamp01((float)points / points_next) : 1f;
 			L_points.text = points + "/" + points_next;
 			L_strength.text = strength.ToString();

@@ -31,7 +31,7 @@ namespace GameCore.UI.Profile
 			{
 				string text = StringTools.GetRarityColor_string(info.quality, true) + info.name + "[-]"
 					+ (info.upgrade > 0 ? " +" + info.upgrade : string.Empty)
-					+ "\n" + ScriptLocalization.item_level + " " + info.level + "/" + info.level_max;
+					+ "\n" + string.Format(ScriptLocalization.item_level, info.level + "/" + info.level_max);
 				int id = info.id;
 				AddIcon(item_prefab, info.texture, text, delegate()
 				{
