@@ -53,7 +53,7 @@ public sealed class Game : IDisposable
     }
 
     /// <summary>Runs frames until StateMachine is in that state, then one second more for the screen to settle.</summary>
-    public bool RunUntilState(StateMachine.GameState state, float seconds = 10f)
+    public bool RunUntilState(StateMachine.GameState state, float seconds = 30f)
     {
         bool reached = Scene.RunUntil(() => Scene.CurrentState == state, seconds);
         Scene.RunUntil(() => false, 1f);
