@@ -93,6 +93,9 @@ namespace UnityEngine
             {
                 if (elapsed >= maxSeconds)
                     return false;
+                // A reply on its way gets up to 20 ms of real time before the frame, so that a busy
+                // machine's slow server does not run the game clock out.
+                SpinWait.SpinUntil(() => Volatile.Read(ref WWW.inFlight) == 0, 20);
                 Frame();
                 elapsed += FrameTime;
                 Thread.Sleep(1);

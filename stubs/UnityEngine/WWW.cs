@@ -21,6 +21,8 @@ namespace UnityEngine
         readonly string address;
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         volatile bool done;
+        // Requests still on their way, for Engine.RunUntil.
+        internal static int inFlight;
         // As in Unity, a request is never done in the frame that started it.
         readonly int startFrame = Engine.CurrentFrame;
         byte[] body;
@@ -117,6 +119,7 @@ namespace UnityEngine
                 Finish(null, "Cannot resolve destination host");
                 return;
             }
+            Interlocked.Increment(ref inFlight);
             Task.Run(async () =>
             {
                 try
@@ -132,6 +135,10 @@ namespace UnityEngine
                 catch (Exception e)
                 {
                     Finish(null, e is OperationCanceledException ? "Aborted" : e.GetBaseException().Message);
+                }
+                finally
+                {
+                    Interlocked.Decrement(ref inFlight);
                 }
             });
         }
