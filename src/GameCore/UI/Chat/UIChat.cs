@@ -182,7 +182,7 @@ namespace GameCore.UI.Chat
                         str2 = "[/color][color=#273E00]";
                     }
                     component.text = "[color=#251A12]      " + element.name + ": " + str2 + element.text + "[/color]";
-                    post.GetComponent<UIChat_message_BB_Code>().Init_BB_code(element.player_id > 1);
+                    post.GetComponent<UIForum_mesage_BBcode>().Init_BB_code(element.player_id > 1);
                     // Adding (target - current y) sets the label to an absolute y of 13 on every
                     // init, whatever position the object kept from before. Plain posts use 5
                     // instead.
@@ -204,7 +204,7 @@ namespace GameCore.UI.Chat
                     str3 = "[/color][color=#273E00]";
                 }
                 component.text = "[color=#251A12]      " + element.name + ": " + str3 + element.text + "[/color]";
-                post.GetComponent<UIChat_message_BB_Code>().Init_BB_code(element.player_id > 1);
+                post.GetComponent<UIForum_mesage_BBcode>().Init_BB_code(element.player_id > 1);
                 component.transform.localPosition += Vector3.up * (13f - component.transform.localPosition.y);
             }
             if (!flag)
