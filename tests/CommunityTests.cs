@@ -25,10 +25,10 @@ public class CommunityTests
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
-            Screen<UIMainMenu>(game).OnChat();
+            game.Screen<UIMainMenu>().OnChat();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.Chat));
-            UIChat chat = Screen<UIChat>(game);
+            UIChat chat = game.Screen<UIChat>();
             Assert.Equal("Chat", chat.labelTitle.text);
             Assert.Equal(new[] { "[251A12]      Ann: [502E10]Hello all", "[251A12]      Bob: [502E10]Hi Ann" },
                 chat.Obj_panel_anchor.transform.Cast<Transform>().Select(p => p.Find("Label_Message").GetComponent<UILabel>().text).OrderBy(t => t));
@@ -41,9 +41,9 @@ public class CommunityTests
         using (var game = new Game("community"))
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
-            UIForum forum = Screen<UIForum>(game);
+            UIForum forum = game.Screen<UIForum>();
 
-            Screen<UIMainMenu>(game).OnForum();
+            game.Screen<UIMainMenu>().OnForum();
             Assert.True(game.RunUntilState(StateMachine.GameState.Forum));
             Assert.Equal("Forum", forum.NameLabel.text);
             Click(Row(forum.UList.transform, "Text", "News"));
@@ -66,10 +66,10 @@ public class CommunityTests
             // A saved player (the program's start value) is named in the list.
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
-            Screen<UIMainMenu>(game).OnBest();
+            game.Screen<UIMainMenu>().OnBest();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.Best));
-            UIBest best = Screen<UIBest>(game);
+            UIBest best = game.Screen<UIBest>();
             Assert.Equal(new[] { "1 Ann 900", "2 Hero 800", "3 Bob 700" },
                 best.Panel_anchor.GetComponentsInChildren<UIBest_element>().Select(e => e.Place.text + " " + e.Name.text + " " + e.Rating.text).OrderBy(t => t));
             Transform mine = best.Button_GoTo.transform;
@@ -87,7 +87,7 @@ public class CommunityTests
             UIMarketRating.CheckRewardLevel(15);
 
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
-            UIMarketRating rating = Screen<UIMarketRating>(game);
+            UIMarketRating rating = game.Screen<UIMarketRating>();
             Assert.True(rating.gameObject.activeSelf && rating.mainFrame.activeSelf);
             Assert.Equal("Want to really make the game better?", rating.labelDescription.text);
 
@@ -105,10 +105,10 @@ public class CommunityTests
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
-            Screen<UIMainMenu>(game).OnWhoOnline();
+            game.Screen<UIMainMenu>().OnWhoOnline();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.Online));
-            UIOnline online = Screen<UIOnline>(game);
+            UIOnline online = game.Screen<UIOnline>();
             UILabel[] rows = online.grid.GetComponentsInChildren<UILabel>();
             Assert.Equal(new[] { "Ann  900", "Bob  700" }, rows.Select(l => l.text));
             Assert.Equal(online.color_online, rows[0].color);
@@ -125,10 +125,10 @@ public class CommunityTests
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
-            Screen<UIMainMenu>(game).OnTickets();
+            game.Screen<UIMainMenu>().OnTickets();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.Ticket));
-            UITickets tickets = Screen<UITickets>(game);
+            UITickets tickets = game.Screen<UITickets>();
             UITicketElement ticket = Assert.Single(tickets.GetComponentsInChildren<UITicketElement>());
             Assert.Equal("Lost my sword", ticket.transform.Find("desc").GetComponent<UILabel>().text);
             Assert.Equal("Me", ticket.transform.Find("name").GetComponent<UILabel>().text);
@@ -171,10 +171,6 @@ public class CommunityTests
 
     // ---- helpers ----
 
-    static T Screen<T>(Game game) where T : MonoBehaviour, GameCore.UI.Common.UIRootNode
-    {
-        return game.Scene.State.GetSceneComponent<T>();
-    }
 
     static T Field<T>(object owner, string name)
     {

@@ -55,7 +55,7 @@ public class EngineJobsTests
     [Fact]
     public void OpeningAScreenFirstLoadsItsSceneFromTheBundleServer()
     {
-        using (var server = new ServerLines())
+        using (var server = new ServerLog())
         using (var game = new Game("engine"))
         {
             _TEMP_BundleSpriteLoader loader = AddBundleLoader(game);
@@ -88,7 +88,7 @@ public class EngineJobsTests
     [Fact]
     public void AMissingBundleShowsTheConnectionErrorUntilARetryGetsIt()
     {
-        using (var server = new ServerLines())
+        using (var server = new ServerLog())
         using (var replies = new RepliesCopy("engine"))
         using (var game = new Game(replies.Folder))
         {
@@ -173,7 +173,7 @@ public class EngineJobsTests
     public void TheRequestTestScriptsReachOnlyTheGameServer()
     {
         using (var log = new ConsoleLines())
-        using (var server = new ServerLines())
+        using (var server = new ServerLog())
         using (var game = new Game("engine"))
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
@@ -331,30 +331,6 @@ public class EngineJobsTests
         return names.ToArray();
     }
 
-    /// <summary>The server stand-in's request lines while it lives.</summary>
-    sealed class ServerLines : IDisposable
-    {
-        readonly List<string> lines = new List<string>();
-        readonly Action<string> previous = GameScene.Log;
-
-        public ServerLines()
-        {
-            GameScene.Log = line =>
-            {
-                lock (lines)
-                    lines.Add(line);
-                previous(line);
-            };
-        }
-
-        public int Count(string text)
-        {
-            lock (lines)
-                return lines.Count(l => l.StartsWith("[server]") && l.Contains(text));
-        }
-
-        public void Dispose() => GameScene.Log = previous;
-    }
 
     /// <summary>The game's console log (Debug.Log and errors) while it lives.</summary>
     sealed class ConsoleLines : IDisposable
@@ -385,31 +361,4 @@ public class EngineJobsTests
         }
     }
 
-    /// <summary>A copy of a replies folder, to take a reply away and give it back.</summary>
-    sealed class RepliesCopy : IDisposable
-    {
-        public readonly string Folder = Path.Combine(Path.GetTempPath(), "replies-" + Guid.NewGuid());
-
-        public RepliesCopy(string replies)
-        {
-            string from = Path.Combine(AppContext.BaseDirectory, "replies", replies);
-            foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            {
-                string to = Path.Combine(Folder, Path.GetRelativePath(from, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(file, to);
-            }
-        }
-
-        /// <summary>Takes the reply away; returns its text.</summary>
-        public string Remove(string reply)
-        {
-            string file = Path.Combine(Folder, reply);
-            string text = File.ReadAllText(file);
-            File.Delete(file);
-            return text;
-        }
-
-        public void Dispose() => Directory.Delete(Folder, true);
-    }
 }

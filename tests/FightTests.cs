@@ -12,10 +12,6 @@ using Xunit;
 
 public class FightTests
 {
-    static T Screen<T>(Game game) where T : MonoBehaviour, GameCore.UI.Common.UIRootNode
-    {
-        return game.Scene.State.GetSceneComponent<T>();
-    }
 
     // The texts of the reward window's lines, in order.
     static string[] Lines(UIReward_v4 reward)
@@ -33,10 +29,10 @@ public class FightTests
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
-            Screen<UIBackground>(game).OnLair();
+            game.Screen<UIBackground>().OnLair();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.Fight));
-            UIFight fight = Screen<UIFight>(game);
+            UIFight fight = game.Screen<UIFight>();
             Assert.Equal("Cave Troll", fight.enemy_stats.name_label.text);
             Assert.Equal("500", fight.enemy_stats.health_label.text);
 
@@ -44,7 +40,7 @@ public class FightTests
             fight.PunchButton();
 
             Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 10f));
-            UIReward_v4 reward = Screen<UIReward_v4>(game);
+            UIReward_v4 reward = game.Screen<UIReward_v4>();
             Assert.Equal("Victory", reward.title_label.text);
             Assert.Equal(new[] { "+3", "+450", "+60", "Troll Axe" }, Lines(reward));
 
@@ -62,10 +58,10 @@ public class FightTests
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
-            Screen<UIBackground>(game).OnArena();
+            game.Screen<UIBackground>().OnArena();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.FightArena));
-            UIArena2 arena = Screen<UIArena2>(game);
+            UIArena2 arena = game.Screen<UIArena2>();
             Assert.Equal("Rival", arena.paramTargetName.text);
             Assert.Equal("200", arena.paramTargetHealth.text);
             Assert.Equal("1", arena.labelCounter.text);
@@ -74,7 +70,7 @@ public class FightTests
             arena.OnAttackBtn();
 
             Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 5f));
-            UIReward_v4 reward = Screen<UIReward_v4>(game);
+            UIReward_v4 reward = game.Screen<UIReward_v4>();
             Assert.Equal("Victory", reward.title_label.text);
             Assert.Equal(new[] { "+120", "+15", "Victory: 1" }, Lines(reward));
 
@@ -92,20 +88,20 @@ public class FightTests
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
-            Screen<UIBackground>(game).OnTravel();
+            game.Screen<UIBackground>().OnTravel();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.TravelFight));
-            UIFightTravel fight = Screen<UIFightTravel>(game);
+            UIFightTravel fight = game.Screen<UIFightTravel>();
             Assert.Equal("90 / 40 / 500", fight.enemy_stats.text);
 
             Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 5f));
             Assert.Equal("-200 rage", fight.enemy_damage.text);
-            UIReward_v4 reward = Screen<UIReward_v4>(game);
+            UIReward_v4 reward = game.Screen<UIReward_v4>();
             Assert.Equal("Victory", reward.title_label.text);
             Assert.Equal(new[] { "+700", "+25" }, Lines(reward));
             // The caves for the next journey: the player (strength 120) can enter the first two;
             // the third needs more strength, and the fourth is blocked behind it.
-            UITravelDirection caves = Screen<UITravelDirection>(game);
+            UITravelDirection caves = game.Screen<UITravelDirection>();
             Assert.True(caves.Obj_directions[0].transform.Find("0").gameObject.activeSelf);
             Assert.True(caves.Obj_directions[1].transform.Find("1").gameObject.activeSelf);
             Assert.True(caves.Obj_directions[2].transform.Find("lock").gameObject.activeSelf);
@@ -120,10 +116,10 @@ public class FightTests
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
-            Screen<UIMainMenu>(game).OnQuestLog();
+            game.Screen<UIMainMenu>().OnQuestLog();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.QuestLog));
-            UIQuestLog log = Screen<UIQuestLog>(game);
+            UIQuestLog log = game.Screen<UIQuestLog>();
             Assert.Equal("Chapter 2", log.chapter_title.text);
             Assert.Equal("Clear the caves", log.chapter_name.text);
             UIQuest[] rows = log.listOverlay.GetComponentsInChildren<UIQuest>();
@@ -132,7 +128,7 @@ public class FightTests
             rows[0].OnComplete();
 
             Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 5f));
-            UIReward_v4 reward = Screen<UIReward_v4>(game);
+            UIReward_v4 reward = game.Screen<UIReward_v4>();
             Assert.Equal("Reward", reward.title_label.text);
             Assert.Equal(new[] { "+200", "+10" }, Lines(reward));
         }
@@ -145,10 +141,10 @@ public class FightTests
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
-            Screen<UIMainMenu>(game).OnDailyQuestLog();
+            game.Screen<UIMainMenu>().OnDailyQuestLog();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.DailyQuestsLog));
-            UIDailyQuestsLog log = Screen<UIDailyQuestsLog>(game);
+            UIDailyQuestsLog log = game.Screen<UIDailyQuestsLog>();
             Assert.Equal("[9C8055]Completed today: [59D010]3", log.todayComplete.text);
             Assert.Equal("Double reward today (x2)", log.bubleLabel.text);
             UIDailyQuest[] rows = log.listOverlay.GetComponentsInChildren<UIDailyQuest>();
@@ -157,7 +153,7 @@ public class FightTests
             rows[0].OnComplete();
 
             Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 5f));
-            UIReward_v4 reward = Screen<UIReward_v4>(game);
+            UIReward_v4 reward = game.Screen<UIReward_v4>();
             Assert.Equal("Reward", reward.title_label.text);
             Assert.Equal(new[] { "+2", "+1" }, Lines(reward));
         }
@@ -170,17 +166,17 @@ public class FightTests
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
-            Screen<UIBackground>(game).OnMaze();
+            game.Screen<UIBackground>().OnMaze();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.Maze));
-            UIMaze_Enter door = Screen<UIMaze_Enter>(game);
+            UIMaze_Enter door = game.Screen<UIMaze_Enter>();
             Assert.Equal("3", door.labelkeys.text);
             Assert.Equal("340", door.labelHearts.text);
 
             door.OnEnter();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.MazeMap));
-            UIMaze_Map map = Screen<UIMaze_Map>(game);
+            UIMaze_Map map = game.Screen<UIMaze_Map>();
             Assert.Equal("4", map.labelKeys.text);
             Assert.Equal("300", map.labelHealth.text);
         }
@@ -195,13 +191,13 @@ public class FightTests
         using (var game = new Game("fight/lost"))
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
-            Screen<UIBackground>(game).OnLair();
+            game.Screen<UIBackground>().OnLair();
             Assert.True(game.RunUntilState(StateMachine.GameState.Fight));
-            UIFight fight = Screen<UIFight>(game);
+            UIFight fight = game.Screen<UIFight>();
             fight.PunchButton();
 
             Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 5f));
-            UIReward_v4 reward = Screen<UIReward_v4>(game);
+            UIReward_v4 reward = game.Screen<UIReward_v4>();
             Assert.Equal("Defeat", reward.title_label.text);
             reward.OnClose();
             Assert.True(UIReward_v4.isRewardActive);
@@ -235,7 +231,7 @@ public class FightTests
                 Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
                 requests.Clear();
 
-                Screen<UIMainMenu>(game).OnRest2H();
+                game.Screen<UIMainMenu>().OnRest2H();
 
                 Assert.True(game.Scene.RunUntil(() => requests.Count == 2, 5f));
                 Assert.Equal("[server] GET /api/arena/reset query={time=7190} form={} -> 200", requests[0]);

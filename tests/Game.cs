@@ -60,6 +60,12 @@ public sealed class Game : IDisposable
         return reached && Scene.CurrentState == state;
     }
 
+    /// <summary>The screen of that type, as StateMachine finds it.</summary>
+    public T Screen<T>() where T : MonoBehaviour, GameCore.UI.Common.UIRootNode
+    {
+        return Scene.State.GetSceneComponent<T>();
+    }
+
     public void Dispose()
     {
         Engine.Reset();

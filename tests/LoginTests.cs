@@ -235,93 +235,7 @@ public class LoginTests
         return menu.Panel_settings_player.transform.Find("AnchorPushNotifications/PanelPushNotifications/Label").GetComponent<UILabel>();
     }
 
-    /// <summary>
-    /// The server stand-in's lines (one a request) while it lives. It can hold back the answers to a
-    /// path: the stand-in logs a request before it answers it.
-    /// </summary>
-    internal sealed class ServerLog : IDisposable
-    {
-        readonly List<string> lines = new List<string>();
-        readonly Action<string> previous = GameScene.Log;
-        readonly ManualResetEventSlim released = new ManualResetEventSlim(true);
-        volatile string held;
 
-        public ServerLog()
-        {
-            GameScene.Log = line =>
-            {
-                previous(line);
-                if (!line.StartsWith("[server]"))
-                    return;
-                lock (lines)
-                    lines.Add(line);
-                string part = held;
-                if (part != null && line.Contains(part))
-                    released.Wait(TimeSpan.FromSeconds(30));
-            };
-        }
-
-        public void Hold(string part)
-        {
-            released.Reset();
-            held = part;
-        }
-
-        public void Release()
-        {
-            held = null;
-            released.Set();
-        }
-
-        public int Count(string part)
-        {
-            lock (lines)
-                return lines.Count(l => l.Contains(part));
-        }
-
-        public string First(string part)
-        {
-            lock (lines)
-                return lines.First(l => l.Contains(part));
-        }
-
-        public void Dispose()
-        {
-            Release();
-            GameScene.Log = previous;
-        }
-    }
-
-    /// <summary>
-    /// A copy of a folder of replies that a test may change, where the server's answer to a path changes
-    /// during the test (the stand-in keeps no state).
-    /// </summary>
-    internal sealed class RepliesCopy : IDisposable
-    {
-        public readonly string Folder = Path.Combine(Path.GetTempPath(), "replies-" + Guid.NewGuid());
-
-        public RepliesCopy(string replies)
-        {
-            string from = Path.Combine(AppContext.BaseDirectory, "replies", replies);
-            foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            {
-                string to = Path.Combine(Folder, Path.GetRelativePath(from, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(file, to);
-            }
-        }
-
-        /// <summary>Answers path (e.g. "api.json") with the reply file of another folder under replies/.</summary>
-        public void Answer(string path, string reply)
-        {
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "replies", reply), Path.Combine(Folder, path), true);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(Folder, true);
-        }
-    }
 }
 
 public class LoginRulesTests
@@ -354,7 +268,7 @@ public class LoginRulesTests
     public void AReplyThatComesAfterTheQueueMovedOnIsDropped()
     {
         float timeout = ActionManager.V_request_timeout;
-        using (var server = new LoginTests.ServerLog())
+        using (var server = new ServerLog())
         using (var game = new Game("login"))
         {
             try
@@ -384,7 +298,7 @@ public class LoginRulesTests
     [Fact]
     public void ARequestWithoutAnAnswerIsSentAgainThenDropped()
     {
-        using (var server = new LoginTests.ServerLog())
+        using (var server = new ServerLog())
         using (var game = new Game("login/offline"))
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.Login));

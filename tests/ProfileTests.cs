@@ -467,34 +467,6 @@ public class ProfileTests
         return UIProfileMain.Chest.Chest_ScrollView.transform.Find("Table");
     }
 
-    /// <summary>The server stand-in's request lines while it lives.</summary>
-    sealed class ServerLog : IDisposable
-    {
-        public readonly List<string> Lines = new List<string>();
-        readonly Action<string> previous = GameScene.Log;
-
-        public ServerLog()
-        {
-            GameScene.Log = line =>
-            {
-                if (line.StartsWith("[server]"))
-                    lock (Lines)
-                        Lines.Add(line);
-                previous(line);
-            };
-        }
-
-        public int Count(string path)
-        {
-            lock (Lines)
-                return Lines.Count(l => l.Contains(" " + path + " "));
-        }
-
-        public void Dispose()
-        {
-            GameScene.Log = previous;
-        }
-    }
 
     // The yes/no dialog that ActionManager.ShowYesNo puts under the UI root.
     static Transform Dialog(Game game)

@@ -21,10 +21,6 @@ using Xunit;
 /// </summary>
 public class PvpTests
 {
-    static T Screen<T>(Game game) where T : MonoBehaviour, UIRootNode
-    {
-        return game.Scene.State.GetSceneComponent<T>();
-    }
 
     [Fact]
     public void TheLeagueRequestFillsThePvPLobbyAndEnteringStartsTheFight()
@@ -37,7 +33,7 @@ public class PvpTests
             ActionManager.Request<PvPLeagueRequest>().Send();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.PvPLobby));
-            UIPvPLobby lobby = Screen<UIPvPLobby>(game);
+            UIPvPLobby lobby = game.Screen<UIPvPLobby>();
             Assert.Equal("League 2", lobby.league_label.text);
             Assert.Equal("Rating: 1340", lobby.rating_label.text);
             Assert.True(lobby.quest_scroll.gameObject.activeSelf);
@@ -46,7 +42,7 @@ public class PvpTests
             ActionManager.Request<PvPFight>().SendEnter();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.Fight));
-            Assert.True(Screen<UIFight>(game).gameObject.activeSelf);
+            Assert.True(game.Screen<UIFight>().gameObject.activeSelf);
         }
     }
 
@@ -57,10 +53,10 @@ public class PvpTests
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
-            Screen<UIBackground>(game).OnPvP();
+            game.Screen<UIBackground>().OnPvP();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.PvPLobby));
-            UIFightMain_PVP lobby = Screen<UIFightMain_PVP>(game);
+            UIFightMain_PVP lobby = game.Screen<UIFightMain_PVP>();
             Assert.Equal("Your rating: 1340", lobby.L_rating.text);
             Assert.Equal("League 2", lobby.L_league.text);
 
@@ -78,10 +74,10 @@ public class PvpTests
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
-            Screen<UIBackground>(game).OnHeroesTournament();
+            game.Screen<UIBackground>().OnHeroesTournament();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.HeroTournamentMain));
-            UIHeroTournament tournament = Screen<UIHeroTournament>(game);
+            UIHeroTournament tournament = game.Screen<UIHeroTournament>();
             Assert.Equal("Before the start", tournament.labelTimer.text);
             Assert.Equal("ENTER", tournament.labelDoorEnter.text);
             Assert.Equal("Heroes: 7", tournament.labelTotalCount.text);
@@ -101,10 +97,10 @@ public class PvpTests
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
-            Screen<UIBackground>(game).OnSurvival();
+            game.Screen<UIBackground>().OnSurvival();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.Survival));
-            UI_PVP_Survival survival = Screen<UI_PVP_Survival>(game);
+            UI_PVP_Survival survival = game.Screen<UI_PVP_Survival>();
             Assert.Equal("Heroes: 5", survival.labelCounter.text);
             Assert.True(survival.objDoorOpened.activeSelf);
 
@@ -123,10 +119,10 @@ public class PvpTests
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
-            Screen<UIBackground>(game).OnArmyWar();
+            game.Screen<UIBackground>().OnArmyWar();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.ArmyWar));
-            UI_PVP_ArmyWar army = Screen<UI_PVP_ArmyWar>(game);
+            UI_PVP_ArmyWar army = game.Screen<UI_PVP_ArmyWar>();
             Assert.Equal("Heroes: 3", army.labelCounter.text);
             Assert.True(army.objDoorOpened.activeSelf);
 
@@ -144,7 +140,7 @@ public class PvpTests
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
-            Screen<UIBackground>(game).OnBattleForLands();
+            game.Screen<UIBackground>().OnBattleForLands();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.BattleForLands));
             UI_BattleForLands_Map map = UI_BattleForLands_Map.Inst;
@@ -168,13 +164,13 @@ public class PvpTests
         using (var game = new Game("pvp/errors"))
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
-            UIBackground menu = Screen<UIBackground>(game);
+            UIBackground menu = game.Screen<UIBackground>();
 
             // An error reply opens nothing and frees the queue at once.
             menu.OnArmyWar();
             Assert.True(game.Scene.RunUntil(() => ActionManager.RequestCount == 0 && !ActionManager.is_request_wait, 5f));
             Assert.Equal(StateMachine.GameState.MainMenu, game.Scene.CurrentState);
-            Assert.False(Screen<UI_PVP_ArmyWar>(game).gameObject.activeSelf);
+            Assert.False(game.Screen<UI_PVP_ArmyWar>().gameObject.activeSelf);
 
             // A request waits to be sent while the screen's flash plays (as the game plays it when a
             // battle begins); the player leaves the loading meanwhile: the reply, when it comes, is

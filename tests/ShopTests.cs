@@ -23,10 +23,6 @@ using Xunit;
 
 public class ShopTests
 {
-    static T Screen<T>(Game game) where T : MonoBehaviour, UIRootNode
-    {
-        return game.Scene.State.GetSceneComponent<T>();
-    }
 
     static Game Open(string replies = "shop")
     {
@@ -62,7 +58,7 @@ public class ShopTests
     static void ToShop(Game game)
     {
         Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
-        Screen<UIMainMenu>(game).OnShop();
+        game.Screen<UIMainMenu>().OnShop();
         Assert.True(game.RunUntilState(StateMachine.GameState.Shop_main));
     }
 
@@ -70,7 +66,7 @@ public class ShopTests
     // a frame, so a few more frames run.
     static bool Shows(Game game, UIShopMain.SceneType type)
     {
-        bool shown = game.Scene.RunUntil(() => Screen<UIShopMain>(game).GetThisType == type && ActionManager.List_requests.Count == 0, 10f);
+        bool shown = game.Scene.RunUntil(() => game.Screen<UIShopMain>().GetThisType == type && ActionManager.List_requests.Count == 0, 10f);
         game.Scene.RunUntil(() => false, 0.5f);
         return shown;
     }
@@ -108,27 +104,6 @@ public class ShopTests
         return false;
     }
 
-    // The server stand-in's lines (it writes to GameScene.Log) while this is alive.
-    sealed class ServerLog : IDisposable
-    {
-        readonly Action<string> previous = GameScene.Log;
-        readonly List<string> lines = new List<string>();
-
-        public ServerLog()
-        {
-            GameScene.Log = line => { lines.Add(line); previous(line); };
-        }
-
-        public bool Has(string text)
-        {
-            return lines.Exists(line => line.Contains(text));
-        }
-
-        public void Dispose()
-        {
-            GameScene.Log = previous;
-        }
-    }
 
     static GameObject Child(GameObject parent, string name)
     {
@@ -144,10 +119,10 @@ public class ShopTests
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
-            Screen<UIMainMenu>(game).OnShop();
+            game.Screen<UIMainMenu>().OnShop();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.Shop_main));
-            UIShopMain shop = Screen<UIShopMain>(game);
+            UIShopMain shop = game.Screen<UIShopMain>();
             Assert.Equal("Shop", shop.Label_main.text);
             Assert.Equal(UIShopMain.SceneType.Main, shop.GetThisType);
             Assert.True(UIShopMain.Is_rune_on);
@@ -164,7 +139,7 @@ public class ShopTests
         using (var game = Open())
         {
             ToShop(game);
-            UIShopMain shop = Screen<UIShopMain>(game);
+            UIShopMain shop = game.Screen<UIShopMain>();
 
             Tap(Row(shop, "Equipment"));
             Assert.True(Shows(game, UIShopMain.SceneType.Sets));
@@ -194,7 +169,7 @@ public class ShopTests
         using (var game = Open())
         {
             ToShop(game);
-            UIShopMain shop = Screen<UIShopMain>(game);
+            UIShopMain shop = game.Screen<UIShopMain>();
 
             Tap(Row(shop, "Runes"));
             Assert.True(Shows(game, UIShopMain.SceneType.Rune_items));
@@ -221,7 +196,7 @@ public class ShopTests
         using (var game = Open())
         {
             ToShop(game);
-            UIShopMain shop = Screen<UIShopMain>(game);
+            UIShopMain shop = game.Screen<UIShopMain>();
             UIShopMain_amulet amulet = shop.Scene_amulet;
 
             Tap(Row(shop, "Amulet"));
@@ -244,7 +219,7 @@ public class ShopTests
         using (var game = Open())
         {
             ToShop(game);
-            UIShopMain shop = Screen<UIShopMain>(game);
+            UIShopMain shop = game.Screen<UIShopMain>();
             Transform strength = shop.Scene_training.Tab_str.transform;
 
             Tap(Row(shop, "Training"));
@@ -266,7 +241,7 @@ public class ShopTests
         using (var game = Open())
         {
             ToShop(game);
-            UIShopMain shop = Screen<UIShopMain>(game);
+            UIShopMain shop = game.Screen<UIShopMain>();
             UIShopMain_Premium premium = shop.Scene_premium;
 
             Tap(Row(shop, "Premium"));
@@ -290,7 +265,7 @@ public class ShopTests
         using (var game = Open())
         {
             ToShop(game);
-            UIShopMain shop = Screen<UIShopMain>(game);
+            UIShopMain shop = game.Screen<UIShopMain>();
 
             Tap(Row(shop, "Blacksmith"));
             Assert.True(Shows(game, UIShopMain.SceneType.Grind));
@@ -317,19 +292,19 @@ public class ShopTests
             ActionManager.Request<ShopSetQualityRequest>().Send();
             Assert.True(game.RunUntilState(StateMachine.GameState.ShopEquipmentCategories));
             // the disabled category is left out
-            List<Transform> categories = Shown(Screen<UIShopEquipmentCategories>(game).grid.transform);
+            List<Transform> categories = Shown(game.Screen<UIShopEquipmentCategories>().grid.transform);
             Assert.Single(categories);
             Assert.Equal("Common", categories[0].Find("Name").GetComponent<UILabel>().text);
 
             Tap(categories[0]);
             Assert.True(game.RunUntilState(StateMachine.GameState.ShopEquipmentSets));
-            List<Transform> sets = Shown(Screen<UIShopEquipmentSets>(game).scroll_view.root.transform);
+            List<Transform> sets = Shown(game.Screen<UIShopEquipmentSets>().scroll_view.root.transform);
             Assert.Equal(3, sets.Count);
             Assert.Equal("Iron Guard", sets[0].GetComponent<UIShopEquipmentSet>().name_label.text);
 
             typeof(UIShopEquipmentSet).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(sets[0].GetComponent<UIShopEquipmentSet>(), null);
             Assert.True(game.RunUntilState(StateMachine.GameState.ShopEquipmentSetView));
-            UIShopEquipmentSetView view = Screen<UIShopEquipmentSetView>(game);
+            UIShopEquipmentSetView view = game.Screen<UIShopEquipmentSetView>();
             Assert.Equal("Iron Guard", view.set_name_label.text);
             Assert.Equal("100", view.set_price_label.text);
             Assert.Equal(2, Shown(view.grid.transform).Count);
@@ -346,7 +321,7 @@ public class ShopTests
 
             ActionManager.Request<ShopRunesRequest>().Send();
             Assert.True(game.RunUntilState(StateMachine.GameState.ShopRuneItemList));
-            List<Transform> items = Shown(Screen<UIShopRuneItemList>(game).scroll_view.root.transform);
+            List<Transform> items = Shown(game.Screen<UIShopRuneItemList>().scroll_view.root.transform);
             Assert.Equal(2, items.Count);
             Assert.Equal("Iron Boots +1", items[1].GetComponent<UIShopRuneItem>().item_name.text);
         }
@@ -363,13 +338,13 @@ public class ShopTests
 
             ActionManager.Request<ShopRequest>().SendBlacksmith();
             Assert.True(game.RunUntilState(StateMachine.GameState.ShopBlacksmith));
-            List<Transform> items = Shown(Screen<UIShopBlacksmith>(game).grid.transform);
+            List<Transform> items = Shown(game.Screen<UIShopBlacksmith>().grid.transform);
             Assert.Equal(2, items.Count);
             Assert.Equal("Iron Helm", items[0].GetComponent<UIShopRuneItem>().item_name.text);
 
             Tap(items[0]);
             Assert.True(game.RunUntilState(StateMachine.GameState.ShopBlacksmithSingleItem));
-            UIShopBlacksmithSingleItem single = Screen<UIShopBlacksmithSingleItem>(game);
+            UIShopBlacksmithSingleItem single = game.Screen<UIShopBlacksmithSingleItem>();
             Assert.Equal("400", single.silver_label.text);
 
             single.OnGrind();
@@ -389,7 +364,7 @@ public class ShopTests
 
             ActionManager.RequestAdd(() => ActionManager.Request<AmuletComparisonRequest>().SendAmuletComparison(77));
             Assert.True(game.RunUntilState(StateMachine.GameState.AmuletComparison));
-            UIAmuletComparison screen = Screen<UIAmuletComparison>(game);
+            UIAmuletComparison screen = game.Screen<UIAmuletComparison>();
             Assert.True(screen.gameObject.activeSelf);
             Assert.Equal("7/10", screen.L_other_quality.text);
             Assert.True(screen.Obj_other_best.activeSelf);
@@ -410,7 +385,7 @@ public class ShopTests
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
             ActionManager.Request<TrainingRequest>().Send();
-            UITraining screen = Screen<UITraining>(game);
+            UITraining screen = game.Screen<UITraining>();
             // the screen opens at once and fills when the reply comes
             Assert.True(game.Scene.RunUntil(() => screen.strength.text == "120", 10f));
             Assert.Equal(StateMachine.GameState.Training, game.Scene.CurrentState);
@@ -429,12 +404,12 @@ public class ShopTests
         using (var game = new Game("shop"))
         {
             PaymentProgressDialog dialog = game.Scene.Main.transform.Find("PaymentProgressDialog").GetComponent<PaymentProgressDialog>();
-            UIGold gold = Screen<UIGold>(game);
+            UIGold gold = game.Screen<UIGold>();
             using (var server = new ServerLog())
             {
                 Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
-                Screen<UIMainMenu>(game).OnGoldShop();
+                game.Screen<UIMainMenu>().OnGoldShop();
                 Assert.True(game.RunUntilState(StateMachine.GameState.Gold));
                 // the collector's list, smallest pack first, with the server's prices (the store has none)
                 Assert.Equal("100 gold", gold.item_list[0].gold_value.GetComponent<UILabel>().text);
@@ -458,9 +433,9 @@ public class ShopTests
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
-            Screen<UIMainMenu>(game).OnBtnSale();
+            game.Screen<UIMainMenu>().OnBtnSale();
             Assert.True(game.RunUntilState(StateMachine.GameState.SalePromotion));
-            UI_SalePromotion sale = Screen<UI_SalePromotion>(game);
+            UI_SalePromotion sale = game.Screen<UI_SalePromotion>();
             Assert.True(sale.panelSale.activeSelf);
             Assert.Equal("Spring sale", sale.labelTitle.text);
             Assert.Equal("Double gold on every pack", sale.labelDescription.text);
@@ -483,7 +458,7 @@ public class ShopTests
     {
         using (var game = new Game("shop"))
         {
-            UIGoldBySilver screen = Screen<UIGoldBySilver>(game);
+            UIGoldBySilver screen = game.Screen<UIGoldBySilver>();
             // The list sits in its scroll view.
             screen.List.transform.SetParent(Scene(screen.gameObject, "Scroll", typeof(UIScrollView)).transform);
             using (var server = new ServerLog())
@@ -516,7 +491,7 @@ public class ShopTests
 
                 ActionManager.Request<GoldLairGoldRequest>().SendGoldLairGold();
                 Assert.True(game.RunUntilState(StateMachine.GameState.GoldLairGold));
-                UIGoldLairGold screen = Screen<UIGoldLairGold>(game);
+                UIGoldLairGold screen = game.Screen<UIGoldLairGold>();
                 Assert.Equal("Выкупить 40 золота за 4000 серебра", screen.Button_buy.transform.Find("Label").GetComponent<UILabel>().text);
 
                 EventDelegate.Execute(screen.Button_buy.onClick);
@@ -535,8 +510,8 @@ public class ShopTests
             using (var server = new ServerLog())
             {
                 Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
-                UIShopMain shop = Screen<UIShopMain>(game);
-                UIGoldDialog dialog = Screen<UIGoldDialog>(game);
+                UIShopMain shop = game.Screen<UIShopMain>();
+                UIGoldDialog dialog = game.Screen<UIGoldDialog>();
                 ActionManager.RequestClass_add(ActionManager.RequestTypes.Shop_Training);
                 Assert.True(Shows(game, UIShopMain.SceneType.Training));
 
@@ -562,7 +537,7 @@ public class ShopTests
         using (var game = Open("shop/errors"))
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
-            UIShopMain shop = Screen<UIShopMain>(game);
+            UIShopMain shop = game.Screen<UIShopMain>();
             ActionManager.RequestClass_add(ActionManager.RequestTypes.Shop_Set_Store, 3);
             Assert.True(Shows(game, UIShopMain.SceneType.Set_store));
 
