@@ -234,8 +234,6 @@ public class LoginTests
     {
         return menu.Panel_settings_player.transform.Find("AnchorPushNotifications/PanelPushNotifications/Label").GetComponent<UILabel>();
     }
-
-
 }
 
 public class LoginRulesTests
