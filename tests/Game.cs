@@ -20,9 +20,12 @@ public sealed class Game : IDisposable
     public readonly GameScene Scene;
     readonly GameServer.Server server;
     readonly string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
+    readonly TextWriter stderr = Console.Error;
+    readonly StringWriter errors = new StringWriter();
 
     public Game(string replies)
     {
+        Console.SetError(new ErrorCopy(stderr, errors));
         Engine.Reset();
         ResetStatics();
         GameScene.UsePlayerPrefs(prefs);
@@ -66,10 +69,44 @@ public sealed class Game : IDisposable
         return Scene.State.GetSceneComponent<T>();
     }
 
+    /// <summary>Ends the program; a job that printed an exception on stderr did not work.</summary>
     public void Dispose()
     {
         Engine.Reset();
         server.Dispose();
         File.Delete(prefs);
+        Console.SetError(stderr);
+        string text = errors.ToString();
+        int at = text.IndexOf("Exception:", StringComparison.Ordinal);
+        if (at >= 0)
+            Assert.Fail(text.Substring(at, Math.Min(1500, text.Length - at)));
+    }
+
+    /// <summary>Writes stderr through and keeps a copy.</summary>
+    sealed class ErrorCopy : TextWriter
+    {
+        readonly TextWriter through, copy;
+
+        public ErrorCopy(TextWriter through, TextWriter copy)
+        {
+            this.through = through;
+            this.copy = copy;
+        }
+
+        public override System.Text.Encoding Encoding => through.Encoding;
+
+        public override void Write(char value)
+        {
+            lock (copy)
+                copy.Write(value);
+            through.Write(value);
+        }
+
+        public override void Write(string value)
+        {
+            lock (copy)
+                copy.Write(value);
+            through.Write(value);
+        }
     }
 }
