@@ -124,13 +124,16 @@ namespace Host
             Child(uiRoot, "Tooltip", typeof(UIPanel), typeof(UITooltip));
 
             // One object a screen in the pool: StateMachine finds them by their UIRootNode type; they
-            // stay hidden until it shows them.
+            // stay hidden until it shows them. A field that refers to a screen gets the pool's, never a
+            // placeholder screen.
             GameObject pool = Child(uiRoot, "Scenes");
             foreach (Type screen in ScreenTypes())
             {
                 Type[] parts;
                 screenParts.TryGetValue(screen, out parts);
-                Child(pool, screen.Name, new[] { screen }.Concat(parts ?? Type.EmptyTypes).ToArray()).SetActive(false);
+                GameObject screenObject = Child(pool, screen.Name, new[] { screen }.Concat(parts ?? Type.EmptyTypes).ToArray());
+                screenObject.SetActive(false);
+                Engine.UseInFields((UnityEngine.Object)screenObject.GetComponent<UIRootNode>());
             }
 
             GameObject main = Root("ActionManager",
@@ -320,16 +323,13 @@ namespace Host
             UIHeroTournament tournament = Screen<UIHeroTournament>(pool);
             tournament.titleName.transform.SetParent(Child(tournament.gameObject, "title_frame", typeof(UIWidget)).transform);
 
-            // Shop: the "Footer" beside the close button (objFooter finds it by name); the set store's
-            // link back to the screen (a placeholder would be a second UIShopMain); the category and
+            // Shop: the "Footer" beside the close button (objFooter finds it by name); the category and
             // set-quality tiles' icons and colours; the amulet's value copies (quality, stat, exp,
             // silver), its lines of three labels and its buy price inside its button (the code walks
             // up to the button and the disabled one beside it); the blacksmith row's grind effect and
             // name lines; the four premium offers, each button in its own frame with the sale badge.
             UIShopMain shop = Screen<UIShopMain>(pool);
             Child(shop.gameObject, "Footer");
-            UnityEngine.Object.DestroyImmediate(shop.Scene_sets.MainScr.gameObject);
-            shop.Scene_sets.MainScr = shop;
             for (int i = 0; i < 8; i++)
                 shop.Scene_main.List_img_spr.Add(Child(shop.Scene_main.gameObject, "img" + i, typeof(UI2DSprite)).GetComponent<UI2DSprite>());
             for (int i = 0; i < 6; i++)
@@ -362,11 +362,8 @@ namespace Host
                 premium.objAnimationPrefabs[i] = premium.transform.Find("bought" + i).gameObject;
             }
 
-            // Fight: the boss panel's link back to the screen (a placeholder would be a second UIFight);
-            // the maze layer that holds the maze background (the fight hides that layer outside the maze).
+            // Fight: the maze layer that holds the maze background (the fight hides that layer outside the maze).
             UIFight fight = Screen<UIFight>(pool);
-            UnityEngine.Object.DestroyImmediate(fight.boss_info.fight.gameObject);
-            fight.boss_info.fight = fight;
             fight.objMazeMg.transform.SetParent(Child(fight.gameObject, "maze").transform);
 
             // The lair bosses that come from Resources (ids 1 to 4): each prefab's hit and death sounds.
@@ -386,16 +383,13 @@ namespace Host
             InHolder(Screen<UIQuestLog>(pool).List);
 
             // Daily quests: the four multiplier stars and their eight digit sprites, the list in its
-            // scroll view, and the row prefab's link back to the log.
+            // scroll view.
             UIDailyQuestsLog daily = Screen<UIDailyQuestsLog>(pool);
             for (int i = 0; i < 4; i++)
                 daily.StarNumbers.Add(daily.gameObject.AddComponent<UI2DSprite>());
             for (int i = 0; i < 8; i++)
                 daily.xNumbers.Add(Resources.Load<Sprite>("x" + i));
             InHolder(daily.list);
-            UIDailyQuest dailyRow = daily.objQuestElement.GetComponent<UIDailyQuest>();
-            UnityEngine.Object.DestroyImmediate(dailyRow.mainDailyQuestUI.gameObject);
-            dailyRow.mainDailyQuestUI = daily;
 
             // Maze: the map's key indicator inside the resource bar.
             InHolder(Screen<UIMaze_Map>(pool).mapKeyTs.gameObject);

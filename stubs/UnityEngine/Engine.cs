@@ -25,6 +25,8 @@ namespace UnityEngine
         static readonly List<InvokeCall> invokes = new List<InvokeCall>();
         static readonly List<PendingDestroy> pendingDestroys = new List<PendingDestroy>();
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
+        // The scene's own objects that a field of their type gets instead of a placeholder (UseInFields).
+        static readonly Dictionary<Type, Object> sceneObjects = new Dictionary<Type, Object>();
         static int frame;
         internal static int CurrentFrame => frame;
         static float fixedTime;
@@ -119,6 +121,7 @@ namespace UnityEngine
             frame = 0;
             fixedTime = 0f;
             pendingScene = null;
+            sceneObjects.Clear();
             Time.time = 0f;
             Time.deltaTime = 0f;
             Time.unscaledDeltaTime = 0f;
@@ -136,13 +139,24 @@ namespace UnityEngine
         /// of an engine-object type, on the components of the tree, a blank placeholder of its type: a
         /// child GameObject named after the field for GameObject and component types (with the component
         /// added), a blank instance for asset types. Placeholders' own components are filled the same
-        /// way, a few levels deep. Arrays and lists are left as they are.
+        /// way, a few levels deep. Arrays and lists are left as they are. A field of a type that the
+        /// scene named in UseInFields gets the scene's object instead.
         /// </summary>
         public static void FillPlaceholders(GameObject root)
         {
             if (root == null)
                 return;
             FillTree(root, root.isPlaceholder ? root.placeholderDepth : 0);
+        }
+
+        /// <summary>
+        /// An empty field of the object's own type, filled now or later (a placeholder's supplied
+        /// component), gets this object of the scene instead of a placeholder: the link that the scene
+        /// would have wired to it (one of its screens). Kept until Reset.
+        /// </summary>
+        public static void UseInFields(Object sceneObject)
+        {
+            sceneObjects[sceneObject.GetType()] = sceneObject;
         }
 
         // ---- objects ----
@@ -759,6 +773,8 @@ namespace UnityEngine
         // A blank object of that type named name: a child of parent for GameObject and component types.
         static Object MakePlaceholder(Type type, string name, GameObject parent, int depth)
         {
+            if (sceneObjects.TryGetValue(type, out Object sceneObject) && sceneObject != null)
+                return sceneObject;
             // An abstract component type (a UITweener field) gets the first concrete one of its kind.
             if (type.IsAbstract && typeof(Component).IsAssignableFrom(type))
                 type = type.Assembly.GetTypes().Where(t => type.IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters)
