@@ -29,6 +29,7 @@ using GameCore.UI.FightMain_PVP;
 using GameCore.UI.Fight;
 using GameCore.UI.Forum;
 using GameCore.UI.Gold;
+using GameCore.UI.GoldBySilver;
 using GameCore.UI.HeroTournament;
 using GameCore.UI.Loading;
 using GameCore.UI.Mail_main;
@@ -255,6 +256,23 @@ namespace Host
             UITooltip tooltip = uiRoot.transform.Find("Tooltip").GetComponent<UITooltip>();
             tooltip.back_collider.transform.SetParent(Child(tooltip.gameObject, "BackPanel", typeof(UIPanel)).transform);
 
+            // Main menu: the wake-up panel's timer and message line for each cooldown (lair, arena,
+            // travel, dragon); the two daily chests (chest 1 and 2), each opened by a tap (GetReward),
+            // with its particles' spawn time, size and life.
+            UIMainMenu menu = Screen<UIMainMenu>(pool);
+            menu.wakeup_panel.timer_labels = new UILabel[4];
+            menu.wakeup_panel.message_labels = new UILabel[4];
+            Engine.FillPlaceholders(menu.wakeup_panel.gameObject);
+            for (int num = 1; num <= 2; num++)
+            {
+                UIChestRetantion chest = Child(menu.gameObject, "chest" + num, typeof(UIChestRetantion)).GetComponent<UIChestRetantion>();
+                chest.chestNum = num;
+                chest.particlesTimeSpawn = 0.5f;
+                chest.particlesDiapasonScale = new Vector2(0.5f, 1f);
+                chest.particlesDiapasonDuration = new Vector2(1f, 2f);
+                Engine.FillPlaceholders(chest.gameObject);
+            }
+
             // Profile: the lines of the about text; the info window's scaled part inside its panel; the
             // item window's max-level line and title (the item's name) inside its frame, which has a
             // table format; the merge effect; the gifts list's row.
@@ -273,6 +291,8 @@ namespace Host
             giftRow.AddComponent<RULE_Gift>();
             Engine.FillPlaceholders(giftRow);
             profile.GetComponent<UIProfileMain_Gifts>().unlimitedList.prefab = giftRow;
+            // The other player's profile: the moderator's button opens the moderation window.
+            EventDelegate.Add(profile.GetComponent<UIProfileMain_Ban>().Obj_moder_edit.GetComponent<UIButton>().onClick, Screen<UIModeration>(pool).Show);
 
             // Black list: the rows in a grid inside a scroll view, beside the "empty" label.
             UIBlackList blackList = Screen<UIBlackList>(pool);
@@ -323,13 +343,22 @@ namespace Host
             UIHeroTournament tournament = Screen<UIHeroTournament>(pool);
             tournament.titleName.transform.SetParent(Child(tournament.gameObject, "title_frame", typeof(UIWidget)).transform);
 
+            // Gold by silver: the list in its scroll view.
+            InHolder(Screen<UIGoldBySilver>(pool).List);
+
             // Shop: the "Footer" beside the close button (objFooter finds it by name); the category and
             // set-quality tiles' icons and colours; the amulet's value copies (quality, stat, exp,
             // silver), its lines of three labels and its buy price inside its button (the code walks
             // up to the button and the disabled one beside it); the blacksmith row's grind effect and
-            // name lines; the four premium offers, each button in its own frame with the sale badge.
+            // name lines; the four premium offers, each button in its own frame with the sale badge;
+            // the fitting room, whose overlay's tween runs its animation and which buys from the
+            // shop's own set store.
             UIShopMain shop = Screen<UIShopMain>(pool);
             Child(shop.gameObject, "Footer");
+            UIShopMain_ShowSets showSets = shop.Scene_sets.showSets;
+            UnityEngine.Object.DestroyImmediate(showSets.shopMainSets.gameObject);
+            showSets.shopMainSets = shop.Scene_sets;
+            EventDelegate.Add(showSets.darkOverlayTA.onFinished, showSets.StartAnimation);
             for (int i = 0; i < 8; i++)
                 shop.Scene_main.List_img_spr.Add(Child(shop.Scene_main.gameObject, "img" + i, typeof(UI2DSprite)).GetComponent<UI2DSprite>());
             for (int i = 0; i < 6; i++)

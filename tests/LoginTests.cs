@@ -92,14 +92,23 @@ public class LoginTests
     }
 
     [Fact]
-    public void TheWakeUpButtonEndsTheCooldownsForGold()
+    public void TheWakeUpPanelShowsTheCooldownsAndItsButtonEndsThemForGold()
     {
         using (var game = new Game("login"))
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
             Assert.True(Player.cooldownLair.cooldown > 0);
 
-            game.Scene.State.GetSceneComponent<UIMainMenu>().OnWakeUp_Clock();
+            // Lair, arena and travel are on cooldown: the clock opens the wake-up panel, a line a
+            // cooldown and the price.
+            UIMainMenu menu = game.Screen<UIMainMenu>();
+            menu.Show_Clocks();
+            UIMainMenu_Wakeup_Panel panel = menu.wakeup_panel;
+            Assert.True(panel.gameObject.activeSelf);
+            Assert.Equal("5", panel.price_label.text);
+            Assert.StartsWith("0:4", panel.timer_labels[2].text);
+
+            panel.WakeUp();
 
             // The main menu asks for a refresh after the wake-up; the wake-up's own reply is checked.
             Assert.True(game.Scene.RunUntil(() => Player.gold == 245, 30f));
@@ -116,13 +125,15 @@ public class LoginTests
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
             Assert.True(Player.ChestNumber(1).isEnabled);
 
-            // What the chest's button (UIChestRetantion.GetReward) queues.
-            ActionManager.RequestClass_add(ActionManager.RequestTypes.ChestsRequest, 1, new string[0]);
+            UIChestRetantion chest = game.Screen<UIMainMenu>().GetComponentsInChildren<UIChestRetantion>().Single(c => c.chestNum == 1);
+            Assert.True(chest.objOpen.activeSelf);
+            chest.GetReward();
 
             UIReward_v4 reward = game.Scene.State.GetSceneComponent<UIReward_v4>();
             Assert.True(game.Scene.RunUntil(() => reward.gameObject.activeSelf, 30f));
             Assert.Equal(new[] { "+5", "+300" }, reward.line_grid.transform.Cast<Transform>().Select(t => t.GetComponent<UILabel>().text).ToArray());
             Assert.False(Player.ChestNumber(1).isEnabled);
+            Assert.True(game.Scene.RunUntil(() => chest.objClose.activeSelf, 1f));
         }
     }
 

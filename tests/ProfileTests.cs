@@ -398,8 +398,10 @@ public class ProfileTests
             Assert.True(game.RunUntilState(StateMachine.GameState.OtherProfile));
             Assert.True(UIProfileMain.Ban.Obj_moder_edit.activeSelf);
 
+            UIButton moderate = UIProfileMain.Ban.Obj_moder_edit.GetComponent<UIButton>();
             UIModeration moderation = UIModeration.Inst;
-            moderation.Show();
+            moderate.OnClick();
+            Assert.True(moderation.gameObject.activeSelf);
             moderation.inputHours.value = "24";
             moderation.inputReason.value = "spam";
             moderation.buttonBan.OnClick();
@@ -408,7 +410,7 @@ public class ProfileTests
             Assert.Contains("form={player_id=2002, hours=24, reason=spam}", server.Lines.Single(l => l.Contains("/api/moder/banPlayer")));
             Assert.Equal("Done!", Tooltip(game).label.text);
 
-            moderation.Show();
+            moderate.OnClick();
             moderation.buttonHistory.OnClick();
             Assert.True(game.Scene.RunUntil(() => moderation.objTable.activeSelf, 5f));
             Assert.Equal("12.05.2016 | Moder | spam | 24", moderation.labelTable.text);

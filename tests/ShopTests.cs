@@ -81,17 +81,6 @@ public class ShopTests
         return shown;
     }
 
-    // An object that the scene would carry, with its parts wired as the placeholder rule wires them.
-    static GameObject Scene(GameObject parent, string name, Type component)
-    {
-        GameObject go = Child(parent, name);
-        go.SetActive(false);
-        go.AddComponent(component);
-        Engine.FillPlaceholders(go);
-        go.SetActive(true);
-        return go;
-    }
-
     // Whether an error popup with that text is up (ActionManager.ShowError).
     static bool Popup(Game game, string text)
     {
@@ -102,14 +91,6 @@ public class ShopTests
                 return true;
         }
         return false;
-    }
-
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go;
     }
 
     [Fact]
@@ -157,8 +138,15 @@ public class ShopTests
             // the set block, its two items and the blank end row
             Assert.Equal(4, Rows(shop.Scene_sets.Scroll).Count);
 
-            shop.Scene_sets.BuyAllSet();
+            // The fitting room shows the set on the hero; its copy of the buy button closes it and
+            // then buys the set.
+            shop.Scene_sets.ShowSet();
+            UIShopMain_ShowSets room = shop.Scene_sets.showSets;
+            Assert.True(game.Scene.RunUntil(() => room.isActive, 10f));
+            Assert.Equal("Iron Guard", room.labelName.text);
+            EventDelegate.Execute(room.hideObject.transform.GetChild(0).GetComponent<FENNOVO_ExtraButton>().onClick);
             Assert.True(game.Scene.RunUntil(() => shop.speakBubble.label.text == "The set is yours", 10f));
+            Assert.False(room.isActive);
             Assert.Equal(150L, Player.gold);
         }
     }
@@ -381,6 +369,7 @@ public class ShopTests
     public void TheTrainingScreenShowsTheStatsTheirLevelsAndPrices()
     {
         using (var game = new Game("shop"))
+        using (var server = new ServerLog())
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
@@ -393,6 +382,13 @@ public class ShopTests
             Assert.Equal("Level: 4 of 10", screen.health_level.text);
             Assert.Equal("300", screen.defense_price.text);
             Assert.Equal("250, ", screen.Label_resourses_gold.text);
+
+            // A stat's button trains it.
+            screen.UpgradeStrength();
+            Assert.True(game.Scene.RunUntil(() => screen.strength.text == "125", 10f));
+            Assert.True(server.Has("GET /api/profile/trainUpgrade query={skill=strength}"));
+            Assert.Equal("Level: 3 of 10", screen.strength_level.text);
+            Assert.Equal("14800", screen.Label_resourses_silver.text);
         }
     }
 
@@ -459,8 +455,6 @@ public class ShopTests
         using (var game = new Game("shop"))
         {
             UIGoldBySilver screen = game.Screen<UIGoldBySilver>();
-            // The list sits in its scroll view.
-            screen.List.transform.SetParent(Scene(screen.gameObject, "Scroll", typeof(UIScrollView)).transform);
             using (var server = new ServerLog())
             {
                 Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));

@@ -1,6 +1,7 @@
 using GameCore.UI.Common.Audio;
 using GameCore.UI.Common;
 using GameCore.Common;
+using GameCore.Net;
 using UnityEngine;
 
 namespace GameCore.UI.Training {
@@ -203,12 +204,15 @@ namespace GameCore.UI.Training {
 
 
 		public void UpgradeStrength() {
+			ActionManager.Request<TrainingRequest>().SendTrain("strength");
 		}
 
 		public void UpgradeHealth() {
+			ActionManager.Request<TrainingRequest>().SendTrain("health");
 		}
 
 		public void UpgradeDefense() {
+			ActionManager.Request<TrainingRequest>().SendTrain("defense");
 		}
 
 
