@@ -36,10 +36,12 @@ public sealed class Game : IDisposable
     /// <summary>
     /// The game's statics that outlive the engine's reset, as a fresh start of the program has them:
     /// no pooled sound sources or loaded bosses (their objects are gone), no session,
-    /// a saved player, no resend of the main menu on closing the connection error.
+    /// a saved player, no resend of the main menu on closing the connection error, the first language.
     /// </summary>
     static void ResetStatics()
     {
+        I2.Loc.FENNOVO_Localization.currentLang = I2.Loc.FENNOVO_Localization.Langs.English;
+        I2.Loc.LocalizationManager.CurrentLanguage = null;
         Clear<AudioManager>("sound_list");
         Clear<FENNOVO_boss_pool>("Dict_boss");
         Clear<FENNOVO_boss_pool>("L_boss_id");

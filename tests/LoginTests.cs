@@ -157,7 +157,15 @@ public class LoginTests
 
             Assert.True(game.Scene.RunUntil(() => I2.Loc.FENNOVO_Localization.currentLang == I2.Loc.FENNOVO_Localization.Langs.Russian, 30f));
             Assert.Equal(1, server.Count("/api/profile/changeLang query={lang=RU}"));
-            Assert.EndsWith(I2.Loc.FENNOVO_Localization.LangsToStringValue(I2.Loc.FENNOVO_Localization.Langs.Russian), UISettingsPanel.inst.labelCurrentLang.text);
+            Assert.Equal("Язык: [C9C9C9]Русский", UISettingsPanel.inst.labelCurrentLang.text);
+            Assert.StartsWith("Ваш ID: ", UISettingsPanel.inst.label_id.text);
+
+            UISettingsPanel.inst.SwitchLang();
+            EventDelegate.Execute(UISwitchLang.inst.btnGE.GetComponent<FENNOVO_Button>().onClick);
+            Assert.True(game.Scene.RunUntil(() => I2.Loc.FENNOVO_Localization.currentLang == I2.Loc.FENNOVO_Localization.Langs.German, 30f));
+            Assert.Equal(1, server.Count("/api/profile/changeLang query={lang=DE}"));
+            Assert.Equal("Sprache: [C9C9C9]Deutsch", UISettingsPanel.inst.labelCurrentLang.text);
+            Assert.StartsWith("Deine ID: ", UISettingsPanel.inst.label_id.text);
         }
     }
 

@@ -415,7 +415,7 @@ public class ShopTests
                 Assert.Equal("100 gold", gold.item_list[0].gold_value.GetComponent<UILabel>().text);
                 Assert.Equal("$0.99", gold.item_list[0].price.text);
                 Assert.Equal("+50 as a gift", gold.item_list[1].gold_bonus.text);
-                Assert.Equal("Popular", gold.item_list[1].mark_label.text);
+                Assert.Equal("Best offer", gold.item_list[1].mark_label.text);
 
                 gold.item_list[0].GoldBuy();
                 Assert.True(game.Scene.RunUntil(() => Popup(game, "The purchase could not be made"), 5f));

@@ -1,14 +1,16 @@
 // Stand-in for NGUI's Localization (the library is not available): looks a key up in the
 // localization data that ships with the game, Resources/Localization (CSV: a header line
-// "Key,English", then one line a key, values quoted as in CSV where needed). A key with no text
-// gives the key itself.
+// "Key,<language>,...", then one line a key, values quoted as in CSV where needed), in the column of
+// the language set through I2 (the first language's column for one the file lacks). A key with no
+// text gives the key itself.
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
 public static class Localization
 {
-    static Dictionary<string, string> terms;
+    static Dictionary<string, List<string>> terms;
+    static List<string> header;
 
     public static string Get(string key)
     {
@@ -16,7 +18,10 @@ public static class Localization
             return null;
         if (terms == null)
             Load();
-        return terms != null && terms.TryGetValue(key, out string value) && !string.IsNullOrEmpty(value) ? value : key;
+        if (terms == null || !terms.TryGetValue(key, out List<string> row))
+            return key;
+        int column = System.Math.Max(1, header.IndexOf(I2.Loc.LocalizationManager.CurrentLanguage));
+        return column < row.Count && !string.IsNullOrEmpty(row[column]) ? row[column] : key;
     }
 
     static void Load()
@@ -27,15 +32,16 @@ public static class Localization
             Debug.LogWarning("Localization: Resources/Localization was not found");
             return;
         }
-        var loaded = new Dictionary<string, string>();
+        var loaded = new Dictionary<string, List<string>>();
         List<List<string>> rows = ReadCsv(asset.text);
         for (int i = 1; i < rows.Count; i++)
         {
             List<string> row = rows[i];
             if (row.Count == 0 || string.IsNullOrEmpty(row[0]))
                 continue;
-            loaded[row[0]] = row.Count > 1 ? row[1] : "";
+            loaded[row[0]] = row;
         }
+        header = rows.Count > 0 ? rows[0] : null;
         terms = loaded;
     }
 
