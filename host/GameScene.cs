@@ -234,6 +234,9 @@ namespace Host
             // Hero tournament: the members' figures while waiting.
             Screen<UIHeroTournament>(pool).tpArrayMembersWait = new TweenPosition[4];
 
+            // PvP arena: the fight log's colours (mine, a kill, another's hit, a miss).
+            Screen<UIFightPvpArena>(pool).GetComponent<FENNOVO_log_list_2>().C_colors = new Color[4];
+
             // Battle for lands: the map's castles of each land (castlesCount + 1 a land).
             UI_BattleForLands_Map map = Screen<UI_BattleForLands>(pool).GetComponent<UI_BattleForLands_Map>();
             map.anchorCastles_0 = new UI_BattleForLands_Castles[UI_BattleForLands_Map.castlesCount + 1];
@@ -311,14 +314,35 @@ namespace Host
             lair.ImageDragonCave.GetComponent<DragonsMoverScript>().DragonsSprites = new UI2DSprite[4];
             Engine.FillPlaceholders(lair.ImageDragonCave);
 
-            // PvP arena: the wait panel's bar for each player.
-            UIFightMain_WaitPanel wait = Screen<UIFightPvpArena>(pool).waitComponent;
+            // PvP arena: the wait panel's bar for each player; the log queue plays on the screen's own
+            // animation manager, which writes into the screen's own log (placeholders would be second
+            // ones); the enemy counter and the enemy's name each in a frame of its own.
+            UIFightPvpArena pvpArena = Screen<UIFightPvpArena>(pool);
+            UIFightMain_WaitPanel wait = pvpArena.waitComponent;
             wait.players = new UIFightMain_PVP_healthbar_round[5];
             Engine.FillPlaceholders(wait.gameObject);
+            PvpBattleLogManager pvpLog = pvpArena.GetComponent<PvpBattleLogManager>();
+            UnityEngine.Object.DestroyImmediate(pvpLog.animationManager.gameObject);
+            pvpLog.animationManager = pvpArena.GetComponent<PvpBattleAnimationManager>();
+            UnityEngine.Object.DestroyImmediate(pvpLog.animationManager.logListDisplay.gameObject);
+            pvpLog.animationManager.logListDisplay = pvpArena.GetComponent<FENNOVO_log_list_2>();
+            pvpArena.enemyCounter.transform.SetParent(Child(pvpArena.gameObject, "enemy_counter_frame").transform);
+            pvpLog.animationManager.labelEnemyName.transform.SetParent(Child(pvpArena.gameObject, "enemy_name_frame").transform);
 
-            // Hero tournament: the title inside a widget frame.
+            // PvP lobby: the quest's reward icon and its progress bar, each in a holder of its own.
+            UIFightMain_PVP pvpLobby = Screen<UIFightMain_PVP>(pool);
+            InHolder(pvpLobby.Spr2D_ico_gold.gameObject);
+            InHolder(pvpLobby.Spr2D_progress_fg.gameObject);
+
+            // Army war: each army's counter label in an object with the army's sprite.
+            UI_PVP_ArmyWar armyWar = Screen<UI_PVP_ArmyWar>(pool);
+            for (int i = 0; i < armyWar.labelsHeroCounters.Length; i++)
+                armyWar.labelsHeroCounters[i].transform.SetParent(Child(armyWar.gameObject, "counter" + i, typeof(UI2DSprite)).transform);
+
+            // Hero tournament: the title inside a widget frame; the waiting list's grid in its scroll view.
             UIHeroTournament tournament = Screen<UIHeroTournament>(pool);
             tournament.titleName.transform.SetParent(Child(tournament.gameObject, "title_frame", typeof(UIWidget)).transform);
+            InHolder(tournament.GetComponent<UIHeroTournament_Waiting>().gridPanel.gameObject);
 
             // Shop: the "Footer" beside the close button (objFooter finds it by name); the set store's
             // link back to the screen (a placeholder would be a second UIShopMain); the category and

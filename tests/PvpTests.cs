@@ -47,9 +47,11 @@ public class PvpTests
     }
 
     [Fact]
-    public void ThePvPButtonOpensTheArenaLobbyAndTheGateStartsTheArenaFight()
+    public void AColiseumFightShowsTheHitsAndHealthOfTheRepliesAndEndsInTheRewardAndTheLobby()
     {
-        using (var game = new Game("pvp"))
+        using (var replies = new RepliesCopy("pvp"))
+        using (var server = new ServerLog())
+        using (var game = new Game(replies.Folder))
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
@@ -63,7 +65,28 @@ public class PvpTests
             lobby.On_enter();
 
             Assert.True(game.RunUntilState(StateMachine.GameState.FightPvpArena));
-            Assert.Equal("Rival", UIFightPvpArena.AnimationManager.labelEnemyName.text);
+            PvpBattleAnimationManager fight = UIFightPvpArena.AnimationManager;
+            Assert.Equal("Rival", fight.labelEnemyName.text);
+            Assert.Equal("320", fight.labelEnemyHealth.text);
+            Assert.Equal("120", fight.labelPlStrength.text);
+            Assert.Equal("95", fight.labelPlDefense.text);
+
+            // Two taps, each shown at once as an estimate (120 * 120 / (120 + 80) = 72).
+            game.Screen<UIFightPvpArena>().OnAttack();
+            game.Screen<UIFightPvpArena>().OnAttack();
+            Assert.Equal("176", fight.labelEnemyHealth.text);
+
+            // The next poll carries the taps; its reply's enemy health and the enemy's hit are shown.
+            Assert.True(game.Scene.RunUntil(() => fight.labelEnemyHealth.text == "150" && fight.labelPlHealth.text == "275", 10f));
+            Assert.Contains("GET /api/pvp/fight", server.First("/api/pvp/fight"));
+
+            // The fight's result: the win plays out, the reward shows, closing it returns to the lobby.
+            replies.Answer("api/pvp.json", "pvp/coliseum/api/pvp.json");
+            Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 30f));
+            game.Scene.RunUntil(() => false, 2f);
+            UIReward_v4.inst.OnClose();
+            Assert.True(game.RunUntilState(StateMachine.GameState.PvPLobby));
+            Assert.Equal("Your rating: 1365", lobby.L_rating.text);
         }
     }
 

@@ -685,6 +685,9 @@ namespace GameCore.Net
 
 						data.enemies_left = (int)Arenainfo.GetInt("players_left");
 						data.player_name = player.GetString("player_name");
+						data.player_strength = Player.strength;
+						data.player_defense = Player.defense;
+						data.player_health_max = Player.health;
 						data.player_health = (int)player.GetInt("health_left");
 						//Корректируем здоровье до боя
 						data.player_health_prev = data.player_health + (int)player.GetInt("last_damage");

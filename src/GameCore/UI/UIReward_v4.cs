@@ -415,6 +415,9 @@ namespace GameCore.UI
 			case RewardType.Travel:
 				ActionManager.RequestClass_add(ActionManager.RequestTypes.Travel);
 				break;
+			case RewardType.Colisey:
+				ActionManager.RequestClass_add(ActionManager.RequestTypes.Coliseum);
+				break;
 			case RewardType.Maze:
 				ActionManager.Request<MazeRequest>().SendBattleRewardGetted();
 				break;

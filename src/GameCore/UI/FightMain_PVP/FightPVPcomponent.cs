@@ -156,10 +156,9 @@ namespace GameCore.UI.FightMain_PVP
 				change.targetInfo = target;
 				UIFightPvpArena.LogManager.listLogs.Add(change);
 			}
-			enemy = target;
-
-			if (data.isSyncronus)
+			else
 				UIFightPvpArena.AnimationManager.SetRealEnemyHealth(data.enemy_health);
+			enemy = target;
 
 			if (data.isWinLog || data.isLoseLog)
 			{

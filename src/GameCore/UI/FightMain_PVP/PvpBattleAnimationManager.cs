@@ -986,6 +986,7 @@ namespace GameCore.UI.FightMain_PVP
 
 		public void SetRealEnemyHealth(int health_left)
 		{
+			SetCurrentEnemyDamage(currentEnemyHealth - health_left);
 		}
 
 
