@@ -91,9 +91,11 @@ public class PvpTests
     }
 
     [Fact]
-    public void TheTournamentButtonOpensTheTournamentAndTheDoorSignsThePlayerIn()
+    public void ATournamentRoundFromTheSignUpShowsTheHitsAndHealthOfTheRepliesAndEndsInTheReward()
     {
-        using (var game = new Game("pvp"))
+        using (var replies = new RepliesCopy("pvp"))
+        using (var server = new ServerLog())
+        using (var game = new Game(replies.Folder))
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
@@ -110,13 +112,41 @@ public class PvpTests
 
             Assert.True(game.Scene.RunUntil(() => tournament.labelTotalCount.text == "Heroes: 8", 5f));
             Assert.False(tournament.objBtnHistory.activeSelf);
+
+            // The wait before the round: the team's heroes in the waiting list.
+            replies.Answer("api/tourney.json", "pvp/tourney/api/wait.json");
+            ActionManager.RequestAdd(() => ActionManager.Request<HeroTournament_Request>().Send());
+            UIHeroTournament_Waiting waiting = tournament.GetComponent<UIHeroTournament_Waiting>();
+            Assert.True(game.Scene.RunUntil(() => waiting.gridPanel.transform.childCount == 2 && !ActionManager.is_request_wait, 5f));
+
+            // The round begins against Ingrid; two taps and the reply to them.
+            replies.Answer("api/tourney.json", "pvp/tourney/api/fight.json");
+            ActionManager.RequestAdd(() => ActionManager.Request<HeroTournament_Request>().Send());
+            Assert.True(game.RunUntilState(StateMachine.GameState.FightPvpArena));
+            PvpBattleAnimationManager fight = UIFightPvpArena.AnimationManager;
+            Assert.Equal("Ingrid", fight.labelEnemyName.text);
+            Assert.Equal("220", fight.labelEnemyHealth.text);
+            game.Screen<UIFightPvpArena>().OnAttack();
+            game.Screen<UIFightPvpArena>().OnAttack();
+            Assert.True(game.Scene.RunUntil(() => fight.labelEnemyHealth.text == "118" && fight.labelPlHealth.text == "310", 10f));
+            Assert.Contains("targetId=2101", server.First("/api/tourney/attack"));
+
+            // Ingrid falls: the round's win plays out and the reward shows; the player then waits for the next round.
+            replies.Answer("api/tourney.json", "pvp/tourney/api/round.json");
+            Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 30f));
+            replies.Answer("api/tourney.json", "pvp/tourney/api/next.json");
+            game.Scene.RunUntil(() => false, 2f);
+            UIReward_v4.inst.OnClose();
+            Assert.True(game.RunUntilState(StateMachine.GameState.HeroTournamentMain));
         }
     }
 
     [Fact]
-    public void TheSurvivalButtonOpensTheSignUpAndTheDoorLeadsIntoTheBattle()
+    public void ASurvivalFightFromTheSignUpShowsTheHitsAndHealthOfTheRepliesAndEndsInTheReward()
     {
-        using (var game = new Game("pvp"))
+        using (var replies = new RepliesCopy("pvp"))
+        using (var server = new ServerLog())
+        using (var game = new Game(replies.Folder))
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
@@ -127,11 +157,28 @@ public class PvpTests
             Assert.Equal("Heroes: 5", survival.labelCounter.text);
             Assert.True(survival.objDoorOpened.activeSelf);
 
+            // The door leads into the battle, which the server then reports as running.
             EventDelegate.Execute(survival.btnDoor.onClick);
+            replies.Answer("api/survival.json", "pvp/survival/api/battle.json");
 
             Assert.True(game.RunUntilState(StateMachine.GameState.SurvivalBattle));
             Assert.True(survival.PanelBattle.activeSelf);
-            Assert.Equal("Survivor", UIFightPvpArena.AnimationManager.labelEnemyName.text);
+            PvpBattleAnimationManager fight = UIFightPvpArena.AnimationManager;
+            Assert.True(game.Scene.RunUntil(() => fight.labelEnemyName.text == "Solveig", 5f));
+            Assert.Equal("300", fight.labelEnemyHealth.text);
+
+            // Two taps and the reply to them.
+            game.Screen<UIFightPvpArena>().OnAttack();
+            game.Screen<UIFightPvpArena>().OnAttack();
+            Assert.True(game.Scene.RunUntil(() => fight.labelEnemyHealth.text == "144" && fight.labelPlHealth.text == "305", 10f));
+            Assert.Contains("targetId=3003", server.First("/api/survival/attack"));
+
+            // The last one standing: the win plays out, the reward shows, closing it returns to survival.
+            replies.Answer("api/survival.json", "pvp/survival/api/reward.json");
+            Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 30f));
+            game.Scene.RunUntil(() => false, 2f);
+            UIReward_v4.inst.OnClose();
+            Assert.True(game.RunUntilState(StateMachine.GameState.Survival));
         }
     }
 
