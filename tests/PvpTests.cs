@@ -71,22 +71,18 @@ public class PvpTests
             Assert.Equal("120", fight.labelPlStrength.text);
             Assert.Equal("95", fight.labelPlDefense.text);
 
-            // Two taps, each shown at once as an estimate (120 * 120 / (120 + 80) = 72).
-            game.Screen<UIFightPvpArena>().OnAttack();
-            game.Screen<UIFightPvpArena>().OnAttack();
-            Assert.Equal("176", fight.labelEnemyHealth.text);
-
-            // The next poll carries the taps; its reply's enemy health and the enemy's hit are shown.
-            Assert.True(game.Scene.RunUntil(() => fight.labelEnemyHealth.text == "150" && fight.labelPlHealth.text == "275", 10f));
-            Assert.Contains("GET /api/pvp/fight", server.First("/api/pvp/fight"));
+            // Two taps, each shown at once as an estimate (120 * 120 / (120 + 80) = 72); the next poll
+            // carries them, and its reply's enemy health and the enemy's hit are shown.
+            TwoTapsAndTheReply(game, "176", "150", "275");
+            Assert.Contains("target_id=2002", server.First("/api/pvp/fight"));
 
             // The fight's result: the win plays out, the reward shows, closing it returns to the lobby.
             replies.Answer("api/pvp.json", "pvp/coliseum/api/pvp.json");
-            Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 30f));
-            game.Scene.RunUntil(() => false, 2f);
-            UIReward_v4.inst.OnClose();
-            Assert.True(game.RunUntilState(StateMachine.GameState.PvPLobby));
+            CloseTheReward(game, StateMachine.GameState.PvPLobby);
             Assert.Equal("Your rating: 1365", lobby.L_rating.text);
+            // That reply has no quest (pvp_task): the quest's parts hide, the lobby stays.
+            Assert.True(lobby.Obj_finished_label.gameObject.activeSelf);
+            Assert.True(lobby.gameObject.activeInHierarchy);
         }
     }
 
@@ -126,18 +122,14 @@ public class PvpTests
             PvpBattleAnimationManager fight = UIFightPvpArena.AnimationManager;
             Assert.Equal("Ingrid", fight.labelEnemyName.text);
             Assert.Equal("220", fight.labelEnemyHealth.text);
-            game.Screen<UIFightPvpArena>().OnAttack();
-            game.Screen<UIFightPvpArena>().OnAttack();
-            Assert.True(game.Scene.RunUntil(() => fight.labelEnemyHealth.text == "118" && fight.labelPlHealth.text == "310", 10f));
+            TwoTapsAndTheReply(game, "84", "118", "310");
             Assert.Contains("targetId=2101", server.First("/api/tourney/attack"));
 
             // Ingrid falls: the round's win plays out and the reward shows; the player then waits for the next round.
             replies.Answer("api/tourney.json", "pvp/tourney/api/round.json");
             Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 30f));
             replies.Answer("api/tourney.json", "pvp/tourney/api/next.json");
-            game.Scene.RunUntil(() => false, 2f);
-            UIReward_v4.inst.OnClose();
-            Assert.True(game.RunUntilState(StateMachine.GameState.HeroTournamentMain));
+            CloseTheReward(game, StateMachine.GameState.HeroTournamentMain);
         }
     }
 
@@ -167,25 +159,21 @@ public class PvpTests
             Assert.True(game.Scene.RunUntil(() => fight.labelEnemyName.text == "Solveig", 5f));
             Assert.Equal("300", fight.labelEnemyHealth.text);
 
-            // Two taps and the reply to them.
-            game.Screen<UIFightPvpArena>().OnAttack();
-            game.Screen<UIFightPvpArena>().OnAttack();
-            Assert.True(game.Scene.RunUntil(() => fight.labelEnemyHealth.text == "144" && fight.labelPlHealth.text == "305", 10f));
+            TwoTapsAndTheReply(game, "164", "144", "305");
             Assert.Contains("targetId=3003", server.First("/api/survival/attack"));
 
             // The last one standing: the win plays out, the reward shows, closing it returns to survival.
             replies.Answer("api/survival.json", "pvp/survival/api/reward.json");
-            Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 30f));
-            game.Scene.RunUntil(() => false, 2f);
-            UIReward_v4.inst.OnClose();
-            Assert.True(game.RunUntilState(StateMachine.GameState.Survival));
+            CloseTheReward(game, StateMachine.GameState.Survival);
         }
     }
 
     [Fact]
-    public void TheArmyWarButtonOpensTheSignUpAndTheDoorSignsThePlayerIn()
+    public void AnArmyWarBattleFromTheSignUpShowsTheHitsAndHealthOfTheRepliesAndEndsInTheReward()
     {
-        using (var game = new Game("pvp"))
+        using (var replies = new RepliesCopy("pvp"))
+        using (var server = new ServerLog())
+        using (var game = new Game(replies.Folder))
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
@@ -200,6 +188,21 @@ public class PvpTests
 
             Assert.True(game.Scene.RunUntil(() => army.labelCounter.text == "Heroes: 4", 5f));
             Assert.Equal(StateMachine.GameState.ArmyWar, game.Scene.CurrentState);
+
+            // The war begins: the screen's next poll leads into the battle against Bjorn, with each army's count.
+            replies.Answer("api/army.json", "pvp/army/api/battle.json");
+            Assert.True(game.RunUntilState(StateMachine.GameState.ArmyWarBattle));
+            PvpBattleAnimationManager fight = UIFightPvpArena.AnimationManager;
+            Assert.Equal("Bjorn", fight.labelEnemyName.text);
+            Assert.Equal("280", fight.labelEnemyHealth.text);
+            Assert.Equal("1", army.labelsHeroCounters[1].text);
+
+            TwoTapsAndTheReply(game, "140", "131", "320");
+            Assert.Contains("targetId=4004", server.First("/api/army/attack"));
+
+            // The other armies fall: the win plays out, the reward shows, closing it leaves the army war screen.
+            replies.Answer("api/army.json", "pvp/army/api/reward.json");
+            CloseTheReward(game, StateMachine.GameState.ArmyWar);
         }
     }
 
@@ -261,5 +264,27 @@ public class PvpTests
             menu.OnSurvival();
             Assert.True(game.RunUntilState(StateMachine.GameState.Survival));
         }
+    }
+
+    /// <summary>
+    /// Two taps on the arena's attack, shown at once as the estimate; then the reply to them: the
+    /// enemy's health and the player's (after the enemy's hit) that it sends.
+    /// </summary>
+    static void TwoTapsAndTheReply(Game game, string estimate, string enemyHealth, string playerHealth)
+    {
+        PvpBattleAnimationManager fight = UIFightPvpArena.AnimationManager;
+        game.Screen<UIFightPvpArena>().OnAttack();
+        game.Screen<UIFightPvpArena>().OnAttack();
+        Assert.Equal(estimate, fight.labelEnemyHealth.text);
+        Assert.True(game.Scene.RunUntil(() => fight.labelEnemyHealth.text == enemyHealth && fight.labelPlHealth.text == playerHealth, 10f));
+    }
+
+    /// <summary>Waits for the reward, closes it as the player does and checks the screen it returns to.</summary>
+    static void CloseTheReward(Game game, StateMachine.GameState back)
+    {
+        Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 30f));
+        game.Scene.RunUntil(() => false, 2f);
+        UIReward_v4.inst.OnClose();
+        Assert.True(game.RunUntilState(back));
     }
 }
