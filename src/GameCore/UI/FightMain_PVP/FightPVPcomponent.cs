@@ -156,6 +156,7 @@ namespace GameCore.UI.FightMain_PVP
 				change.targetInfo = target;
 				UIFightPvpArena.LogManager.listLogs.Add(change);
 			}
+			// A reply on the same enemy brings its real health (in every mode, taps or not).
 			else
 				UIFightPvpArena.AnimationManager.SetRealEnemyHealth(data.enemy_health);
 			enemy = target;
