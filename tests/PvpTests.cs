@@ -159,7 +159,8 @@ public class PvpTests
             Assert.True(game.Scene.RunUntil(() => fight.labelEnemyName.text == "Solveig", 5f));
             Assert.Equal("300", fight.labelEnemyHealth.text);
 
-            TwoTapsAndTheReply(game, "164", "144", "305");
+            // Another fighter's hit on Solveig in the reply comes off after the reply's health is shown.
+            TwoTapsAndTheReply(game, "164", "124", "305");
             Assert.Contains("targetId=3003", server.First("/api/survival/attack"));
 
             // The last one standing: the win plays out, the reward shows, closing it returns to survival.

@@ -986,7 +986,8 @@ namespace GameCore.UI.FightMain_PVP
 
 		public void SetRealEnemyHealth(int health_left)
 		{
-			SetCurrentEnemyDamage(currentEnemyHealth - health_left);
+			// The hits still queued or flying come off after it, so the shown health keeps them on top.
+			SetCurrentEnemyDamage(GetEnemyHp() - health_left);
 		}
 
 
