@@ -156,10 +156,10 @@ namespace GameCore.UI.FightMain_PVP
 				change.targetInfo = target;
 				UIFightPvpArena.LogManager.listLogs.Add(change);
 			}
-			enemy = target;
-
-			if (data.isSyncronus)
+			// A reply on the same enemy brings its real health (in every mode, taps or not).
+			else
 				UIFightPvpArena.AnimationManager.SetRealEnemyHealth(data.enemy_health);
+			enemy = target;
 
 			if (data.isWinLog || data.isLoseLog)
 			{
