@@ -23,9 +23,10 @@ public class FightTests
     }
 
     [Fact]
-    public void TheLairButtonOpensTheBossFightAndTheWinningBlowGivesTheReward()
+    public void TheLairButtonOpensTheBossFightAndTheWinningBlowGivesTheRewardOnceThenTheMainMenu()
     {
         using (var game = new Game("fight"))
+        using (var server = new ServerLog())
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
@@ -44,10 +45,12 @@ public class FightTests
             Assert.Equal("Victory", reward.title_label.text);
             Assert.Equal(new[] { "+3", "+450", "+60", "Troll Axe" }, Lines(reward));
 
-            // The boss's rebound after the victory keeps asking for the reward (a fault of UIFight,
-            // reported); the queue is static, so those requests are dropped here, not run in the
-            // next test.
-            ActionManager.UnActualizeRequests();
+            // The boss's rebound asks for the reward once; closing it goes back to the main menu.
+            game.Scene.RunUntil(() => false, 4f);
+            Assert.Equal(1, server.Count("/api/lair/getreward"));
+            reward.OnClose();
+            Assert.False(UIReward_v4.isRewardActive);
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
         }
     }
 
@@ -183,8 +186,7 @@ public class FightTests
     }
 
     // The reward window's close: a tap in its first moments is ignored; closing a lair reward shows
-    // the trophy that came with it, and closing the trophy goes back to the main menu. (The fight
-    // is lost so that its reward is asked for once; see the victory's rebound in UIFight.)
+    // the trophy that came with it, and closing the trophy goes back to the main menu.
     [Fact]
     public void ALairRewardIgnoresAnEarlyCloseAndIsFollowedByItsTrophyThenTheMainMenu()
     {

@@ -1555,13 +1555,13 @@ namespace GameCore.UI.Fight
 				tp_boss.animationCurve = GameCore.Common.ActionManager.Instance.GetComponent<Animations.AnimationCurvesCollection>().wave;
 				// The rebound moves by -0.75 times the first offset, to -26.25 on x. By the time
 				// this runs, delay has been reset to 0, so GetReward is invoked 0.3 + 0 + 0.1 =
-				// 0.4 s later.
+				// 0.4 s later. The callback is one-shot, so the rebound's own end does not replay it.
 				EventDelegate.Add(tp_boss.onFinished, () =>
 				{
 					tp_boss.to = -0.75f * tp_boss.to;
 					Data.GeneralPrefs.PlayTweenAnimationFromStart(tp_boss, true);
 					Invoke(nameof(GetReward), 0.3f + tp_boss.delay + tp_boss.duration);
-				});
+				}, true);
 				Data.GeneralPrefs.PlayTweenAnimations(new UITweener[] { tp_boss });
 				// Reset after playing so that later reads of delay, including the rebound
 				// callback, see 0.
