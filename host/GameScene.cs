@@ -377,10 +377,18 @@ namespace Host
                 sounds.listDeath.Add(Resources.Load<AudioClip>("boss_death"));
             }
 
-            // Arena: the player's bar and stats, each inside its panel.
+            // Arena: the player's bar and stats, each inside its panel; the loot's row (a drop that
+            // moves with the parallax), a prefab outside the loot's children, which ClearLoot destroys.
             UIArena2 arena = Screen<UIArena2>(pool);
             foreach (Component part in new Component[] { arena.progressHpPlayer, arena.paramPlayerDef, arena.paramPlayerHealth, arena.paramPlayerStr })
                 InHolder(part.gameObject);
+            var lootRow = new GameObject("LootRow");
+            lootRow.SetActive(false);
+            lootRow.AddComponent<UILootItem>();
+            lootRow.AddComponent<FENNOVO_parallax_object>();
+            Engine.FillPlaceholders(lootRow);
+            UnityEngine.Object.DestroyImmediate(arena.lootAnimator.loot_prefab);
+            arena.lootAnimator.loot_prefab = lootRow;
 
             // Quests: the list in its scroll view.
             InHolder(Screen<UIQuestLog>(pool).List);

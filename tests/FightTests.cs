@@ -54,8 +54,9 @@ public class FightTests
         }
     }
 
+    // The first opponent drops an item: it falls as loot, then the second opponent comes.
     [Fact]
-    public void TheArenaButtonOpensTheArenaFightWhoseWinGivesTheRewardAndTheBackButtonLeavesIt()
+    public void TheArenaButtonOpensTheArenaFightsWhoseWinsGiveTheLootAndRewardAndTheBackButtonLeavesIt()
     {
         using (var game = new Game("fight"))
         {
@@ -67,15 +68,21 @@ public class FightTests
             UIArena2 arena = game.Screen<UIArena2>();
             Assert.Equal("Rival", arena.paramTargetName.text);
             Assert.Equal("200", arena.paramTargetHealth.text);
-            Assert.Equal("1", arena.labelCounter.text);
+            Assert.Equal("2", arena.labelCounter.text);
 
             Assert.True(game.Scene.RunUntil(() => arena.isCanAttack, 5f));
             arena.OnAttackBtn();
 
-            Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 5f));
+            Assert.True(game.Scene.RunUntil(() => arena.lootAnimator.GetComponentsInChildren<UILootItem>().Length == 1, 5f));
+            Assert.True(game.Scene.RunUntil(() => arena.isCanAttack, 10f));
+            Assert.Equal("Brute", arena.paramTargetName.text);
+            Assert.Equal("150", arena.paramTargetHealth.text);
+            arena.OnAttackBtn();
+
+            Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 10f));
             UIReward_v4 reward = game.Screen<UIReward_v4>();
             Assert.Equal("Victory", reward.title_label.text);
-            Assert.Equal(new[] { "+120", "+15", "Victory: 1" }, Lines(reward));
+            Assert.Equal(new[] { "+200", "+25", "Rival's Shield", "Victory: 2" }, Lines(reward));
 
             game.Scene.RunUntil(() => false, 1f);
             reward.OnClose();
