@@ -42,6 +42,7 @@ using GameCore.UI.ShopMain;
 using GameCore.UI.Social;
 using GameCore.UI.Tickets;
 using GameCore.UI.Tooltip;
+using GameCore.UI.Travel;
 using I2.Loc;
 using UnityEngine;
 
@@ -389,6 +390,15 @@ namespace Host
             Engine.FillPlaceholders(lootRow);
             UnityEngine.Object.DestroyImmediate(arena.lootAnimator.loot_prefab);
             arena.lootAnimator.loot_prefab = lootRow;
+
+            // Travel: the wait panel's time-left row (hidden until a journey waits), which lays out
+            // "time left" and the time.
+            UITravelDirection travel = Screen<UITravelDirection>(pool);
+            GameObject waitRow = Child(travel.WaitPanel, "time_left", typeof(FENNOVO_WidgetPositioner));
+            waitRow.SetActive(false);
+            travel.L_wait.transform.SetParent(waitRow.transform);
+            waitRow.GetComponent<FENNOVO_WidgetPositioner>().labelPrev = travel.L_wait;
+            Engine.FillPlaceholders(waitRow);
 
             // Quests: the list in its scroll view.
             InHolder(Screen<UIQuestLog>(pool).List);

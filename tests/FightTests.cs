@@ -91,15 +91,28 @@ public class FightTests
         }
     }
 
+    // The hero is on a journey: its time left shows until the cooldown ends (real seconds), then
+    // the journey's fight comes.
     [Fact]
-    public void TheTravelButtonResumesTheJourneysFightWhoseEndGivesTheRewardAndTheNextCaves()
+    public void TheTravelButtonShowsTheJourneysTimeLeftThenItsFightWhoseEndGivesTheRewardAndTheNextCaves()
     {
-        using (var game = new Game("fight"))
+        using (var replies = new RepliesCopy("fight"))
+        using (var server = new ServerLog())
+        using (var game = new Game(replies.Folder))
         {
+            replies.Answer("api/travel.json", "fight/journey/api/travel.json");
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
             game.Screen<UIBackground>().OnTravel();
 
+            Assert.True(game.RunUntilState(StateMachine.GameState.TravelProgress));
+            UITravelDirection caves = game.Screen<UITravelDirection>();
+            Assert.True(caves.WaitPanel.activeSelf);
+            Assert.Matches(@"^\[8B2B1F\]00:0[12]$", caves.L_wait.transform.parent.GetComponent<FENNOVO_WidgetPositioner>().labelPost.text);
+            replies.Answer("api/travel.json", "fight/api/travel.json");
+
+            game.Scene.RunRealTime(5f, () => game.Scene.CurrentState == StateMachine.GameState.TravelFight);
+            Assert.Equal(2, server.Count("GET /api/travel query"));
             Assert.True(game.RunUntilState(StateMachine.GameState.TravelFight));
             UIFightTravel fight = game.Screen<UIFightTravel>();
             Assert.Equal("90 / 40 / 500", fight.enemy_stats.text);
@@ -111,7 +124,6 @@ public class FightTests
             Assert.Equal(new[] { "+700", "+25" }, Lines(reward));
             // The caves for the next journey: the player (strength 120) can enter the first two;
             // the third needs more strength, and the fourth is blocked behind it.
-            UITravelDirection caves = game.Screen<UITravelDirection>();
             Assert.True(caves.Obj_directions[0].transform.Find("0").gameObject.activeSelf);
             Assert.True(caves.Obj_directions[1].transform.Find("1").gameObject.activeSelf);
             Assert.True(caves.Obj_directions[2].transform.Find("lock").gameObject.activeSelf);
