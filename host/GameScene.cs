@@ -211,10 +211,10 @@ namespace Host
             // Gold shop: the pack tiles.
             Screen<UIGold>(pool).item_list = new UIGold_Item[2];
 
-            // Maze: the map's floor, item and trap sprites.
+            // Maze: the map's floor, item (by item number, up to 9) and trap sprites.
             UIMaze_Map maze = Screen<UIMaze_Map>(pool);
             maze.sprMap = new UI2DSprite[6];
-            maze.sprItems = new UI2DSprite[9];
+            maze.sprItems = new UI2DSprite[10];
             maze.sprTraps = new UI2DSprite[3];
 
             // Clan: the main screen's smiles, the stats' icons, a building's level icons, the bonus
@@ -415,8 +415,11 @@ namespace Host
             UnityEngine.Object.DestroyImmediate(dailyRow.mainDailyQuestUI.gameObject);
             dailyRow.mainDailyQuestUI = daily;
 
-            // Maze: the map's key indicator inside the resource bar.
-            InHolder(Screen<UIMaze_Map>(pool).mapKeyTs.gameObject);
+            // Maze: the map's key indicator inside the resource bar; its gold label inside the frame
+            // that the map shows and hides (ShowGoldRes).
+            UIMaze_Map mazeMap = Screen<UIMaze_Map>(pool);
+            InHolder(mazeMap.mapKeyTs.gameObject);
+            InHolder(mazeMap.labelGold.gameObject);
         }
 
         /// <summary>

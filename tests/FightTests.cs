@@ -182,7 +182,7 @@ public class FightTests
     }
 
     [Fact]
-    public void TheMazeButtonOpensTheMazeDoorWhichLeadsToTheMap()
+    public void TheMazeButtonOpensTheMazeDoorWhichLeadsToTheMapWithItsRooms()
     {
         using (var game = new Game("fight"))
         {
@@ -201,6 +201,8 @@ public class FightTests
             UIMaze_Map map = game.Screen<UIMaze_Map>();
             Assert.Equal("4", map.labelKeys.text);
             Assert.Equal("300", map.labelHealth.text);
+            // The room beside the start holds item 9.
+            Assert.Contains(map.GetComponentsInChildren<UI2DSprite>(), sprite => sprite.name == "item" && sprite.sprite2D == map.sprItems[9].sprite2D);
         }
     }
 
