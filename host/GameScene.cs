@@ -43,6 +43,7 @@ using GameCore.UI.ShopMain;
 using GameCore.UI.Social;
 using GameCore.UI.Tickets;
 using GameCore.UI.Tooltip;
+using GameCore.UI.Travel;
 using I2.Loc;
 using UnityEngine;
 
@@ -214,10 +215,10 @@ namespace Host
             // Gold shop: the pack tiles.
             Screen<UIGold>(pool).item_list = new UIGold_Item[2];
 
-            // Maze: the map's floor, item and trap sprites.
+            // Maze: the map's floor, item (by item number, up to 9) and trap sprites.
             UIMaze_Map maze = Screen<UIMaze_Map>(pool);
             maze.sprMap = new UI2DSprite[6];
-            maze.sprItems = new UI2DSprite[9];
+            maze.sprItems = new UI2DSprite[10];
             maze.sprTraps = new UI2DSprite[3];
 
             // Clan: the main screen's smiles, the stats' icons, a building's level icons, the bonus
@@ -427,10 +428,27 @@ namespace Host
                 sounds.listDeath.Add(Resources.Load<AudioClip>("boss_death"));
             }
 
-            // Arena: the player's bar and stats, each inside its panel.
+            // Arena: the player's bar and stats, each inside its panel; the loot's row (a drop that
+            // moves with the parallax), a prefab outside the loot's children, which ClearLoot destroys.
             UIArena2 arena = Screen<UIArena2>(pool);
             foreach (Component part in new Component[] { arena.progressHpPlayer, arena.paramPlayerDef, arena.paramPlayerHealth, arena.paramPlayerStr })
                 InHolder(part.gameObject);
+            var lootRow = new GameObject("LootRow");
+            lootRow.SetActive(false);
+            lootRow.AddComponent<UILootItem>();
+            lootRow.AddComponent<FENNOVO_parallax_object>();
+            Engine.FillPlaceholders(lootRow);
+            UnityEngine.Object.DestroyImmediate(arena.lootAnimator.loot_prefab);
+            arena.lootAnimator.loot_prefab = lootRow;
+
+            // Travel: the wait panel's time-left row (hidden until a journey waits), which lays out
+            // "time left" and the time.
+            UITravelDirection travel = Screen<UITravelDirection>(pool);
+            GameObject waitRow = Child(travel.WaitPanel, "time_left", typeof(FENNOVO_WidgetPositioner));
+            waitRow.SetActive(false);
+            travel.L_wait.transform.SetParent(waitRow.transform);
+            waitRow.GetComponent<FENNOVO_WidgetPositioner>().labelPrev = travel.L_wait;
+            Engine.FillPlaceholders(waitRow);
 
             // Quests: the list in its scroll view.
             InHolder(Screen<UIQuestLog>(pool).List);
@@ -444,8 +462,11 @@ namespace Host
                 daily.xNumbers.Add(Resources.Load<Sprite>("x" + i));
             InHolder(daily.list);
 
-            // Maze: the map's key indicator inside the resource bar.
-            InHolder(Screen<UIMaze_Map>(pool).mapKeyTs.gameObject);
+            // Maze: the map's key indicator inside the resource bar; its gold label inside the frame
+            // that the map shows and hides (ShowGoldRes).
+            UIMaze_Map mazeMap = Screen<UIMaze_Map>(pool);
+            InHolder(mazeMap.mapKeyTs.gameObject);
+            InHolder(mazeMap.labelGold.gameObject);
         }
 
         /// <summary>

@@ -23,9 +23,10 @@ public class FightTests
     }
 
     [Fact]
-    public void TheLairButtonOpensTheBossFightAndTheWinningBlowGivesTheReward()
+    public void TheLairButtonOpensTheBossFightAndTheWinningBlowGivesTheRewardOnceThenTheMainMenu()
     {
         using (var game = new Game("fight"))
+        using (var server = new ServerLog())
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
@@ -44,15 +45,18 @@ public class FightTests
             Assert.Equal("Victory", reward.title_label.text);
             Assert.Equal(new[] { "+3", "+450", "+60", "Troll Axe" }, Lines(reward));
 
-            // The boss's rebound after the victory keeps asking for the reward (a fault of UIFight,
-            // reported); the queue is static, so those requests are dropped here, not run in the
-            // next test.
-            ActionManager.UnActualizeRequests();
+            // The boss's rebound asks for the reward once; closing it goes back to the main menu.
+            game.Scene.RunUntil(() => false, 4f);
+            Assert.Equal(1, server.Count("/api/lair/getreward"));
+            reward.OnClose();
+            Assert.False(UIReward_v4.isRewardActive);
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
         }
     }
 
+    // The first opponent drops an item: it falls as loot, then the second opponent comes.
     [Fact]
-    public void TheArenaButtonOpensTheArenaFightWhoseWinGivesTheRewardAndTheBackButtonLeavesIt()
+    public void TheArenaButtonOpensTheArenaFightsWhoseWinsGiveTheLootAndRewardAndTheBackButtonLeavesIt()
     {
         using (var game = new Game("fight"))
         {
@@ -64,15 +68,21 @@ public class FightTests
             UIArena2 arena = game.Screen<UIArena2>();
             Assert.Equal("Rival", arena.paramTargetName.text);
             Assert.Equal("200", arena.paramTargetHealth.text);
-            Assert.Equal("1", arena.labelCounter.text);
+            Assert.Equal("2", arena.labelCounter.text);
 
             Assert.True(game.Scene.RunUntil(() => arena.isCanAttack, 5f));
             arena.OnAttackBtn();
 
-            Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 5f));
+            Assert.True(game.Scene.RunUntil(() => arena.lootAnimator.GetComponentsInChildren<UILootItem>().Length == 1, 5f));
+            Assert.True(game.Scene.RunUntil(() => arena.isCanAttack, 10f));
+            Assert.Equal("Brute", arena.paramTargetName.text);
+            Assert.Equal("150", arena.paramTargetHealth.text);
+            arena.OnAttackBtn();
+
+            Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 10f));
             UIReward_v4 reward = game.Screen<UIReward_v4>();
             Assert.Equal("Victory", reward.title_label.text);
-            Assert.Equal(new[] { "+120", "+15", "Victory: 1" }, Lines(reward));
+            Assert.Equal(new[] { "+200", "+25", "Rival's Shield", "Victory: 2" }, Lines(reward));
 
             game.Scene.RunUntil(() => false, 1f);
             reward.OnClose();
@@ -81,15 +91,28 @@ public class FightTests
         }
     }
 
+    // The hero is on a journey: its time left shows until the cooldown ends (real seconds), then
+    // the journey's fight comes.
     [Fact]
-    public void TheTravelButtonResumesTheJourneysFightWhoseEndGivesTheRewardAndTheNextCaves()
+    public void TheTravelButtonShowsTheJourneysTimeLeftThenItsFightWhoseEndGivesTheRewardAndTheNextCaves()
     {
-        using (var game = new Game("fight"))
+        using (var replies = new RepliesCopy("fight"))
+        using (var server = new ServerLog())
+        using (var game = new Game(replies.Folder))
         {
+            replies.Answer("api/travel.json", "fight/journey/api/travel.json");
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
 
             game.Screen<UIBackground>().OnTravel();
 
+            Assert.True(game.RunUntilState(StateMachine.GameState.TravelProgress));
+            UITravelDirection caves = game.Screen<UITravelDirection>();
+            Assert.True(caves.WaitPanel.activeSelf);
+            Assert.Matches(@"^\[8B2B1F\]00:0[12]$", caves.L_wait.transform.parent.GetComponent<FENNOVO_WidgetPositioner>().labelPost.text);
+            replies.Answer("api/travel.json", "fight/api/travel.json");
+
+            game.Scene.RunRealTime(5f, () => game.Scene.CurrentState == StateMachine.GameState.TravelFight);
+            Assert.Equal(2, server.Count("GET /api/travel query"));
             Assert.True(game.RunUntilState(StateMachine.GameState.TravelFight));
             UIFightTravel fight = game.Screen<UIFightTravel>();
             Assert.Equal("90 / 40 / 500", fight.enemy_stats.text);
@@ -101,7 +124,6 @@ public class FightTests
             Assert.Equal(new[] { "+700", "+25" }, Lines(reward));
             // The caves for the next journey: the player (strength 120) can enter the first two;
             // the third needs more strength, and the fourth is blocked behind it.
-            UITravelDirection caves = game.Screen<UITravelDirection>();
             Assert.True(caves.Obj_directions[0].transform.Find("0").gameObject.activeSelf);
             Assert.True(caves.Obj_directions[1].transform.Find("1").gameObject.activeSelf);
             Assert.True(caves.Obj_directions[2].transform.Find("lock").gameObject.activeSelf);
@@ -160,7 +182,7 @@ public class FightTests
     }
 
     [Fact]
-    public void TheMazeButtonOpensTheMazeDoorWhichLeadsToTheMap()
+    public void TheMazeButtonOpensTheMazeDoorWhichLeadsToTheMapWithItsRooms()
     {
         using (var game = new Game("fight"))
         {
@@ -179,12 +201,13 @@ public class FightTests
             UIMaze_Map map = game.Screen<UIMaze_Map>();
             Assert.Equal("4", map.labelKeys.text);
             Assert.Equal("300", map.labelHealth.text);
+            // The room beside the start holds item 9.
+            Assert.Contains(map.GetComponentsInChildren<UI2DSprite>(), sprite => sprite.name == "item" && sprite.sprite2D == map.sprItems[9].sprite2D);
         }
     }
 
     // The reward window's close: a tap in its first moments is ignored; closing a lair reward shows
-    // the trophy that came with it, and closing the trophy goes back to the main menu. (The fight
-    // is lost so that its reward is asked for once; see the victory's rebound in UIFight.)
+    // the trophy that came with it, and closing the trophy goes back to the main menu.
     [Fact]
     public void ALairRewardIgnoresAnEarlyCloseAndIsFollowedByItsTrophyThenTheMainMenu()
     {
