@@ -265,11 +265,7 @@ namespace Host
             item.L_item_name.transform.SetParent(Child(item.itemInfoFrame, "Title").transform);
             item.itemInfoFrame.GetComponent<FENNOVO_TableFormat>();
             profile.GetComponent<UIProfileMain_ColorSpritePrefabCollection>().JoinAnimation.AddComponent<EffectInitializer>();
-            var giftRow = new GameObject("GiftRow");
-            giftRow.SetActive(false);
-            giftRow.AddComponent<RULE_Gift>();
-            Engine.FillPlaceholders(giftRow);
-            profile.GetComponent<UIProfileMain_Gifts>().unlimitedList.prefab = giftRow;
+            profile.GetComponent<UIProfileMain_Gifts>().unlimitedList.prefab = Row("GiftRow", typeof(RULE_Gift));
 
             // Black list: the rows in a grid inside a scroll view, beside the "empty" label.
             UIBlackList blackList = Screen<UIBlackList>(pool);
@@ -304,6 +300,44 @@ namespace Host
             UIClanBuildingPanel building = Screen<UIClanBuildingPanel>(pool);
             GameObject resources = Child(building.gameObject, "resources", typeof(UIWidget));
             building.gold.transform.SetParent(Child(resources, "gold_row").transform);
+
+            // Clan main: a building button for each building (Academy ... Bank).
+            UIClanMain clan = Screen<UIClanMain>(pool);
+            var buildings = new List<UIBuildingButton>();
+            foreach (BuildingType type in Enum.GetValues(typeof(BuildingType)))
+            {
+                UIBuildingButton button = Child(clan.gameObject, type.ToString(), typeof(UIBuildingButton)).GetComponent<UIBuildingButton>();
+                button.type = type;
+                Engine.FillPlaceholders(button.gameObject);
+                buildings.Add(button);
+            }
+            typeof(UIClanMain).GetField("buildings", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(clan, buildings);
+
+            // Clan history and the players without a clan: each list's row.
+            Screen<UIClanHistory>(pool).unlimitedList.prefabElement =
+                Row("HistoryRow", typeof(UIWidget), typeof(BoxCollider), typeof(UIClanHistory_ElementUnlimited)).GetComponent<UIClanHistory_ElementUnlimited>();
+            Screen<UIClanNewMembers>(pool).unlimitedList.prefabElement = Row("NewMemberRow", typeof(UIWidget), typeof(UIClanNewMembers_Element)).GetComponent<UIClanNewMembers_Element>();
+
+            // Clan member rank (on the other player's profile): one button a rank, 1 (leader) to 8.
+            UIChangeRankDialog ranks = profile.changeRankDialog.GetComponent<UIChangeRankDialog>();
+            ranks.rankButtons = new UIButton[8];
+            Engine.FillPlaceholders(ranks.gameObject);
+
+            // Clan settings: each price label in its row's positioner.
+            UIClanSettings clanSettings = Screen<UIClanSettings>(pool);
+            foreach (UILabel price in new[] { clanSettings.changeNameCoast, clanSettings.changeGerbCoast })
+            {
+                GameObject row = Child(price.transform.parent.gameObject, price.name + "_row", typeof(FENNOVO_WidgetPositioner));
+                price.transform.SetParent(row.transform);
+                row.GetComponent<FENNOVO_WidgetPositioner>().labelPost = price;
+                Engine.FillPlaceholders(row);
+            }
+
+            // Clan dragon fight: the dragons sit in a holder that moves with each blow.
+            UIClanDragonV2 dragonFight = Screen<UIClanDragonV2>(pool);
+            GameObject dragons = Child(dragonFight.gameObject, "dragons", typeof(TweenPosition));
+            foreach (GameObject dragon in dragonFight.objDragons)
+                dragon.transform.SetParent(dragons.transform);
 
             // Clan dragon lair: the door's tween rests until the door opens; the cave shows one image a dragon.
             UIClanDragonEnter lair = Screen<UIClanDragonEnter>(pool);
@@ -399,6 +433,14 @@ namespace Host
 
             // Maze: the map's key indicator inside the resource bar.
             InHolder(Screen<UIMaze_Map>(pool).mapKeyTs.gameObject);
+        }
+
+        /// <summary>A list's row prefab: an inactive object with its parts, filled as the prefab's would be.</summary>
+        static GameObject Row(string name, params Type[] components)
+        {
+            GameObject row = Root(name, components);
+            Engine.FillPlaceholders(row);
+            return row;
         }
 
         /// <summary>

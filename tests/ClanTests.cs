@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using GameCore.Common;
 using GameCore.Data;
 using GameCore.Net;
@@ -11,6 +13,7 @@ using GameCore.UI.Common;
 using GameCore.UI.ClanDragon;
 using GameCore.UI.Fight;
 using GameCore.UI.MainMenu;
+using FENNOVO;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -27,6 +30,15 @@ public class ClanTests
             Assert.Equal("12", Label(main, "level").text);
             Assert.Equal("7", Label(main, "crystals").text);
             Assert.True(main.myClan);
+            // The buildings: built (with its level and buff), not built, under construction.
+            UIBuildingButton academy = Building(main, BuildingType.Academy);
+            Assert.True(academy.icon.gameObject.activeSelf);
+            Assert.Equal("2", academy.levelPanel.transform.GetChild(0).GetComponent<UILabel>().text);
+            Assert.Equal("\n+10%", academy.name.GetComponent<FENNOVO_Localize>().postString);
+            Assert.True(Building(main, BuildingType.WisdomArchive).iconStart.gameObject.activeSelf);
+            UIBuildingButton shop = Building(main, BuildingType.MagicShop);
+            Assert.True(shop.iconConstruct.gameObject.activeSelf);
+            Assert.Equal("1:30:00", shop.cooldown.text);
         }
     }
 
@@ -93,6 +105,13 @@ public class ClanTests
             Assert.Equal(1, newMembers.grid.transform.childCount);
             Assert.Equal("Newbie", newMembers.grid.transform.Find("001").GetComponent<UIClanNewMembers_Element>().elementName);
             Assert.True(newMembers.Button_declineAll.activeSelf);
+
+            // The players without a clan, under the applicants, each with an invite.
+            newMembers.OnShowWithoutClan();
+            Assert.True(game.Scene.RunUntil(() => newMembers.unlimitedList.elementsDict.Count == 5, 5f));
+            game.Scene.RunUntil(() => false, 1f);
+            var rows = newMembers.unlimitedList.table.GetComponentsInChildren<UIClanNewMembers_Element>();
+            Assert.Equal(new[] { "Want to join|||False", "|Newbie|310|False", "Players without a clan|||False", "|Loner|420|True", "|Drifter|150|True" }, rows.Select(r => r.separatorLabel.text + "|" + r.nameLabel.text + "|" + r.statsLabel.text + "|" + r.buttonInvite.activeSelf));
         }
     }
 
@@ -105,9 +124,9 @@ public class ClanTests
             main.OnHistory();
             Assert.True(game.RunUntilState(StateMachine.GameState.ClanHistory));
             FENNOVO_UnlimitedList_2 list = game.Scene.State.GetSceneComponent<UIClanHistory>().unlimitedList;
-            Assert.Equal(2, list.elementsDict.Count);
-            Assert.Equal("Ann", list.elementsDict[31].data["player_name"]);
-            Assert.Equal("300", list.elementsDict[32].data["data"]);
+            // Each row's text without its colour codes.
+            var rows = list.tblNew.GetComponentsInChildren<UIClanHistory_ElementUnlimited>().Select(r => Regex.Replace(r.mainlabel.text, @"\[[0-9A-F]{6}\]", ""));
+            Assert.Equal(new[] { "2020-01-02 Hero founded the clan Wolves", "2020-03-02 Hero promoted Ann to Rank 3" }, rows);
         }
     }
 
@@ -123,8 +142,10 @@ public class ClanTests
             Assert.Equal("Wolves", settings.clanName.text);
             Assert.True(settings.changeNameButton.activeSelf);
 
-            // The name typed into the rename dialog (OnChangeName, which opens it, reaches for the
-            // prefab's price row above the label, which the scene does not build).
+            settings.OnChangeName();
+            Assert.True(settings.changeNameDialog.activeSelf);
+            Assert.Equal("Rename for ", settings.changeNameCoast.transform.parent.GetComponent<FENNOVO_WidgetPositioner>().labelPrev.text);
+            Assert.Equal("Wolves", settings.clanNameInput.value);
             settings.clanNameInput.value = "Lions";
             settings.OnChangeNameButton();
             Assert.True(game.Scene.RunUntil(() => settings.clanName.text == "Lions", 5f));
@@ -141,7 +162,7 @@ public class ClanTests
         {
             var requests = Requests();
             UIClanMain main = OpenClan(game);
-            main.OnBuildingClick(Building(BuildingType.Bank));
+            main.OnBuildingClick(Building(main, BuildingType.Bank).gameObject);
             Assert.True(game.RunUntilState(StateMachine.GameState.ClanTreasury));
             UIClanTreasury treasury = game.Scene.State.GetSceneComponent<UIClanTreasury>();
             Assert.Equal("300", treasury.tween_clan_gold.GetComponent<UILabel>().text);
@@ -161,7 +182,7 @@ public class ClanTests
         using (var game = Start())
         {
             UIClanMain main = OpenClan(game);
-            main.OnBuildingClick(Building(BuildingType.Academy));
+            main.OnBuildingClick(Building(main, BuildingType.Academy).gameObject);
             Assert.True(game.RunUntilState(StateMachine.GameState.ClanBuilPanel));
             UIClanBuildingPanel panel = game.Scene.State.GetSceneComponent<UIClanBuildingPanel>();
             Assert.Equal("Academy", panel.caption.text);
@@ -351,7 +372,7 @@ public class ClanTests
         using (var game = Start())
         {
             UIClanMain main = OpenClan(game);
-            main.OnBuildingClick(Building(BuildingType.Academy));
+            main.OnBuildingClick(Building(main, BuildingType.Academy).gameObject);
             Assert.True(game.RunUntilState(StateMachine.GameState.ClanBuilPanel));
             UIClanBuildingPanel panel = game.Scene.State.GetSceneComponent<UIClanBuildingPanel>();
             UIGoldDialog dialog = game.Scene.State.GetSceneComponent<UIGoldDialog>();
@@ -384,12 +405,10 @@ public class ClanTests
         return game.Scene.State.GetSceneComponent<UIClanMain>();
     }
 
-    // A building button of the clan screen, as the scene has one for each building.
-    static GameObject Building(BuildingType type)
+    // The clan screen's button of that building.
+    static UIBuildingButton Building(UIClanMain main, BuildingType type)
     {
-        var button = new GameObject(type.ToString());
-        button.AddComponent<UIBuildingButton>().type = type;
-        return button;
+        return ((List<UIBuildingButton>)typeof(UIClanMain).GetField("buildings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(main)).Find(b => b.type == type);
     }
 
     static readonly Action<string> DefaultLog = GameScene.Log;
