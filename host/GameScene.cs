@@ -333,11 +333,13 @@ namespace Host
                 Engine.FillPlaceholders(row);
             }
 
-            // Clan dragon fight: the dragons sit in a holder that moves with each blow.
+            // Clan dragon fight: the dragons sit in a holder that moves with each blow; the dragon's
+            // stats in a frame that shakes when it is hit.
             UIClanDragonV2 dragonFight = Screen<UIClanDragonV2>(pool);
             GameObject dragons = Child(dragonFight.gameObject, "dragons", typeof(TweenPosition));
             foreach (GameObject dragon in dragonFight.objDragons)
                 dragon.transform.SetParent(dragons.transform);
+            dragonFight.enemyStats.transform.SetParent(Child(dragonFight.gameObject, "enemy_frame", typeof(ShakeAnimation)).transform);
 
             // Clan dragon lair: the door's tween rests until the door opens; the cave shows one image a dragon.
             UIClanDragonEnter lair = Screen<UIClanDragonEnter>(pool);

@@ -13,6 +13,7 @@ using GameCore.UI.Common;
 using GameCore.UI.ClanDragon;
 using GameCore.UI.Fight;
 using GameCore.UI.MainMenu;
+using GameCore.UI.ProfileMain;
 using FENNOVO;
 using Host;
 using UnityEngine;
@@ -90,6 +91,30 @@ public class ClanTests
             Assert.Equal("2/20", members.L_count.text);
             Assert.Equal(2, members.grid.transform.childCount);
             Assert.Equal("Hero\nLeader  900", members.grid.transform.Find("001").GetComponent<UILabel>().text);
+        }
+    }
+
+    [Fact]
+    public void TheLeaderGivesAMemberANewRankFromTheirProfile()
+    {
+        using (var game = Start())
+        {
+            var requests = Requests();
+            UIClanMain main = OpenClan(game);
+            main.showClanMambers();
+            Assert.True(game.RunUntilState(StateMachine.GameState.ClanMembers));
+            UIClanMembers members = game.Scene.State.GetSceneComponent<UIClanMembers>();
+            EventDelegate.Execute(members.grid.transform.Find("002").GetComponent<UIButton>().onClick);
+            Assert.True(game.RunUntilState(StateMachine.GameState.OtherProfile));
+
+            UIProfileMain.inst.OnClanRange();
+            UIChangeRankDialog dialog = UIProfileMain.ChangeRang;
+            Assert.True(dialog.gameObject.activeSelf);
+            Assert.Equal(8, dialog.rankButtons.Length);
+            EventDelegate.Execute(dialog.rankButtons[6].onClick);
+            Assert.True(game.Scene.RunUntil(() => dialog.rankButtons[0].isEnabled, 5f));
+            Assert.False(dialog.rankButtons[6].isEnabled);
+            Assert.Contains("GET /api/clan/assign_rank query={player_id=1002, rank_id=7} form={} -> 200", requests);
         }
     }
 
@@ -300,10 +325,11 @@ public class ClanTests
     }
 
     [Fact]
-    public void TheDragonTreasureOpensTheLairAndTheLeaderEntersTheFight()
+    public void TheDragonTreasureOpensTheLairAndTheLeaderFightsTheDragonToItsReward()
     {
         using (var game = Start())
         {
+            var requests = Requests();
             game.Scene.State.GetSceneComponent<UIBackground>().OnDragonTreasure();
             Assert.True(game.RunUntilState(StateMachine.GameState.ClanDragonEnter));
             UIClanDragonEnter lair = game.Scene.State.GetSceneComponent<UIClanDragonEnter>();
@@ -318,6 +344,17 @@ public class ClanTests
             Assert.Equal("Fire cave", fight.enemyStats.name_label.text);
             Assert.Equal("Hero", fight.playerStats.name_label.text);
             Assert.True(fight.btnStartBattle.gameObject.activeSelf);
+
+            // Each blow plays a step of the fight's log; the killing blow asks for the reward.
+            EventDelegate.Execute(fight.btnStartBattle.onClick);
+            Assert.True(game.Scene.RunUntil(() => fight.playerStats.health_label.text == "310", 5f));
+            Assert.Equal("500", fight.enemyStats.health_label.text);
+            Assert.Equal(0.5f, fight.enemyStats.health_bar.value);
+            EventDelegate.Execute(fight.btnAttack.onClick);
+            Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 5f));
+            Assert.Equal("0", fight.enemyStats.health_label.text);
+            Assert.Equal(1, requests.Count(r => r.StartsWith("GET /api/clanDragon/fight ")));
+            Assert.Equal(1, requests.Count(r => r.StartsWith("GET /api/clanDragon/getReward ")));
         }
     }
 
