@@ -119,6 +119,25 @@ public class ClanTests
     }
 
     [Fact]
+    public void ExpellingAMemberShowsTheMembersListAgain()
+    {
+        using (var game = Start())
+        {
+            var requests = Requests();
+            ActionManager.RequestClass_add(ActionManager.RequestTypes.OtherProfile, 1002);
+            Assert.True(game.RunUntilState(StateMachine.GameState.OtherProfile));
+
+            // The expel that the member's profile asks.
+            ActionManager.Request<ClanNewMembersRequest>().SendClanKick("1002");
+            Assert.True(game.RunUntilState(StateMachine.GameState.ClanMembers));
+            Assert.Equal(new[] { "GET /api/clan/kick query={player_id=1002} form={} -> 200", "GET /api/clan/members query={clan_id=5} form={} -> 200" },
+                requests.Where(r => r.StartsWith("GET /api/clan/")));
+            Assert.Equal(2, game.Scene.State.GetSceneComponent<UIClanMembers>().grid.transform.childCount);
+            Assert.False(ActionManager.is_request_wait);
+        }
+    }
+
+    [Fact]
     public void TheNewMembersButtonListsThePlayersAskingToJoin()
     {
         using (var game = Start())
@@ -253,10 +272,11 @@ public class ClanTests
     }
 
     [Fact]
-    public void TheBudgetRequestFillsTheBudgetScreen()
+    public void TheBudgetScreenShowsTheTreasuryAndSendsAContribution()
     {
         using (var game = Start())
         {
+            var requests = Requests();
             ActionManager.Instance.request_pool.GetRequest<ClanBudgetRequest>().SendClanBudget(5);
             Assert.True(game.RunUntilState(StateMachine.GameState.ClanBudget));
             var budget = game.Scene.State.GetSceneComponent<GameCore.UI.ClanBudget.UIClanBudget>();
@@ -265,6 +285,13 @@ public class ClanTests
             Assert.Equal("45000", budget.Label_silver.text);
             Assert.Equal("(no more than 500)", budget.Label_gold_limit.text);
             Assert.True(budget.Button_send_money.gameObject.activeSelf);
+
+            budget.Input_gold.value = "50";
+            budget.Input_silver.value = "1000";
+            EventDelegate.Execute(budget.Button_send_money.onClick);
+            Assert.True(game.Scene.RunUntil(() => requests.Contains("POST /api/clan/budget query={id=5} form={gold=50, silver=1000} -> 200"), 5f));
+            game.Scene.RunUntil(() => false, 1f);
+            Assert.Equal("0", budget.Input_gold.value);
         }
     }
 

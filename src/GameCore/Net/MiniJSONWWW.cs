@@ -74,7 +74,7 @@ namespace GameCore.Net
 		{
 			profile_id = Convert.ToInt32(player_id);
 			Debug.Log("ClanNewMembersRequesr: отправка запроса /api/clan/kick?player_id=" + player_id);
-			StartCoroutine(ProcessRequestInvite(AppplicationData.server_api + "/api/clan/kick?player_id=" + player_id, null, RequestType.MemberKick, 0));				
+			StartCoroutine(ProcessRequest(AppplicationData.server_api + "/api/clan/kick?player_id=" + player_id, null, RequestType.MemberKick, profile_id));				
 		}
 		
 		enum RequestType
@@ -320,7 +320,8 @@ namespace GameCore.Net
 				
 				else if (RT == RequestType.MemberKick)
 				{
-					
+					// The members list again, without the player.
+					ActionManager.RequestClass_add(ActionManager.RequestTypes.Clan_Members, Player.clan_id.ToString());
 				}
 				
 				if (response.ContainsKey("error"))	Debug.Log ("Ошибка при смене звания");
