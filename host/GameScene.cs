@@ -265,7 +265,11 @@ namespace Host
             item.L_item_name.transform.SetParent(Child(item.itemInfoFrame, "Title").transform);
             item.itemInfoFrame.GetComponent<FENNOVO_TableFormat>();
             profile.GetComponent<UIProfileMain_ColorSpritePrefabCollection>().JoinAnimation.AddComponent<EffectInitializer>();
-            profile.GetComponent<UIProfileMain_Gifts>().unlimitedList.prefab = Row("GiftRow", typeof(RULE_Gift));
+            var giftRow = new GameObject("GiftRow");
+            giftRow.SetActive(false);
+            giftRow.AddComponent<RULE_Gift>();
+            Engine.FillPlaceholders(giftRow);
+            profile.GetComponent<UIProfileMain_Gifts>().unlimitedList.prefab = giftRow;
 
             // Black list: the rows in a grid inside a scroll view, beside the "empty" label.
             UIBlackList blackList = Screen<UIBlackList>(pool);
