@@ -332,6 +332,46 @@ namespace Host
             GameObject resources = Child(building.gameObject, "resources", typeof(UIWidget));
             building.gold.transform.SetParent(Child(resources, "gold_row").transform);
 
+            // Clan main: a building button for each building (Academy ... Bank).
+            UIClanMain clan = Screen<UIClanMain>(pool);
+            var buildings = new List<UIBuildingButton>();
+            foreach (BuildingType type in Enum.GetValues(typeof(BuildingType)))
+            {
+                UIBuildingButton button = Child(clan.gameObject, type.ToString(), typeof(UIBuildingButton)).GetComponent<UIBuildingButton>();
+                button.type = type;
+                Engine.FillPlaceholders(button.gameObject);
+                buildings.Add(button);
+            }
+            typeof(UIClanMain).GetField("buildings", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(clan, buildings);
+
+            // Clan history and the players without a clan: each list's row.
+            Screen<UIClanHistory>(pool).unlimitedList.prefabElement =
+                Row("HistoryRow", typeof(UIWidget), typeof(BoxCollider), typeof(UIClanHistory_ElementUnlimited)).GetComponent<UIClanHistory_ElementUnlimited>();
+            Screen<UIClanNewMembers>(pool).unlimitedList.prefabElement = Row("NewMemberRow", typeof(UIWidget), typeof(UIClanNewMembers_Element)).GetComponent<UIClanNewMembers_Element>();
+
+            // Clan member rank (on the other player's profile): one button a rank, 1 (leader) to 8.
+            UIChangeRankDialog ranks = profile.changeRankDialog.GetComponent<UIChangeRankDialog>();
+            ranks.rankButtons = new UIButton[8];
+            Engine.FillPlaceholders(ranks.gameObject);
+
+            // Clan settings: each price label in its row's positioner.
+            UIClanSettings clanSettings = Screen<UIClanSettings>(pool);
+            foreach (UILabel price in new[] { clanSettings.changeNameCoast, clanSettings.changeGerbCoast })
+            {
+                GameObject row = Child(price.transform.parent.gameObject, price.name + "_row", typeof(FENNOVO_WidgetPositioner));
+                price.transform.SetParent(row.transform);
+                row.GetComponent<FENNOVO_WidgetPositioner>().labelPost = price;
+                Engine.FillPlaceholders(row);
+            }
+
+            // Clan dragon fight: the dragons sit in a holder that moves with each blow; the dragon's
+            // stats in a frame that shakes when it is hit.
+            UIClanDragonV2 dragonFight = Screen<UIClanDragonV2>(pool);
+            GameObject dragons = Child(dragonFight.gameObject, "dragons", typeof(TweenPosition));
+            foreach (GameObject dragon in dragonFight.objDragons)
+                dragon.transform.SetParent(dragons.transform);
+            dragonFight.enemyStats.transform.SetParent(Child(dragonFight.gameObject, "enemy_frame", typeof(ShakeAnimation)).transform);
+
             // Clan dragon lair: the door's tween rests until the door opens; the cave shows one image a dragon.
             UIClanDragonEnter lair = Screen<UIClanDragonEnter>(pool);
             lair.TS_door.enabled = false;
@@ -467,6 +507,14 @@ namespace Host
             UIMaze_Map mazeMap = Screen<UIMaze_Map>(pool);
             InHolder(mazeMap.mapKeyTs.gameObject);
             InHolder(mazeMap.labelGold.gameObject);
+        }
+
+        /// <summary>A list's row prefab: an inactive object with its parts, filled as the prefab's would be.</summary>
+        static GameObject Row(string name, params Type[] components)
+        {
+            GameObject row = Root(name, components);
+            Engine.FillPlaceholders(row);
+            return row;
         }
 
         /// <summary>

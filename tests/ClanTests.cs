@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using GameCore.Common;
 using GameCore.Data;
 using GameCore.Net;
@@ -11,6 +13,8 @@ using GameCore.UI.Common;
 using GameCore.UI.ClanDragon;
 using GameCore.UI.Fight;
 using GameCore.UI.MainMenu;
+using GameCore.UI.ProfileMain;
+using FENNOVO;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -27,6 +31,15 @@ public class ClanTests
             Assert.Equal("12", Label(main, "level").text);
             Assert.Equal("7", Label(main, "crystals").text);
             Assert.True(main.myClan);
+            // The buildings: built (with its level and buff), not built, under construction.
+            UIBuildingButton academy = Building(main, BuildingType.Academy);
+            Assert.True(academy.icon.gameObject.activeSelf);
+            Assert.Equal("2", academy.levelPanel.transform.GetChild(0).GetComponent<UILabel>().text);
+            Assert.Equal("\n+10%", academy.name.GetComponent<FENNOVO_Localize>().postString);
+            Assert.True(Building(main, BuildingType.WisdomArchive).iconStart.gameObject.activeSelf);
+            UIBuildingButton shop = Building(main, BuildingType.MagicShop);
+            Assert.True(shop.iconConstruct.gameObject.activeSelf);
+            Assert.Equal("1:30:00", shop.cooldown.text);
         }
     }
 
@@ -82,6 +95,49 @@ public class ClanTests
     }
 
     [Fact]
+    public void TheLeaderGivesAMemberANewRankFromTheirProfile()
+    {
+        using (var game = Start())
+        {
+            var requests = Requests();
+            UIClanMain main = OpenClan(game);
+            main.showClanMambers();
+            Assert.True(game.RunUntilState(StateMachine.GameState.ClanMembers));
+            UIClanMembers members = game.Scene.State.GetSceneComponent<UIClanMembers>();
+            EventDelegate.Execute(members.grid.transform.Find("002").GetComponent<UIButton>().onClick);
+            Assert.True(game.RunUntilState(StateMachine.GameState.OtherProfile));
+
+            UIProfileMain.inst.OnClanRange();
+            UIChangeRankDialog dialog = UIProfileMain.ChangeRang;
+            Assert.True(dialog.gameObject.activeSelf);
+            Assert.Equal(8, dialog.rankButtons.Length);
+            EventDelegate.Execute(dialog.rankButtons[6].onClick);
+            Assert.True(game.Scene.RunUntil(() => dialog.rankButtons[0].isEnabled, 5f));
+            Assert.False(dialog.rankButtons[6].isEnabled);
+            Assert.Contains("GET /api/clan/assign_rank query={player_id=1002, rank_id=7} form={} -> 200", requests);
+        }
+    }
+
+    [Fact]
+    public void ExpellingAMemberShowsTheMembersListAgain()
+    {
+        using (var game = Start())
+        {
+            var requests = Requests();
+            ActionManager.RequestClass_add(ActionManager.RequestTypes.OtherProfile, 1002);
+            Assert.True(game.RunUntilState(StateMachine.GameState.OtherProfile));
+
+            // The expel that the member's profile asks.
+            ActionManager.Request<ClanNewMembersRequest>().SendClanKick("1002");
+            Assert.True(game.RunUntilState(StateMachine.GameState.ClanMembers));
+            Assert.Equal(new[] { "GET /api/clan/kick query={player_id=1002} form={} -> 200", "GET /api/clan/members query={clan_id=5} form={} -> 200" },
+                requests.Where(r => r.StartsWith("GET /api/clan/")));
+            Assert.Equal(2, game.Scene.State.GetSceneComponent<UIClanMembers>().grid.transform.childCount);
+            Assert.False(ActionManager.is_request_wait);
+        }
+    }
+
+    [Fact]
     public void TheNewMembersButtonListsThePlayersAskingToJoin()
     {
         using (var game = Start())
@@ -93,6 +149,13 @@ public class ClanTests
             Assert.Equal(1, newMembers.grid.transform.childCount);
             Assert.Equal("Newbie", newMembers.grid.transform.Find("001").GetComponent<UIClanNewMembers_Element>().elementName);
             Assert.True(newMembers.Button_declineAll.activeSelf);
+
+            // The players without a clan, under the applicants, each with an invite.
+            newMembers.OnShowWithoutClan();
+            Assert.True(game.Scene.RunUntil(() => newMembers.unlimitedList.elementsDict.Count == 5, 5f));
+            game.Scene.RunUntil(() => false, 1f);
+            var rows = newMembers.unlimitedList.table.GetComponentsInChildren<UIClanNewMembers_Element>();
+            Assert.Equal(new[] { "Want to join|||False", "|Newbie|310|False", "Players without a clan|||False", "|Loner|420|True", "|Drifter|150|True" }, rows.Select(r => r.separatorLabel.text + "|" + r.nameLabel.text + "|" + r.statsLabel.text + "|" + r.buttonInvite.activeSelf));
         }
     }
 
@@ -105,9 +168,9 @@ public class ClanTests
             main.OnHistory();
             Assert.True(game.RunUntilState(StateMachine.GameState.ClanHistory));
             FENNOVO_UnlimitedList_2 list = game.Scene.State.GetSceneComponent<UIClanHistory>().unlimitedList;
-            Assert.Equal(2, list.elementsDict.Count);
-            Assert.Equal("Ann", list.elementsDict[31].data["player_name"]);
-            Assert.Equal("300", list.elementsDict[32].data["data"]);
+            // Each row's text without its colour codes.
+            var rows = list.tblNew.GetComponentsInChildren<UIClanHistory_ElementUnlimited>().Select(r => Regex.Replace(r.mainlabel.text, @"\[[0-9A-F]{6}\]", ""));
+            Assert.Equal(new[] { "2020-01-02 Hero founded the clan Wolves", "2020-03-02 Hero promoted Ann to Rank 3" }, rows);
         }
     }
 
@@ -123,8 +186,10 @@ public class ClanTests
             Assert.Equal("Wolves", settings.clanName.text);
             Assert.True(settings.changeNameButton.activeSelf);
 
-            // The name typed into the rename dialog (OnChangeName, which opens it, reaches for the
-            // prefab's price row above the label, which the scene does not build).
+            settings.OnChangeName();
+            Assert.True(settings.changeNameDialog.activeSelf);
+            Assert.Equal("Rename for ", settings.changeNameCoast.transform.parent.GetComponent<FENNOVO_WidgetPositioner>().labelPrev.text);
+            Assert.Equal("Wolves", settings.clanNameInput.value);
             settings.clanNameInput.value = "Lions";
             settings.OnChangeNameButton();
             Assert.True(game.Scene.RunUntil(() => settings.clanName.text == "Lions", 5f));
@@ -141,7 +206,7 @@ public class ClanTests
         {
             var requests = Requests();
             UIClanMain main = OpenClan(game);
-            main.OnBuildingClick(Building(BuildingType.Bank));
+            main.OnBuildingClick(Building(main, BuildingType.Bank).gameObject);
             Assert.True(game.RunUntilState(StateMachine.GameState.ClanTreasury));
             UIClanTreasury treasury = game.Scene.State.GetSceneComponent<UIClanTreasury>();
             Assert.Equal("300", treasury.tween_clan_gold.GetComponent<UILabel>().text);
@@ -161,7 +226,7 @@ public class ClanTests
         using (var game = Start())
         {
             UIClanMain main = OpenClan(game);
-            main.OnBuildingClick(Building(BuildingType.Academy));
+            main.OnBuildingClick(Building(main, BuildingType.Academy).gameObject);
             Assert.True(game.RunUntilState(StateMachine.GameState.ClanBuilPanel));
             UIClanBuildingPanel panel = game.Scene.State.GetSceneComponent<UIClanBuildingPanel>();
             Assert.Equal("Academy", panel.caption.text);
@@ -207,10 +272,11 @@ public class ClanTests
     }
 
     [Fact]
-    public void TheBudgetRequestFillsTheBudgetScreen()
+    public void TheBudgetScreenShowsTheTreasuryAndSendsAContribution()
     {
         using (var game = Start())
         {
+            var requests = Requests();
             ActionManager.Instance.request_pool.GetRequest<ClanBudgetRequest>().SendClanBudget(5);
             Assert.True(game.RunUntilState(StateMachine.GameState.ClanBudget));
             var budget = game.Scene.State.GetSceneComponent<GameCore.UI.ClanBudget.UIClanBudget>();
@@ -219,6 +285,13 @@ public class ClanTests
             Assert.Equal("45000", budget.Label_silver.text);
             Assert.Equal("(no more than 500)", budget.Label_gold_limit.text);
             Assert.True(budget.Button_send_money.gameObject.activeSelf);
+
+            budget.Input_gold.value = "50";
+            budget.Input_silver.value = "1000";
+            EventDelegate.Execute(budget.Button_send_money.onClick);
+            Assert.True(game.Scene.RunUntil(() => requests.Contains("POST /api/clan/budget query={id=5} form={gold=50, silver=1000} -> 200"), 5f));
+            game.Scene.RunUntil(() => false, 1f);
+            Assert.Equal("0", budget.Input_gold.value);
         }
     }
 
@@ -279,10 +352,11 @@ public class ClanTests
     }
 
     [Fact]
-    public void TheDragonTreasureOpensTheLairAndTheLeaderEntersTheFight()
+    public void TheDragonTreasureOpensTheLairAndTheLeaderFightsTheDragonToItsReward()
     {
         using (var game = Start())
         {
+            var requests = Requests();
             game.Scene.State.GetSceneComponent<UIBackground>().OnDragonTreasure();
             Assert.True(game.RunUntilState(StateMachine.GameState.ClanDragonEnter));
             UIClanDragonEnter lair = game.Scene.State.GetSceneComponent<UIClanDragonEnter>();
@@ -297,6 +371,17 @@ public class ClanTests
             Assert.Equal("Fire cave", fight.enemyStats.name_label.text);
             Assert.Equal("Hero", fight.playerStats.name_label.text);
             Assert.True(fight.btnStartBattle.gameObject.activeSelf);
+
+            // Each blow plays a step of the fight's log; the killing blow asks for the reward.
+            EventDelegate.Execute(fight.btnStartBattle.onClick);
+            Assert.True(game.Scene.RunUntil(() => fight.playerStats.health_label.text == "310", 5f));
+            Assert.Equal("500", fight.enemyStats.health_label.text);
+            Assert.Equal(0.5f, fight.enemyStats.health_bar.value);
+            EventDelegate.Execute(fight.btnAttack.onClick);
+            Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 5f));
+            Assert.Equal("0", fight.enemyStats.health_label.text);
+            Assert.Equal(1, requests.Count(r => r.StartsWith("GET /api/clanDragon/fight ")));
+            Assert.Equal(1, requests.Count(r => r.StartsWith("GET /api/clanDragon/getReward ")));
         }
     }
 
@@ -351,7 +436,7 @@ public class ClanTests
         using (var game = Start())
         {
             UIClanMain main = OpenClan(game);
-            main.OnBuildingClick(Building(BuildingType.Academy));
+            main.OnBuildingClick(Building(main, BuildingType.Academy).gameObject);
             Assert.True(game.RunUntilState(StateMachine.GameState.ClanBuilPanel));
             UIClanBuildingPanel panel = game.Scene.State.GetSceneComponent<UIClanBuildingPanel>();
             UIGoldDialog dialog = game.Scene.State.GetSceneComponent<UIGoldDialog>();
@@ -384,12 +469,10 @@ public class ClanTests
         return game.Scene.State.GetSceneComponent<UIClanMain>();
     }
 
-    // A building button of the clan screen, as the scene has one for each building.
-    static GameObject Building(BuildingType type)
+    // The clan screen's button of that building.
+    static UIBuildingButton Building(UIClanMain main, BuildingType type)
     {
-        var button = new GameObject(type.ToString());
-        button.AddComponent<UIBuildingButton>().type = type;
-        return button;
+        return ((List<UIBuildingButton>)typeof(UIClanMain).GetField("buildings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(main)).Find(b => b.type == type);
     }
 
     static readonly Action<string> DefaultLog = GameScene.Log;
