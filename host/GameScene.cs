@@ -31,6 +31,7 @@ using GameCore.UI.Forum;
 using GameCore.UI.Gold;
 using GameCore.UI.HeroTournament;
 using GameCore.UI.Loading;
+using GameCore.UI.Login;
 using GameCore.UI.Mail_main;
 using GameCore.UI.MainMenu;
 using GameCore.UI.Maniken;
@@ -111,6 +112,9 @@ namespace Host
         public static GameScene Load()
         {
             var scene = new GameScene();
+            // The first scene by its name: in BuildThisScene the bundle loader starts the game, not StateMachine.
+            Application.LoadLevel("BuildThisScene");
+            Engine.Frame();
 
             GameObject audio = Root("AudioManager", typeof(AudioManager));
             GameObject notUnloaded = Root("scenes_not_unload");
@@ -145,6 +149,34 @@ namespace Host
             Child(main, "PaymentProgressDialog", typeof(PaymentProgressDialog));
             // The player's avatars (full and mini), which StateMachine keeps.
             GameObject avatars = Root("Maniken", typeof(TestUnloadTextures));
+            // The bundle loader ("_TEMP_assets_downloader") with the loading cover's parts that it looks
+            // up by name. Its lists name each screen's scene: from Resources at the start and kept (the
+            // main menu's first, with its background sprite), or a bundle from server_bundles (settings, gold).
+            GameObject downloader = Root("_TEMP_assets_downloader", typeof(_TEMP_BundleSpriteLoader));
+            GameObject startLoading = Child(loading, "Lock_StartLoading");
+            Child(startLoading, "wait_animation");
+            GameObject progress = Child(startLoading, "Progress");
+            Child(progress, "FG", typeof(UI2DSprite));
+            Child(progress, "FG2", typeof(UI2DSprite));
+            Child(progress, "Label", typeof(UILabel));
+            Child(loading, "Lock2");
+            Child(Screen<UILogin>(pool.transform).gameObject, "MemoryWarning");
+            _TEMP_BundleSpriteLoader loader = downloader.GetComponent<_TEMP_BundleSpriteLoader>();
+            loader.L_scene.Add("uimainmenu");
+            loader.L_spr.Add(Child(Screen<UIMainMenu>(pool.transform).gameObject, "Background", typeof(UI2DSprite)).GetComponent<UI2DSprite>());
+            loader.L_sprite_path.Add("assets/ui/main/bg.png");
+            loader.L_sprite_subsprite.Add("bg");
+            loader.L_sprite_low.Add(false);
+            foreach (Type screen in ScreenTypes())
+            {
+                string name = screen.Name.ToLower();
+                bool bundle = screen == typeof(UISettingsPanel) || screen == typeof(UIGold);
+                loader.L_different_scenes.Add(name);
+                loader.L_different_num.Add(screen == typeof(UIMainMenu) ? 0 : loader.L_scene.Count);
+                loader.L_different_ltype.Add(bundle ? "B" : "R");
+                if (!bundle)
+                    loader.L_main.Insert(screen == typeof(UIMainMenu) ? 0 : loader.L_main.Count, name);
+            }
 
             StateMachine state = main.GetComponent<StateMachine>();
             main.GetComponent<ActionManager>().UI_root = uiRoot;
@@ -154,7 +186,7 @@ namespace Host
             state.TUT_Mnaiken = avatars.GetComponent<TestUnloadTextures>();
             SizeArrays(main, pool.transform);
 
-            GameObject[] roots = { audio, notUnloaded, uiRoot, main, avatars };
+            GameObject[] roots = { audio, notUnloaded, uiRoot, main, avatars, downloader };
             foreach (GameObject root in roots)
                 Engine.FillPlaceholders(root);
             WireScene(uiRoot, pool.transform);

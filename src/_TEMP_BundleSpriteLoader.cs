@@ -534,7 +534,9 @@ public class _TEMP_BundleSpriteLoader : MonoBehaviour {
 
                 if (www2.error != null) {
                     Log.Write("WWW download had an error:" + Str_bundle_path + "   ERROR:" + www2.error);
-                    throw new Exception("WWW download had an error:" + Str_bundle_path + "   ERROR:" + www2.error);
+                    // The scene leaves the loading list, so that the next LoadScene tries it again.
+                    L_loading_scenes.Remove(Scene_name);
+                    yield break;
                 }
 
                 Log.Write("Начинаем асинхронную загрузку всех ассетов");

@@ -58,14 +58,16 @@ public class EngineJobsTests
         using (var server = new ServerLog())
         using (var game = new Game("engine"))
         {
-            _TEMP_BundleSpriteLoader loader = AddBundleLoader(game);
+            _TEMP_BundleSpriteLoader loader = StateMachine.TBSL;
             UI2DSprite background = loader.L_spr[0];
 
-            // The main menu's scene comes from Resources at the start, with its sprite, and stays.
+            // The main menu's scene comes from Resources at the start, with its sprite, and stays;
+            // the build's version shows what the loader reads.
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
             GameObject menu = game.Scene.State.GetScene("UIMainMenu");
             Assert.Equal("bg", background.sprite2D.name);
             Assert.False(menu.GetComponent<FENNOVO_destroy_on_deactivation>().Delete_on_disable);
+            Assert.Equal("V. 1", game.Scene.State.L_build_version.text);
 
             // The settings screen's scene is a bundle from the bundle server: the screen opens
             // once it is there, and the loading cover goes.
@@ -86,7 +88,7 @@ public class EngineJobsTests
     }
 
     [Fact]
-    public void AMissingBundleShowsTheConnectionErrorUntilARetryGetsIt()
+    public void AMissingBundleShowsTheConnectionErrorAndTheScreenOpensOnceARetryGetsIt()
     {
         using (var server = new ServerLog())
         using (var replies = new RepliesCopy("engine"))
@@ -94,7 +96,6 @@ public class EngineJobsTests
         {
             string bundle = "bundles/Android/Scenes/1/uisettingspanel.unity3d.json";
             string kept = replies.Remove(bundle);
-            AddBundleLoader(game);
 
             // The bundles are fetched in the background from the start: the main menu opens, and
             // the connection error shows while the missing one is asked for again and again.
@@ -104,13 +105,23 @@ public class EngineJobsTests
             Assert.True(server.Count("/uisettingspanel.unity3d query={} form={} -> 404") >= 2);
             Assert.True(UILoadingConnectionError.isErrorShown);
 
-            // Once the server has it, the next try gets it, the error goes, and the screen opens
+            // The settings button meanwhile: the scene's download fails, the screen stays shut and
+            // the scene is no longer loading.
+            UISettingsPanel settings = game.Scene.State.GetSceneComponent<UISettingsPanel>();
+            game.Scene.State.GetSceneComponent<UIMainMenu>().ShowHideSettingsPanel();
+            game.Scene.RunUntil(() => false, 1f);
+            Assert.False(settings.gameObject.activeSelf);
+            Assert.DoesNotContain("uisettingspanel", StateMachine.TBSL.L_loading_scenes);
+
+            // Once the server has it, the next try gets it and the error goes. The next tap (its
+            // request waits in the queue until the first one's time is up, 20 s) opens the screen
             // from the cache.
             File.WriteAllText(Path.Combine(replies.Folder, bundle), kept);
             Assert.True(game.Scene.RunUntil(() => !UILoadingConnectionError.isErrorShown, 3f));
             Assert.Equal(1, server.Count("/uisettingspanel.unity3d query={} form={} -> 200"));
-            OpenSettings(game).Hide();
-            game.Scene.RunUntil(() => false, 0.5f);
+            game.Scene.State.GetSceneComponent<UIMainMenu>().ShowHideSettingsPanel();
+            game.Scene.RunRealTime(30f, () => settings.gameObject.activeSelf);
+            Assert.True(settings.gameObject.activeSelf);
             Assert.Equal(1, server.Count("/uisettingspanel.unity3d query={} form={} -> 200"));
         }
     }
@@ -264,58 +275,14 @@ public class EngineJobsTests
             .Single(s => s != AudioManager.Inst.bgAudioSource && s.clip != null && s.clip.name == clip);
     }
 
-    /// <summary>
-    /// The bundle loader as the first scene has it ("_TEMP_assets_downloader"), with the prefab parts
-    /// that it looks up by name: the main menu's scene from Resources with one sprite (L_main), the
-    /// settings screen's scene a bundle. Added before the first frame.
-    /// </summary>
-    static _TEMP_BundleSpriteLoader AddBundleLoader(Game game)
-    {
-        Transform loading = UILoading.inst.transform;
-        GameObject startLoading = Child(loading, "Lock_StartLoading");
-        Child(startLoading.transform, "wait_animation");
-        GameObject progress = Child(startLoading.transform, "Progress");
-        Child(progress.transform, "FG", typeof(UI2DSprite));
-        Child(progress.transform, "FG2", typeof(UI2DSprite));
-        Child(progress.transform, "Label", typeof(UILabel));
-        Child(loading, "Lock2");
-        Child(game.Scene.State.GetScene("UILogin").transform, "MemoryWarning");
-        UI2DSprite background = Child(game.Scene.State.GetScene("UIMainMenu").transform, "Background", typeof(UI2DSprite)).GetComponent<UI2DSprite>();
-
-        var go = new GameObject("_TEMP_assets_downloader");
-        go.SetActive(false);
-        _TEMP_BundleSpriteLoader loader = go.AddComponent<_TEMP_BundleSpriteLoader>();
-        loader.L_main.Add("uimainmenu");
-        loader.L_different_scenes.AddRange(new[] { "uimainmenu", "uisettingspanel" });
-        loader.L_different_num.AddRange(new[] { 0, 1 });
-        loader.L_different_ltype.AddRange(new[] { "R", "B" });
-        loader.L_scene.Add("uimainmenu");
-        loader.L_spr.Add(background);
-        loader.L_sprite_path.Add("assets/ui/main/bg.png");
-        loader.L_sprite_subsprite.Add("bg");
-        loader.L_sprite_low.Add(false);
-        Engine.FillPlaceholders(go);
-        go.SetActive(true);
-        return loader;
-    }
-
-    static GameObject Child(Transform parent, string name, params Type[] components)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent);
-        foreach (Type type in components)
-            go.AddComponent(type);
-        return go;
-    }
-
     /// <summary>A developer's test script put on a scene object, wired first, then woken.</summary>
     static T AddScript<T>(Action<T> wire = null) where T : MonoBehaviour
     {
         var go = new GameObject(typeof(T).Name);
         go.SetActive(false);
         T script = go.AddComponent<T>();
-        Engine.FillPlaceholders(go);
         wire?.Invoke(script);
+        Engine.FillPlaceholders(go);
         go.SetActive(true);
         return script;
     }

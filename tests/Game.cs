@@ -35,7 +35,7 @@ public sealed class Game : IDisposable
 
     /// <summary>
     /// The game's statics that outlive the engine's reset, as a fresh start of the program has them:
-    /// no pooled sound sources or loaded bosses (their objects are gone), no session,
+    /// no pooled sound sources, loaded bosses or scene bundles (their objects are gone), no session,
     /// a saved player, no resend of the main menu on closing the connection error.
     /// </summary>
     static void ResetStatics()
@@ -43,6 +43,7 @@ public sealed class Game : IDisposable
         Clear<AudioManager>("sound_list");
         Clear<FENNOVO_boss_pool>("Dict_boss");
         Clear<FENNOVO_boss_pool>("L_boss_id");
+        Clear<_TEMP_BundleSpriteLoader>("Dict_asssets");
         Player.phpsessid = null;
         Player.is_saved_player = true;
         UILoadingConnectionError.isResendMainIfEmpty = false;
