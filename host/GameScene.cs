@@ -337,6 +337,9 @@ namespace Host
             GameObject resources = Child(building.gameObject, "resources", typeof(UIWidget));
             building.gold.transform.SetParent(Child(resources, "gold_row").transform);
 
+            // Clan advert: the leader's avatar on the message image (its mannequins get their gender below).
+            Screen<UIClanAdvert>(pool).MessageImage.GetComponent<UIManikenMasterNGUI>();
+
             // Clan dragon lair: the door's tween rests until the door opens; the cave shows one image a dragon.
             UIClanDragonEnter lair = Screen<UIClanDragonEnter>(pool);
             lair.TS_door.enabled = false;
