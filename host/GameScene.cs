@@ -13,6 +13,7 @@ using com.playGenesis.VkUnityPlugin;
 using EvnoNor;
 using GameCore;
 using GameCore.Common;
+using GameCore.Data;
 using GameCore.Tools.FENNOVO;
 using GameCore.Tools.Memory;
 using GameCore.UI;
@@ -404,10 +405,11 @@ namespace Host
             fight.boss_info.fight = fight;
             fight.objMazeMg.transform.SetParent(Child(fight.gameObject, "maze").transform);
 
-            // The lair bosses that come from Resources (ids 1 to 4): each prefab's hit and death sounds.
-            for (int id = 1; id <= 4; id++)
+            // The lair bosses, from Resources (ids 1 to 4) or from bundles by name: each prefab's hit and death sounds.
+            for (int id = 1; id <= Player.get_lair_id_max; id++)
             {
-                UIFight_BossSounds sounds = Resources.Load<GameObject>("Bosses/boss_00" + id).GetComponent<UIFight_BossSounds>();
+                string boss = id <= 4 ? "Bosses/boss_00" + id : string.Format("boss_{0:000}", id);
+                UIFight_BossSounds sounds = Resources.Load<GameObject>(boss).GetComponent<UIFight_BossSounds>();
                 sounds.listHit.Add(Resources.Load<AudioClip>("boss_hit"));
                 sounds.listDeath.Add(Resources.Load<AudioClip>("boss_death"));
             }

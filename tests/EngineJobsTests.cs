@@ -7,8 +7,10 @@ using GameCore.Common;
 using GameCore.Data;
 using GameCore.Net;
 using GameCore.Test;
+using GameCore.Tools.Memory;
 using GameCore.Tests;
 using GameCore.UI;
+using GameCore.UI.Fight;
 using GameCore.UI.Loading;
 using GameCore.UI.Login;
 using GameCore.UI.MainMenu;
@@ -123,6 +125,34 @@ public class EngineJobsTests
             game.Scene.RunRealTime(30f, () => settings.gameObject.activeSelf);
             Assert.True(settings.gameObject.activeSelf);
             Assert.Equal(1, server.Count("/uisettingspanel.unity3d query={} form={} -> 200"));
+        }
+    }
+
+    [Fact]
+    public void ALairBossPastFourComesFromItsBundleAndTheFightReachesItsResult()
+    {
+        using (var server = new ServerLog())
+        using (var game = new Game("engine/boss"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            game.Scene.State.GetSceneComponent<UIBackground>().OnLair();
+            Assert.True(game.RunUntilState(StateMachine.GameState.Fight));
+
+            // Boss 5 is a bundle from the boss server (version.txt first): the fight shows it.
+            UIFight fight = game.Scene.State.GetSceneComponent<UIFight>();
+            Assert.True(game.Scene.RunUntil(() => FENNOVO_boss_pool.GetBossByID(5) != null, 5f));
+            Transform boss = FENNOVO_boss_pool.GetBossByID(5);
+            Assert.Equal("boss_005", boss.name);
+            Assert.Same(fight.BossAnchor, boss.parent);
+            Assert.Equal("Stone Golem", fight.enemy_stats.name_label.text);
+            Assert.Equal(1, server.Count("GET /bundles/Android/Bosses/1/version.txt query={} form={} -> 200"));
+            Assert.Equal(1, server.Count("GET /bundles/Android/Bosses/1/boss_005.prefab.unity query={} form={} -> 200"));
+
+            // The blow: the fight is lost and its reward shows.
+            fight.PunchButton();
+            Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 10f));
+            UIReward_v4 reward = game.Scene.State.GetSceneComponent<UIReward_v4>();
+            Assert.Equal("Defeat", reward.title_label.text);
         }
     }
 

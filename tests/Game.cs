@@ -36,7 +36,8 @@ public sealed class Game : IDisposable
     /// <summary>
     /// The game's statics that outlive the engine's reset, as a fresh start of the program has them:
     /// no pooled sound sources, loaded bosses or scene bundles (their objects are gone), no session,
-    /// a saved player, no resend of the main menu on closing the connection error.
+    /// no player's id or lair yet (the main menu's reply brings them), a saved player, no resend of the
+    /// main menu on closing the connection error.
     /// </summary>
     static void ResetStatics()
     {
@@ -45,6 +46,8 @@ public sealed class Game : IDisposable
         Clear<FENNOVO_boss_pool>("L_boss_id");
         Clear<_TEMP_BundleSpriteLoader>("Dict_asssets");
         Player.phpsessid = null;
+        Player.player_id = 0;
+        Player.lair_id = 0;
         Player.is_saved_player = true;
         UILoadingConnectionError.isResendMainIfEmpty = false;
     }

@@ -1,7 +1,8 @@
 // Stand-in for Unity's asset bundles (engine not rebuilt): AssetBundle, AssetBundleRequest and Caching.
 // Bundles hold nothing real: they list no asset names, and each asset asked for by name is a blank
-// placeholder of the type asked for. Caching keeps the bundles downloaded through
-// WWW.LoadFromCacheOrDownload in memory, by URL and version.
+// placeholder of the type asked for, the one that Resources has for that name (so that a prefab's parts
+// wired there are the bundle's too); all of a bundle's assets are one, named as its file. Caching keeps
+// the bundles downloaded through WWW.LoadFromCacheOrDownload in memory, by URL and version.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,7 +25,7 @@ namespace UnityEngine
 
         public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
 
-        public Object LoadAsset(string name, Type type) => Engine.Blank(type, name);
+        public Object LoadAsset(string name, Type type) => Resources.Load(name, type);
 
         public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
 
@@ -32,7 +33,9 @@ namespace UnityEngine
 
         public Object[] LoadAssetWithSubAssets(string name, Type type) => new[] { LoadAsset(name, type) };
 
-        public T[] LoadAllAssets<T>() where T : Object => new T[0];
+        // "…/boss_005.prefab.unity" holds boss_005; asked for as any Object, it is a prefab.
+        public T[] LoadAllAssets<T>() where T : Object =>
+            new[] { (T)LoadAsset(Path.GetFileName(name).Split('.')[0], typeof(T) == typeof(Object) ? typeof(GameObject) : typeof(T)) };
 
         public AssetBundleRequest LoadAssetAsync(string name) => LoadAssetAsync(name, typeof(Object));
 
