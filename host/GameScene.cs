@@ -150,6 +150,9 @@ namespace Host
             Child(main, "PaymentProgressDialog", typeof(PaymentProgressDialog));
             // The player's avatars (full and mini), which StateMachine keeps.
             GameObject avatars = Root("Maniken", typeof(TestUnloadTextures));
+            // The avatars that ManikenLink lends (the fights' enemy), and the loader of their bundles.
+            GameObject manikenHost = Root("ManikenHost", typeof(ManikenHost));
+            GameObject memory = Root("MemoryManager", typeof(MemoryManager));
             // The bundle loader ("_TEMP_assets_downloader") with the loading cover's parts that it looks
             // up by name. Its lists name each screen's scene: from Resources at the start and kept (the
             // main menu's first, with its background sprite), or a bundle from server_bundles (settings, gold).
@@ -187,7 +190,7 @@ namespace Host
             state.TUT_Mnaiken = avatars.GetComponent<TestUnloadTextures>();
             SizeArrays(main, pool.transform);
 
-            GameObject[] roots = { audio, notUnloaded, uiRoot, main, avatars, downloader };
+            GameObject[] roots = { audio, notUnloaded, uiRoot, main, avatars, manikenHost, memory, downloader };
             foreach (GameObject root in roots)
                 Engine.FillPlaceholders(root);
             WireScene(uiRoot, pool.transform);

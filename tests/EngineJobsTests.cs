@@ -179,6 +179,31 @@ public class EngineJobsTests
     }
 
     [Fact]
+    public void TheFightDressesTheEnemysAvatarFromItsBundleOnTheAssetServer()
+    {
+        using (var server = new ServerLog())
+        using (var game = new Game("engine"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            // The PvP fight's enter, as the lobby's button queues it.
+            ActionManager.Request<PvPFight>().SendEnter();
+            Assert.True(game.RunUntilState(StateMachine.GameState.Fight));
+            UIFight fight = game.Scene.State.GetSceneComponent<UIFight>();
+
+            // The end of the fight's win animation (an animation event, which Unity calls by name)
+            // brings the enemy: a man in set 98, his armour from the asset server's bundle.
+            typeof(UIFight).GetMethod("OnWinAnimationEnd", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(fight, null);
+            UIManikenNGUI man = fight.enemy_maniken.maniken.maniken_man;
+            Assert.True(game.Scene.RunUntil(() => man.helm_armor.sprite2D != null, 5f));
+            Assert.True(man.gameObject.activeSelf);
+            Assert.Equal("assets/textures/maneken/man/98_helm.png", man.helm_armor.sprite2D.name);
+            Assert.Equal("assets/textures/maneken/man/100_chest.png", man.chest_armor.sprite2D.name);
+            Assert.Same(fight.enemy_maniken.transform, fight.enemy_maniken.maniken.transform.parent);
+            Assert.Equal(1, server.Count("GET /assets/Maneken/Android/armors.unity query={} form={} -> 200"));
+        }
+    }
+
+    [Fact]
     public void TheAvatarSwapTestDressesTheFullAndMiniAvatarOnEachAttack()
     {
         using (var game = new Game("engine"))

@@ -1,7 +1,7 @@
 // Stand-in for Unity's asset bundles (engine not rebuilt): AssetBundle, AssetBundleRequest and Caching.
 // Bundles hold nothing real: they list no asset names, and each asset asked for by name is a blank
-// placeholder of the type asked for, the one that Resources has for that name (so that a prefab's parts
-// wired there are the bundle's too); all of a bundle's assets are one, named as its file. Caching keeps
+// placeholder of the type asked for. All of a bundle's assets are one, named as its file: the blank that
+// Resources has for that name (so that a prefab's parts wired there are the bundle's too). Caching keeps
 // the bundles downloaded through WWW.LoadFromCacheOrDownload in memory, by URL and version.
 using System;
 using System.Collections.Generic;
@@ -25,7 +25,7 @@ namespace UnityEngine
 
         public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
 
-        public Object LoadAsset(string name, Type type) => Resources.Load(name, type);
+        public Object LoadAsset(string name, Type type) => Engine.Blank(type, name);
 
         public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
 
@@ -35,7 +35,7 @@ namespace UnityEngine
 
         // "…/boss_005.prefab.unity" holds boss_005; asked for as any Object, it is a prefab.
         public T[] LoadAllAssets<T>() where T : Object =>
-            new[] { (T)LoadAsset(Path.GetFileName(name).Split('.')[0], typeof(T) == typeof(Object) ? typeof(GameObject) : typeof(T)) };
+            new[] { (T)Resources.Load(Path.GetFileName(name).Split('.')[0], typeof(T) == typeof(Object) ? typeof(GameObject) : typeof(T)) };
 
         public AssetBundleRequest LoadAssetAsync(string name) => LoadAssetAsync(name, typeof(Object));
 

@@ -15,6 +15,7 @@ namespace GameCore.Data
     {
         public static string server_api;
         public static string server_bundles;
+        public static string server_assets;
         public static string server_images;
         public static string server_data;
         public static string otherGamesLink;
@@ -53,6 +54,7 @@ namespace GameCore.Data
 
             server_api = Read(data, "server_api", origin);
             server_bundles = Read(data, "server_bundles", origin);
+            server_assets = Read(data, "server_assets", origin);
             server_images = Read(data, "server_images", origin);
             server_data = Read(data, "server_data", origin);
             otherGamesLink = Read(data, "otherGamesLink", origin);

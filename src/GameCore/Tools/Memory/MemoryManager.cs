@@ -131,7 +131,7 @@ namespace GameCore.Tools.Memory
 
         IEnumerator LoadBundleProcess(string bundle_name, int bundle_version)
         {
-            string url = "https://client.game.example/assets" + bundle_name;
+            string url = GameCore.Data.AppplicationData.server_assets + bundle_name;
             var www = WWW.LoadFromCacheOrDownload(url, bundle_version);
             if(!www.isDone)
                 yield return www;
@@ -257,7 +257,7 @@ namespace GameCore.Tools.Memory
             }
             if (bundle == null)
             {
-                string url = "https://client.game.example/assets" + bundle_name;
+                string url = GameCore.Data.AppplicationData.server_assets + bundle_name;
                 var www = WWW.LoadFromCacheOrDownload(url, bundle_version);
                 if (!www.isDone)
                     yield return www;
@@ -598,7 +598,7 @@ namespace GameCore.Tools.Memory
             }
             else
             {
-                string url = "https://client.game.example/assets" + bundle_name;
+                string url = GameCore.Data.AppplicationData.server_assets + bundle_name;
                 var www = WWW.LoadFromCacheOrDownload(url, bundle_version);
                 if(!www.isDone)
                     yield return www;
