@@ -138,7 +138,7 @@ public class EngineJobsTests
             game.Scene.State.GetSceneComponent<UIBackground>().OnLair();
             Assert.True(game.RunUntilState(StateMachine.GameState.Fight));
 
-            // Boss 5 is a bundle from the boss server (version.txt first): the fight shows it.
+            // Boss 5 is a bundle from the boss server, with its version.txt: the fight shows it.
             UIFight fight = game.Scene.State.GetSceneComponent<UIFight>();
             Assert.True(game.Scene.RunUntil(() => FENNOVO_boss_pool.GetBossByID(5) != null, 5f));
             Transform boss = FENNOVO_boss_pool.GetBossByID(5);
