@@ -13,6 +13,7 @@ using com.playGenesis.VkUnityPlugin;
 using EvnoNor;
 using GameCore;
 using GameCore.Common;
+using GameCore.Data;
 using GameCore.Tools.FENNOVO;
 using GameCore.Tools.Memory;
 using GameCore.UI;
@@ -32,6 +33,7 @@ using GameCore.UI.Gold;
 using GameCore.UI.GoldBySilver;
 using GameCore.UI.HeroTournament;
 using GameCore.UI.Loading;
+using GameCore.UI.Login;
 using GameCore.UI.Mail_main;
 using GameCore.UI.MainMenu;
 using GameCore.UI.Maniken;
@@ -113,6 +115,9 @@ namespace Host
         public static GameScene Load()
         {
             var scene = new GameScene();
+            // The first scene by its name: in BuildThisScene the bundle loader starts the game, not StateMachine.
+            Application.LoadLevel("BuildThisScene");
+            Engine.Frame();
 
             GameObject audio = Root("AudioManager", typeof(AudioManager));
             GameObject notUnloaded = Root("scenes_not_unload");
@@ -150,6 +155,37 @@ namespace Host
             Child(main, "PaymentProgressDialog", typeof(PaymentProgressDialog));
             // The player's avatars (full and mini), which StateMachine keeps.
             GameObject avatars = Root("Maniken", typeof(TestUnloadTextures));
+            // The avatars that ManikenLink lends (the fights' enemy), and the loader of their bundles.
+            GameObject manikenHost = Root("ManikenHost", typeof(ManikenHost));
+            GameObject memory = Root("MemoryManager", typeof(MemoryManager));
+            // The bundle loader ("_TEMP_assets_downloader") with the loading cover's parts that it looks
+            // up by name. Its lists name each screen's scene: from Resources at the start and kept (the
+            // main menu's first, with its background sprite), or a bundle from server_bundles (settings, gold).
+            GameObject downloader = Root("_TEMP_assets_downloader", typeof(_TEMP_BundleSpriteLoader));
+            GameObject startLoading = Child(loading, "Lock_StartLoading");
+            Child(startLoading, "wait_animation");
+            GameObject progress = Child(startLoading, "Progress");
+            Child(progress, "FG", typeof(UI2DSprite));
+            Child(progress, "FG2", typeof(UI2DSprite));
+            Child(progress, "Label", typeof(UILabel));
+            Child(loading, "Lock2");
+            Child(Screen<UILogin>(pool.transform).gameObject, "MemoryWarning");
+            _TEMP_BundleSpriteLoader loader = downloader.GetComponent<_TEMP_BundleSpriteLoader>();
+            loader.L_scene.Add("uimainmenu");
+            loader.L_spr.Add(Child(Screen<UIMainMenu>(pool.transform).gameObject, "Background", typeof(UI2DSprite)).GetComponent<UI2DSprite>());
+            loader.L_sprite_path.Add("assets/ui/main/bg.png");
+            loader.L_sprite_subsprite.Add("bg");
+            loader.L_sprite_low.Add(false);
+            foreach (Type screen in ScreenTypes())
+            {
+                string name = screen.Name.ToLower();
+                bool bundle = screen == typeof(UISettingsPanel) || screen == typeof(UIGold);
+                loader.L_different_scenes.Add(name);
+                loader.L_different_num.Add(screen == typeof(UIMainMenu) ? 0 : loader.L_scene.Count);
+                loader.L_different_ltype.Add(bundle ? "B" : "R");
+                if (!bundle)
+                    loader.L_main.Insert(screen == typeof(UIMainMenu) ? 0 : loader.L_main.Count, name);
+            }
 
             StateMachine state = main.GetComponent<StateMachine>();
             main.GetComponent<ActionManager>().UI_root = uiRoot;
@@ -159,7 +195,7 @@ namespace Host
             state.TUT_Mnaiken = avatars.GetComponent<TestUnloadTextures>();
             SizeArrays(main, pool.transform);
 
-            GameObject[] roots = { audio, notUnloaded, uiRoot, main, avatars };
+            GameObject[] roots = { audio, notUnloaded, uiRoot, main, avatars, manikenHost, memory, downloader };
             foreach (GameObject root in roots)
                 Engine.FillPlaceholders(root);
             WireScene(uiRoot, pool.transform);
@@ -372,6 +408,9 @@ namespace Host
                 dragon.transform.SetParent(dragons.transform);
             dragonFight.enemyStats.transform.SetParent(Child(dragonFight.gameObject, "enemy_frame", typeof(ShakeAnimation)).transform);
 
+            // Clan advert: the leader's avatar on the message image (its mannequins get their gender below).
+            Screen<UIClanAdvert>(pool).MessageImage.GetComponent<UIManikenMasterNGUI>();
+
             // Clan dragon lair: the door's tween rests until the door opens; the cave shows one image a dragon.
             UIClanDragonEnter lair = Screen<UIClanDragonEnter>(pool);
             lair.TS_door.enabled = false;
@@ -460,10 +499,11 @@ namespace Host
             UIFight fight = Screen<UIFight>(pool);
             fight.objMazeMg.transform.SetParent(Child(fight.gameObject, "maze").transform);
 
-            // The lair bosses that come from Resources (ids 1 to 4): each prefab's hit and death sounds.
-            for (int id = 1; id <= 4; id++)
+            // The lair bosses, from Resources (ids 1 to 4) or from bundles by name: each prefab's hit and death sounds.
+            for (int id = 1; id <= Player.get_lair_id_max; id++)
             {
-                UIFight_BossSounds sounds = Resources.Load<GameObject>("Bosses/boss_00" + id).GetComponent<UIFight_BossSounds>();
+                string boss = id <= 4 ? "Bosses/boss_00" + id : string.Format("boss_{0:000}", id);
+                UIFight_BossSounds sounds = Resources.Load<GameObject>(boss).GetComponent<UIFight_BossSounds>();
                 sounds.listHit.Add(Resources.Load<AudioClip>("boss_hit"));
                 sounds.listDeath.Add(Resources.Load<AudioClip>("boss_death"));
             }
