@@ -8,6 +8,7 @@ using GameCore.UI.Forum;
 using GameCore.UI.MainMenu;
 using GameCore.UI.MarketRating;
 using GameCore.UI.Online;
+using GameCore.UI.ProfileMain;
 using GameCore.UI.Tickets;
 using UnityEngine;
 using Xunit;
@@ -75,6 +76,30 @@ public class CommunityTests
             Transform mine = best.Button_GoTo.transform;
             Assert.Equal("2 Hero 800", mine.Find("Label_place").GetComponent<UILabel>().text + " " + mine.Find("Label_name").GetComponent<UILabel>().text
                 + " " + mine.Find("Label_raiting").GetComponent<UILabel>().text);
+        }
+    }
+
+    [Fact]
+    public void APlayerSearchedByNameOnTheBestScreenIsTheProfileShown()
+    {
+        using (var game = new Game("community"))
+        using (var server = new ServerLog())
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            game.Screen<UIMainMenu>().OnBest();
+            Assert.True(game.RunUntilState(StateMachine.GameState.Best));
+            UIBest best = game.Screen<UIBest>();
+
+            best.Input_find_player.value = "Grim";
+            EventDelegate.Execute(best.Button_search_player.onClick);
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.OtherProfile));
+            Assert.Contains("form={name=Grim}", server.First("/api/best/searchPlayer"));
+            UIProfileMain profile = UIProfileMain.inst;
+            Assert.True(profile.gameObject.activeSelf);
+            Assert.Equal("Grim", profile.L_name.text);
+            Assert.EndsWith("Grim, level 18", UIProfileMain.CharInfoAbout.L_info_name.text);
+            Assert.Equal(new[] { "200", "450", "150" }, new[] { profile.L_str.text, profile.L_health.text, profile.L_armor.text });
         }
     }
 

@@ -37,8 +37,7 @@ namespace GameCore.Net
         }
         
         /// <summary>
-        /// Unlike the other requests here, there is no Request_number check and is_request_wait is
-        /// never cleared.
+        /// Unlike the other requests here, there is no Request_number check.
         /// </summary>
         private IEnumerator ProcessRequest(string url, WWWForm form)
         {

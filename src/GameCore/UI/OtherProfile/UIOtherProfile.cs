@@ -6,6 +6,7 @@ using GameCore.Data;
 using GameCore.Net;
 using GameCore.Tools;
 using GameCore.UI.Common;
+using GameCore.UI.ProfileMain;
 
 namespace GameCore.UI.OtherProfile
 {
@@ -153,6 +154,38 @@ namespace GameCore.UI.OtherProfile
 					}
 				}
 			}
+
+			// The OtherProfile state shows the profile screen: it shows this player. The chest
+			// badge stays the player's own; no clan or premium is a null text, as the screen expects.
+			UIProfileMain.PanelData profile = new UIProfileMain.PanelData();
+			profile.me = false;
+			profile.profile_id = data.profile_id;
+			profile.Str_avatar = data.avatar_str;
+			profile.Str_name = data.name;
+			profile.level = data.level;
+			profile.exp = data.exp;
+			profile.exp_to_level = data.exp_to_level;
+			profile.strength = data.strength;
+			profile.health = data.health;
+			profile.defense = data.defense;
+			profile.trophies_count = data.trophies_count;
+			profile.clan_name = data.clan_name.Length > 0 ? data.clan_name : null;
+			profile.clan_id = data.clan_id;
+			profile.clan_rank_id = data.clan_rank_id;
+			profile.days_in_clan = data.days_in_clan;
+			profile.clan_loyalty = data.clan_loyalty;
+			profile.can_change_clan_rank = data.can_change_clan_rank;
+			profile.isWarningLowLoaylity = data.isWarningLowLoaylity;
+			profile.isWarningNotActive = data.isWarningNotActive;
+			profile.isWarningTestPeriod = data.isWarningTestPeriod;
+			profile.training_times = data.training_times;
+			profile.skillup_times = data.skillup_times;
+			profile.gift_times = data.gifts_count;
+			profile.Str_premium = data.premium_time.Length > 0 ? data.premium_time : null;
+			profile.about = data.about;
+			profile.last_get = data.last_get;
+			profile.chest_items = Player.highlight_chest_num;
+			UIProfileMain.inst.Set(profile);
 		}
 
 		/// <summary>
