@@ -136,6 +136,7 @@ namespace GameCore.Net{
 				yield return 0;
 			JSONObject response = www.GetResponse();
 			www.Dispose();
+			ActionManager.is_request_wait = false;
 
 			// A failed request is ignored and leaves the screen and game state untouched.
 			if (response == null)

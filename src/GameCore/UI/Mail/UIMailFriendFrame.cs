@@ -1,4 +1,6 @@
 using UnityEngine;
+using GameCore.Common;
+using GameCore.Net;
 
 namespace GameCore.UI.Mail
 {
@@ -27,7 +29,8 @@ namespace GameCore.UI.Mail
 		//Удалить друга
 		public void RemoveFriend()
 		{
-
+			// The friends panel has no paging: it shows the first page.
+			ActionManager.RequestAdd(delegate() { ActionManager.Request<MailRequest>().SendMailFriendRemove(id, 1); });
 		}
 	}
 }

@@ -25,6 +25,9 @@ namespace GameCore.UI.Mail
         {
             if (!string.IsNullOrEmpty(name_input.value))
             {
+                // The reply is the friends panel's first page.
+                string name = name_input.value;
+                ActionManager.RequestAdd(delegate() { ActionManager.Request<MailRequest>().SendMailFriendAdd(1, name); });
             }
         }
     }
