@@ -359,6 +359,31 @@ public class ProfileTests
     }
 
     [Fact]
+    public void AFriendIsRemovedFromTheFriendsListAndAnotherAddedByName()
+    {
+        using (var game = new Game("profile"))
+        using (var server = new ServerLog())
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            UIMailFriendPanel friends = game.Screen<UIMailFriendPanel>();
+            ActionManager.Request<MailRequest>().SendMailFriendPanel(1);
+            Assert.True(game.RunUntilState(StateMachine.GameState.MailFriendPanel));
+
+            Friends(friends).Single(f => f.name_label.text == "Mira").RemoveFriend();
+            Assert.True(game.Scene.RunUntil(() => Friends(friends).Length == 1, 5f));
+            Assert.Contains("query={player_id=2003, page=1}", server.First("/api/post/removeFriend"));
+
+            friends.FriendAdd();
+            UIMailFriendsAdd add = game.Screen<UIMailFriendsAdd>();
+            add.name_input.value = "Tova";
+            add.Submit();
+            Assert.True(game.RunUntilState(StateMachine.GameState.MailFriendPanel));
+            Assert.Contains("form={name=Tova, page=1}", server.First("/api/post/AddFriend"));
+            Assert.Equal(new[] { "Grim", "Tova" }, Friends(friends).Select(f => f.name_label.text));
+        }
+    }
+
+    [Fact]
     public void APlayerIsPutOnTheBlackListFromTheirMessagesAndTheListShowsThem()
     {
         using (var game = new Game("profile"))
@@ -382,6 +407,34 @@ public class ProfileTests
             Assert.Equal("1", list.Page_2.GetComponent<UILabel>().text);
             Assert.False(list.Page_2.enabled);
             Assert.False(list.Page_3.gameObject.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void ABlackListRowTakesItsPlayerOffAndATypedNameIsPutOn()
+    {
+        using (var replies = new RepliesCopy("profile"))
+        using (var game = new Game(replies.Folder))
+        using (var server = new ServerLog())
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            UIBlackList list = game.Screen<UIBlackList>();
+            ActionManager.Request<BlackListRequest>().SendBlackList(1);
+            Assert.True(game.RunUntilState(StateMachine.GameState.BlackList));
+
+            // The row's name, tapped: the player is taken off.
+            BlackList_element grim = list.List.GetComponentsInChildren<BlackList_element>().Single();
+            EventDelegate.Execute(grim.transform.Find("Name").GetComponent<UIButton>().onClick);
+            Assert.True(game.Scene.RunUntil(() => list.List.GetComponentsInChildren<BlackList_element>().Length == 0, 5f));
+            Assert.Contains("query={player_id=2002}", server.First("/api/post/removeBlack"));
+
+            // A typed name, added: the list that the server returns shows them.
+            replies.Answer("api/post/addBlack.json", "profile/blacklist/addBlack.json");
+            list.NewNameLabel.GetComponent<UILabel>().text = "Tova";
+            list.Add();
+            Assert.True(game.Scene.RunUntil(() => list.List.GetComponentsInChildren<BlackList_element>().Length == 1, 5f));
+            Assert.Contains("form={name=Tova}", server.First("/api/post/addBlack"));
+            Assert.Equal("Tova", list.List.GetComponentInChildren<BlackList_element>().transform.Find("Name").GetComponent<UILabel>().text);
         }
     }
 
@@ -443,6 +496,12 @@ public class ProfileTests
     {
         game.Scene.Main.GetComponent<ActionManager>().Mail_main_show(id);
         Assert.True(game.RunUntilState(StateMachine.GameState.Mail_main));
+    }
+
+    // The friends panel's frames that show a friend.
+    static UIMailFriendFrame[] Friends(UIMailFriendPanel panel)
+    {
+        return panel.scroll_view.root.GetComponentsInChildren<UIMailFriendFrame>(true).Where(f => f.gameObject.activeSelf).ToArray();
     }
 
     static Transform RowWithName(Transform table, string name)

@@ -89,6 +89,7 @@ namespace GameCore.Net
 				ActionManager.Instance.State.GetSceneComponent<UIBlackList>().Set(data);
 				ActionManager.Instance.State.state = StateMachine.GameState.BlackList;
 			}//\\
+			ActionManager.is_request_wait = false;
 		}//\\
 	}//\\
 }//\\

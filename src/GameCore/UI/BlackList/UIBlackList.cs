@@ -1,4 +1,6 @@
+using GameCore.Common;
 using GameCore.Data;
+using GameCore.Net;
 using GameCore.UI.Common;
 using System.Collections.Generic;
 using UnityEngine;
@@ -212,6 +214,8 @@ namespace GameCore.UI.BlackList
         public void Add()
         {
             Debug.Log("Попытка добавления пользователя в список: " + NewNameLabel.GetComponent<UILabel>().text);
+            string name = NewNameLabel.GetComponent<UILabel>().text;
+            ActionManager.RequestAdd(delegate() { ActionManager.Request<BlackListRequest>().SendBlackList_add(name); });
         }
 
         public void PrevPage()
@@ -256,6 +260,7 @@ namespace GameCore.UI.BlackList
 
             EventDelegate.Add(transform.Find("Name").GetComponent<UIButton>().onClick, delegate()
             {
+                ActionManager.RequestAdd(delegate() { ActionManager.Request<BlackListRequest>().SendBlackList_del(V_id); });
             });
         }
     }    
