@@ -278,10 +278,14 @@ namespace Host
             blackList.List.AddComponent<UIGrid>();
             Child(blackPanel, "Label_empty", typeof(UILabel));
 
-            // Chat: the posts inside the scroll view; the post error inside a panel of its own.
+            // Chat: the posts inside the scroll view; the post error inside a panel of its own; the
+            // post row is a prefab of its own, not a child of the list (the chat's reset destroys those).
             UIChat chat = Screen<UIChat>(pool);
             chat.Obj_panel_anchor.transform.SetParent(chat.ScrollV.transform);
             chat.Input_post_error.transform.SetParent(Child(chat.gameObject, "Input_error_panel").transform);
+            UIUnlimitedList_Galvaro posts = chat.Obj_panel_anchor.GetComponent<UIUnlimitedList_Galvaro>();
+            UnityEngine.Object.DestroyImmediate(posts.Obj_prefab);
+            posts.Obj_prefab = Resources.Load<GameObject>("ChatPost");
 
             // Forum: the rows inside the scroll view; the table is the list's own.
             UIForum forum = Screen<UIForum>(pool);

@@ -20,19 +20,30 @@ using Xunit;
 public class CommunityTests
 {
     [Fact]
-    public void TheChatButtonShowsTheServersPosts()
+    public void TheChatButtonShowsTheServersPostsAndTheirSmilesEachTimeItOpens()
     {
         using (var game = new Game("community"))
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
-
-            game.Screen<UIMainMenu>().OnChat();
-
-            Assert.True(game.RunUntilState(StateMachine.GameState.Chat));
             UIChat chat = game.Screen<UIChat>();
-            Assert.Equal("Chat", chat.labelTitle.text);
-            Assert.Equal(new[] { "[251A12]      Ann: [502E10]Hello all", "[251A12]      Bob: [502E10]Hi Ann" },
-                chat.Obj_panel_anchor.transform.Cast<Transform>().Select(p => p.Find("Label_Message").GetComponent<UILabel>().text).OrderBy(t => t));
+
+            for (int open = 0; open < 2; open++)
+            {
+                game.Screen<UIMainMenu>().OnChat();
+
+                Assert.True(game.RunUntilState(StateMachine.GameState.Chat));
+                Assert.Equal("Chat", chat.labelTitle.text);
+                FENNOVOLabel[] posts = chat.Obj_panel_anchor.transform.Cast<Transform>().Select(p => p.Find("Label_Message").GetComponent<FENNOVOLabel>()).ToArray();
+                Assert.Equal(new[] { "[251A12]      Ann: [502E10]Hello all", "[251A12]      Bob: [502E10]Hi Ann" },
+                    posts.Where(p => p.V_Last_object < 0).Select(p => p.GetComponent<UILabel>().text).OrderBy(t => t));
+                // The post with a smile is drawn from its pieces: the words and the smile's picture.
+                FENNOVOLabel smiled = Assert.Single(posts, p => p.V_Last_object == 0);
+                Assert.Equal(new[] { "Cid:", "[b]Good[/b]", "morning" }, Pieces(smiled).Select(l => l.text.Trim()).Where(t => t.Length > 0));
+                Assert.Single(smiled.Label_objects[0].GetComponentsInChildren<UI2DSprite>());
+
+                EventDelegate.Execute(chat.Button_close.onClick);
+                Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            }
         }
     }
 
