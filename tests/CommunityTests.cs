@@ -117,11 +117,9 @@ public class CommunityTests
     [Fact]
     public void AReachedLevelAsksForAMarketRatingOnTheMainMenuAndFiveStarsCloseIt()
     {
-        using (var game = new Game("community"))
+        // The main menu's reply tells of a level reached.
+        using (var game = new Game("community/levelup"))
         {
-            // Nothing in src/ calls the level check; it is the hook a level-up would call.
-            UIMarketRating.CheckRewardLevel(15);
-
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
             UIMarketRating rating = game.Screen<UIMarketRating>();
             Assert.True(rating.gameObject.activeSelf && rating.mainFrame.activeSelf);

@@ -4,6 +4,7 @@ using System.Reflection;
 using GameCore.Data;
 using GameCore.Tools.Memory;
 using GameCore.UI.Loading;
+using GameCore.UI.MarketRating;
 using GameCore.Common;
 using Host;
 using UnityEngine;
@@ -36,7 +37,8 @@ public sealed class Game : IDisposable
     /// <summary>
     /// The game's statics that outlive the engine's reset, as a fresh start of the program has them:
     /// no pooled sound sources or loaded bosses (their objects are gone), no session,
-    /// a saved player, no resend of the main menu on closing the connection error.
+    /// a saved player, no resend of the main menu on closing the connection error, no store rating
+    /// prompt due or shown yet.
     /// </summary>
     static void ResetStatics()
     {
@@ -46,6 +48,14 @@ public sealed class Game : IDisposable
         Player.phpsessid = null;
         Player.is_saved_player = true;
         UILoadingConnectionError.isResendMainIfEmpty = false;
+        SetStatic<UIMarketRating>("isShowWindow", false);
+        SetStatic<UIMarketRating>("lastTime", new DateTime(1990, 1, 1));
+    }
+
+    /// <summary>Sets a class's private static field.</summary>
+    static void SetStatic<T>(string field, object value)
+    {
+        typeof(T).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
     }
 
     /// <summary>Empties a class's private static collection.</summary>

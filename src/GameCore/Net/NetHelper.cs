@@ -145,6 +145,7 @@ namespace GameCore.Net
                 Player.is_level_up = true;
                 Player.level_up_level = level_up.GetInt("level");
                 Player.level_up_gold = level_up.GetInt("gold");
+                GameCore.UI.MarketRating.UIMarketRating.CheckRewardLevel(Player.level_up_level);
             }
             if (player.ContainsKey("highlight"))
             {

@@ -428,6 +428,7 @@ namespace GameCore.UI.QuestLog
                 reward_data.silver = panel_data.trophy_info.bonus_silver;
                 reward_data.state = true;
                 UIReward_v4.inst.Set(reward_data);
+                GameCore.UI.MarketRating.UIMarketRating.CheckRewardTrophy(panel_data.trophy_info.id);
             }
 
 
