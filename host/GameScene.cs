@@ -296,13 +296,17 @@ namespace Host
             UIBest best = Screen<UIBest>(pool);
             best.Panel_anchor.transform.SetParent(best.Panel.transform);
 
-            // Tickets: each list inside a scroll view with its panel.
+            // Tickets: each list inside a scroll view with its panel; the ticket row's icon inside a
+            // frame of its own (a support ticket hides that frame).
             UITickets tickets = Screen<UITickets>(pool);
             foreach (string list in new[] { "ticketsParent", "commentParent" })
             {
                 var parent = (Transform)typeof(UITickets).GetField(list, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tickets);
                 parent.SetParent(Child(tickets.gameObject, list + "_scroll", typeof(UIPanel), typeof(UIScrollView)).transform);
             }
+            var ticketRow = (GameObject)typeof(UITickets).GetField("ticketPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tickets);
+            ticketRow.GetComponent<UITicketElement>();
+            ticketRow.transform.Find("icon").SetParent(Child(ticketRow, "icon_frame").transform);
 
             // Clan building panel: the gold label two levels under the resources frame.
             UIClanBuildingPanel building = Screen<UIClanBuildingPanel>(pool);

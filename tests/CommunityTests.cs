@@ -153,7 +153,7 @@ public class CommunityTests
     }
 
     [Fact]
-    public void TheTicketsButtonListsThePlayersTicketsWithoutTheDeviceInformation()
+    public void TheTicketsButtonListsTheTicketsWithoutTheDeviceInformationAndTheSupportsWithoutTheIcon()
     {
         using (var game = new Game("community"))
         {
@@ -163,9 +163,11 @@ public class CommunityTests
 
             Assert.True(game.RunUntilState(StateMachine.GameState.Ticket));
             UITickets tickets = game.Screen<UITickets>();
-            UITicketElement ticket = Assert.Single(tickets.GetComponentsInChildren<UITicketElement>());
-            Assert.Equal("Lost my sword", ticket.transform.Find("desc").GetComponent<UILabel>().text);
-            Assert.Equal("Me", ticket.transform.Find("name").GetComponent<UILabel>().text);
+            UITicketElement[] rows = tickets.GetComponentsInChildren<UITicketElement>();
+            Assert.Equal(new[] { "Support We found it", "Me Lost my sword" },
+                rows.Select(r => r.transform.Find("name").GetComponent<UILabel>().text + " " + r.transform.Find("desc").GetComponent<UILabel>().text));
+            // A support ticket hides the player's icon, not its row.
+            Assert.Equal(new[] { false, true }, rows.Select(r => r.transform.Find("icon_frame").gameObject.activeSelf));
             Assert.Equal("1 / 1", Field<UILabel>(tickets, "pagingLabel").text);
             Assert.Equal(4, UITickets.forumHelpId);
         }
