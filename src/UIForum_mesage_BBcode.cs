@@ -74,7 +74,9 @@ public class UIForum_mesage_BBcode : MonoBehaviour
 			if(transform.Find("Label_Message").GetComponent<FENNOVOLabel>()!=null)
 			{
 				transform.Find("Label_Message").GetComponent<FENNOVOLabel>().SetNull();
-				Destroy(transform.Find("Label_Message").GetComponent<FENNOVOLabel>());
+				// At once: the list may reuse this row in the same frame, and Init_BB_code would
+				// then take over a FENNOVOLabel that is gone at the end of the frame.
+				DestroyImmediate(transform.Find("Label_Message").GetComponent<FENNOVOLabel>());
 				transform.Find("Label_Message").GetComponent<UILabel>().overflowMethod=UILabel.Overflow.ResizeHeight;
 				transform.Find("Label_Message").GetComponent<UILabel>().height=0;
 			

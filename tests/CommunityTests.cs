@@ -48,6 +48,35 @@ public class CommunityTests
     }
 
     [Fact]
+    public void ScrollingBackThroughTheChatDrawsTheSmilesOfTheOlderPosts()
+    {
+        using (var game = new Game("community/longchat"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            game.Screen<UIMainMenu>().OnChat();
+            Assert.True(game.RunUntilState(StateMachine.GameState.Chat));
+            UIChat chat = game.Screen<UIChat>();
+
+            // Dragged back a row at a time: the rows that leave the view are used again for the older posts.
+            for (int row = 0; row < 12; row++)
+            {
+                chat.ScrollV.MoveRelative(Vector3.down * 100f);
+                game.Scene.RunUntil(() => false, 0.2f);
+            }
+            game.Scene.RunUntil(() => false, 1f);
+
+            FENNOVOLabel[] shown = chat.Obj_panel_anchor.transform.Cast<Transform>().Where(p => p.gameObject.activeSelf)
+                .Select(p => p.Find("Label_Message").GetComponent<FENNOVOLabel>()).ToArray();
+            Assert.Contains(shown, p => Pieces(p).Any(l => l.text == "1"));
+            Assert.All(shown, p =>
+            {
+                Assert.Equal(0, p.V_Last_object);
+                Assert.Single(p.Label_objects[0].GetComponentsInChildren<UI2DSprite>());
+            });
+        }
+    }
+
+    [Fact]
     public void TheForumOpensASectionThenAThreadWhoseMessageIsDrawnFromItsBbCodes()
     {
         using (var game = new Game("community"))
