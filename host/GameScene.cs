@@ -341,10 +341,14 @@ namespace Host
             blackList.List.AddComponent<UIGrid>();
             Child(blackPanel, "Label_empty", typeof(UILabel));
 
-            // Chat: the posts inside the scroll view; the post error inside a panel of its own.
+            // Chat: the posts inside the scroll view; the post error inside a panel of its own; the
+            // post row is a prefab of its own, not a child of the list (the chat's reset destroys those).
             UIChat chat = Screen<UIChat>(pool);
             chat.Obj_panel_anchor.transform.SetParent(chat.ScrollV.transform);
             chat.Input_post_error.transform.SetParent(Child(chat.gameObject, "Input_error_panel").transform);
+            UIUnlimitedList_Galvaro posts = chat.Obj_panel_anchor.GetComponent<UIUnlimitedList_Galvaro>();
+            UnityEngine.Object.DestroyImmediate(posts.Obj_prefab);
+            posts.Obj_prefab = Resources.Load<GameObject>("ChatPost");
 
             // Forum: the rows inside the scroll view; the table is the list's own.
             UIForum forum = Screen<UIForum>(pool);
@@ -355,13 +359,17 @@ namespace Host
             UIBest best = Screen<UIBest>(pool);
             best.Panel_anchor.transform.SetParent(best.Panel.transform);
 
-            // Tickets: each list inside a scroll view with its panel.
+            // Tickets: each list inside a scroll view with its panel; the ticket row's icon inside a
+            // frame of its own (a support ticket hides that frame).
             UITickets tickets = Screen<UITickets>(pool);
             foreach (string list in new[] { "ticketsParent", "commentParent" })
             {
                 var parent = (Transform)typeof(UITickets).GetField(list, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tickets);
                 parent.SetParent(Child(tickets.gameObject, list + "_scroll", typeof(UIPanel), typeof(UIScrollView)).transform);
             }
+            var ticketRow = (GameObject)typeof(UITickets).GetField("ticketPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tickets);
+            ticketRow.GetComponent<UITicketElement>();
+            ticketRow.transform.Find("icon").SetParent(Child(ticketRow, "icon_frame").transform);
 
             // Clan building panel: the gold label two levels under the resources frame.
             UIClanBuildingPanel building = Screen<UIClanBuildingPanel>(pool);

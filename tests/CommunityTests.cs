@@ -8,6 +8,7 @@ using GameCore.UI.Forum;
 using GameCore.UI.MainMenu;
 using GameCore.UI.MarketRating;
 using GameCore.UI.Online;
+using GameCore.UI.ProfileMain;
 using GameCore.UI.Tickets;
 using UnityEngine;
 using Xunit;
@@ -19,19 +20,59 @@ using Xunit;
 public class CommunityTests
 {
     [Fact]
-    public void TheChatButtonShowsTheServersPosts()
+    public void TheChatButtonShowsTheServersPostsAndTheirSmilesEachTimeItOpens()
     {
         using (var game = new Game("community"))
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            UIChat chat = game.Screen<UIChat>();
 
+            for (int open = 0; open < 2; open++)
+            {
+                game.Screen<UIMainMenu>().OnChat();
+
+                Assert.True(game.RunUntilState(StateMachine.GameState.Chat));
+                Assert.Equal("Chat", chat.labelTitle.text);
+                FENNOVOLabel[] posts = chat.Obj_panel_anchor.transform.Cast<Transform>().Select(p => p.Find("Label_Message").GetComponent<FENNOVOLabel>()).ToArray();
+                Assert.Equal(new[] { "[251A12]      Ann: [502E10]Hello all", "[251A12]      Bob: [502E10]Hi Ann" },
+                    posts.Where(p => p.V_Last_object < 0).Select(p => p.GetComponent<UILabel>().text).OrderBy(t => t));
+                // The post with a smile is drawn from its pieces: the words and the smile's picture.
+                FENNOVOLabel smiled = Assert.Single(posts, p => p.V_Last_object == 0);
+                Assert.Equal(new[] { "Cid:", "[b]Good[/b]", "morning" }, Pieces(smiled).Select(l => l.text.Trim()).Where(t => t.Length > 0));
+                Assert.Single(smiled.Label_objects[0].GetComponentsInChildren<UI2DSprite>());
+
+                EventDelegate.Execute(chat.Button_close.onClick);
+                Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            }
+        }
+    }
+
+    [Fact]
+    public void ScrollingBackThroughTheChatDrawsTheSmilesOfTheOlderPosts()
+    {
+        using (var game = new Game("community/longchat"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
             game.Screen<UIMainMenu>().OnChat();
-
             Assert.True(game.RunUntilState(StateMachine.GameState.Chat));
             UIChat chat = game.Screen<UIChat>();
-            Assert.Equal("Chat", chat.labelTitle.text);
-            Assert.Equal(new[] { "[251A12]      Ann: [502E10]Hello all", "[251A12]      Bob: [502E10]Hi Ann" },
-                chat.Obj_panel_anchor.transform.Cast<Transform>().Select(p => p.Find("Label_Message").GetComponent<UILabel>().text).OrderBy(t => t));
+
+            // Dragged back a row at a time: the rows that leave the view are used again for the older posts.
+            for (int row = 0; row < 12; row++)
+            {
+                chat.ScrollV.MoveRelative(Vector3.down * 100f);
+                game.Scene.RunUntil(() => false, 0.2f);
+            }
+            game.Scene.RunUntil(() => false, 1f);
+
+            FENNOVOLabel[] shown = chat.Obj_panel_anchor.transform.Cast<Transform>().Where(p => p.gameObject.activeSelf)
+                .Select(p => p.Find("Label_Message").GetComponent<FENNOVOLabel>()).ToArray();
+            Assert.Contains(shown, p => Pieces(p).Any(l => l.text == "1"));
+            Assert.All(shown, p =>
+            {
+                Assert.Equal(0, p.V_Last_object);
+                Assert.Single(p.Label_objects[0].GetComponentsInChildren<UI2DSprite>());
+            });
         }
     }
 
@@ -79,13 +120,35 @@ public class CommunityTests
     }
 
     [Fact]
-    public void AReachedLevelAsksForAMarketRatingOnTheMainMenuAndFiveStarsCloseIt()
+    public void APlayerSearchedByNameOnTheBestScreenIsTheProfileShown()
     {
         using (var game = new Game("community"))
+        using (var server = new ServerLog())
         {
-            // Nothing in src/ calls the level check; it is the hook a level-up would call.
-            UIMarketRating.CheckRewardLevel(15);
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            game.Screen<UIMainMenu>().OnBest();
+            Assert.True(game.RunUntilState(StateMachine.GameState.Best));
+            UIBest best = game.Screen<UIBest>();
 
+            best.Input_find_player.value = "Grim";
+            EventDelegate.Execute(best.Button_search_player.onClick);
+
+            Assert.True(game.RunUntilState(StateMachine.GameState.OtherProfile));
+            Assert.Contains("form={name=Grim}", server.First("/api/best/searchPlayer"));
+            UIProfileMain profile = UIProfileMain.inst;
+            Assert.True(profile.gameObject.activeSelf);
+            Assert.Equal("Grim", profile.L_name.text);
+            Assert.EndsWith("Grim, level 18", UIProfileMain.CharInfoAbout.L_info_name.text);
+            Assert.Equal(new[] { "200", "450", "150" }, new[] { profile.L_str.text, profile.L_health.text, profile.L_armor.text });
+        }
+    }
+
+    [Fact]
+    public void AReachedLevelAsksForAMarketRatingOnTheMainMenuAndFiveStarsCloseIt()
+    {
+        // The main menu's reply tells of a level reached.
+        using (var game = new Game("community/levelup"))
+        {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
             UIMarketRating rating = game.Screen<UIMarketRating>();
             Assert.True(rating.gameObject.activeSelf && rating.mainFrame.activeSelf);
@@ -119,7 +182,7 @@ public class CommunityTests
     }
 
     [Fact]
-    public void TheTicketsButtonListsThePlayersTicketsWithoutTheDeviceInformation()
+    public void TheTicketsButtonListsTheTicketsWithoutTheDeviceInformationAndTheSupportsWithoutTheIcon()
     {
         using (var game = new Game("community"))
         {
@@ -129,9 +192,11 @@ public class CommunityTests
 
             Assert.True(game.RunUntilState(StateMachine.GameState.Ticket));
             UITickets tickets = game.Screen<UITickets>();
-            UITicketElement ticket = Assert.Single(tickets.GetComponentsInChildren<UITicketElement>());
-            Assert.Equal("Lost my sword", ticket.transform.Find("desc").GetComponent<UILabel>().text);
-            Assert.Equal("Me", ticket.transform.Find("name").GetComponent<UILabel>().text);
+            UITicketElement[] rows = tickets.GetComponentsInChildren<UITicketElement>();
+            Assert.Equal(new[] { "Support We found it", "Me Lost my sword" },
+                rows.Select(r => r.transform.Find("name").GetComponent<UILabel>().text + " " + r.transform.Find("desc").GetComponent<UILabel>().text));
+            // A support ticket hides the player's icon, not its row.
+            Assert.Equal(new[] { false, true }, rows.Select(r => r.transform.Find("icon_frame").gameObject.activeSelf));
             Assert.Equal("1 / 1", Field<UILabel>(tickets, "pagingLabel").text);
             Assert.Equal(4, UITickets.forumHelpId);
         }

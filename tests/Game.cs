@@ -4,6 +4,7 @@ using System.Reflection;
 using GameCore.Data;
 using GameCore.Tools.Memory;
 using GameCore.UI.Loading;
+using GameCore.UI.MarketRating;
 using GameCore.Common;
 using Host;
 using UnityEngine;
@@ -37,7 +38,7 @@ public sealed class Game : IDisposable
     /// The game's statics that outlive the engine's reset, as a fresh start of the program has them:
     /// no pooled sound sources, loaded bosses or scene bundles (their objects are gone), no session,
     /// no player's id or lair yet (the main menu's reply brings them), a saved player, no resend of the
-    /// main menu on closing the connection error, the first language.
+    /// main menu on closing the connection error, the first language, no store rating prompt due or shown yet.
     /// </summary>
     static void ResetStatics()
     {
@@ -52,6 +53,14 @@ public sealed class Game : IDisposable
         Player.lair_id = 0;
         Player.is_saved_player = true;
         UILoadingConnectionError.isResendMainIfEmpty = false;
+        SetStatic<UIMarketRating>("isShowWindow", false);
+        SetStatic<UIMarketRating>("lastTime", new DateTime(1990, 1, 1));
+    }
+
+    /// <summary>Sets a class's private static field.</summary>
+    static void SetStatic<T>(string field, object value)
+    {
+        typeof(T).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
     }
 
     /// <summary>Empties a class's private static collection.</summary>
