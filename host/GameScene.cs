@@ -471,6 +471,9 @@ namespace Host
             UnityEngine.Object.DestroyImmediate(showSets.shopMainSets.gameObject);
             showSets.shopMainSets = shop.Scene_sets;
             EventDelegate.Add(showSets.darkOverlayTA.onFinished, showSets.StartAnimation);
+            // The main part carries a set store of its own, whose quality and rune sprites its rows take.
+            shop.Scene_main.gameObject.AddComponent<UIShopMain_sets>();
+            Engine.FillPlaceholders(shop.Scene_main.gameObject);
             for (int i = 0; i < 8; i++)
                 shop.Scene_main.List_img_spr.Add(Child(shop.Scene_main.gameObject, "img" + i, typeof(UI2DSprite)).GetComponent<UI2DSprite>());
             for (int i = 0; i < 6; i++)
