@@ -506,9 +506,12 @@ namespace Host
                 premium.objAnimationPrefabs[i] = premium.transform.Find("bought" + i).gameObject;
             }
 
-            // Fight: the maze layer that holds the maze background (the fight hides that layer outside the maze).
+            // Fight: the maze layer that holds the maze background (the fight hides that layer outside the maze);
+            // the log's floating message, a prefab outside the log's children, which the log clears.
             UIFight fight = Screen<UIFight>(pool);
             fight.objMazeMg.transform.SetParent(Child(fight.gameObject, "maze").transform);
+            UnityEngine.Object.DestroyImmediate(fight.log.message_prefab);
+            fight.log.message_prefab = Resources.Load<GameObject>("FightLogMessage");
 
             // The lair bosses, from Resources (ids 1 to 4) or from bundles by name: each prefab's hit and death sounds.
             for (int id = 1; id <= Player.get_lair_id_max; id++)

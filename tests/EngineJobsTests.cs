@@ -189,6 +189,9 @@ public class EngineJobsTests
             ActionManager.Request<PvPFight>().SendEnter();
             Assert.True(game.RunUntilState(StateMachine.GameState.Fight));
             UIFight fight = game.Scene.State.GetSceneComponent<UIFight>();
+            // The fight's log floats up the reply's messages in their order.
+            Assert.Equal(new[] { "You strike Rival for 25", "Rival strikes you for 20" },
+                fight.log.GetComponentsInChildren<UILabel>().Select(label => label.text));
 
             // The end of the fight's win animation (an animation event, which Unity calls by name)
             // brings the enemy: a man in set 98, his armour from the asset server's bundle.
