@@ -47,7 +47,7 @@ public class PvpTests
     }
 
     [Fact]
-    public void AColiseumFightShowsTheHitsAndHealthOfTheRepliesAndEndsInTheRewardAndTheLobby()
+    public void AColiseumFightFromTheQueueShowsTheHitsAndHealthOfTheRepliesAndEndsInTheRewardAndTheLobby()
     {
         using (var replies = new RepliesCopy("pvp"))
         using (var server = new ServerLog())
@@ -62,9 +62,19 @@ public class PvpTests
             Assert.Equal("Your rating: 1340", lobby.L_rating.text);
             Assert.Equal("League 2", lobby.L_league.text);
 
+            // Entering puts the player in the queue; that reply has no quest (pvp_task): the quest's
+            // parts hide, the lobby stays and shows the queue.
+            replies.Answer("api/pvp/in.json", "pvp/coliseum/api/queue.json");
             lobby.On_enter();
+            Assert.True(game.Scene.RunUntil(() => lobby.L_wait.text == "In queue: 3/5", 5f));
+            Assert.True(lobby.Obj_wait_panel.activeSelf);
+            Assert.True(lobby.Obj_finished_label.gameObject.activeSelf);
+            Assert.True(lobby.gameObject.activeInHierarchy);
 
+            // The queue fills: the lobby's next poll leads into the fight.
+            replies.Answer("api/pvp.json", "pvp/api/pvp/in.json");
             Assert.True(game.RunUntilState(StateMachine.GameState.FightPvpArena));
+            replies.Answer("api/pvp.json", "pvp/api/pvp.json");
             PvpBattleAnimationManager fight = UIFightPvpArena.AnimationManager;
             Assert.Equal("Rival", fight.labelEnemyName.text);
             Assert.Equal("320", fight.labelEnemyHealth.text);
@@ -80,9 +90,6 @@ public class PvpTests
             replies.Answer("api/pvp.json", "pvp/coliseum/api/pvp.json");
             CloseTheReward(game, StateMachine.GameState.PvPLobby);
             Assert.Equal("Your rating: 1365", lobby.L_rating.text);
-            // That reply has no quest (pvp_task): the quest's parts hide, the lobby stays.
-            Assert.True(lobby.Obj_finished_label.gameObject.activeSelf);
-            Assert.True(lobby.gameObject.activeInHierarchy);
         }
     }
 
