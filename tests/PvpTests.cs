@@ -83,8 +83,14 @@ public class PvpTests
 
             // Two taps, each shown at once as an estimate (120 * 120 / (120 + 80) = 72); the next poll
             // carries them, and its reply's enemy health and the enemy's hit are shown.
-            TwoTapsAndTheReply(game, "176", "150", "275");
+            TwoTapsAndTheReply(game, "176", "1", "275");
             Assert.Contains("target_id=2002", server.First("/api/pvp/fight"));
+
+            // A tap never kills: at 1 health it misses, and the fight's log says so in the miss colour.
+            game.Screen<UIFightPvpArena>().OnAttack();
+            FENNOVO_log_list_2 log = fight.logListDisplay;
+            Assert.True(game.Scene.RunUntil(() => System.Array.Exists(log.M_messages, m => m.GetComponent<UILabel>().text == "You missed"), 5f));
+            Assert.Equal(log.C_colors[3], System.Array.Find(log.M_messages, m => m.GetComponent<UILabel>().text == "You missed").GetComponent<UILabel>().color);
 
             // The fight's result: the win plays out, the reward shows, closing it returns to the lobby.
             replies.Answer("api/pvp.json", "pvp/coliseum/api/pvp.json");
