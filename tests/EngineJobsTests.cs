@@ -15,6 +15,7 @@ using GameCore.UI.Loading;
 using GameCore.UI.Login;
 using GameCore.UI.MainMenu;
 using GameCore.UI.Maniken;
+using GameCore.UI.MarketRating;
 using GameCore.UI.ProfileMain;
 using Host;
 using UnityEngine;
@@ -153,6 +154,14 @@ public class EngineJobsTests
             Assert.True(game.Scene.RunUntil(() => UIReward_v4.isRewardActive, 10f));
             UIReward_v4 reward = game.Scene.State.GetSceneComponent<UIReward_v4>();
             Assert.Equal("Defeat", reward.title_label.text);
+
+            // A lost fight is no boss won: after the reward and its trophy, the main menu asks for no store rating.
+            game.Scene.RunUntil(() => false, 1f);
+            reward.OnClose();
+            game.Scene.RunUntil(() => false, 1f);
+            reward.OnClose();
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            Assert.False(game.Scene.State.GetSceneComponent<UIMarketRating>().gameObject.activeSelf);
         }
     }
 

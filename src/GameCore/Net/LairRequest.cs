@@ -155,8 +155,6 @@ namespace GameCore.Net
                 }
                 else if (response.ContainsKey("reward"))
                 {
-                    // The reward of a boss won.
-                    GameCore.UI.MarketRating.UIMarketRating.CheckRewardBoss(true, Data.Player.lair_id);
                     MiniJSON.JSONObject reward = response.GetObject("reward");
                     GameCore.UI.Fight.UIFight.LairReward data = new GameCore.UI.Fight.UIFight.LairReward();
                     // Reward fields missing from the response keep whatever a new LairReward

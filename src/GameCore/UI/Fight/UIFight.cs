@@ -1486,6 +1486,8 @@ namespace GameCore.UI.Fight
 			currentLairPunchSv = 0;
 			UIReward_v4.inst.Set(GetCurrentData(lairFight.log[lairFight.log.Count - 1], lairFight.info, lairReward).reward);
 			trophy_info = lairReward.trophy_data;
+			// A won or lost boss fight, as its last log entry tells.
+			GameCore.UI.MarketRating.UIMarketRating.CheckRewardBoss(lairFight.log[lairFight.log.Count - 1].win, Data.Player.lair_id);
 		}
 
 		[NonSerialized]
