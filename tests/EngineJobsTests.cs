@@ -108,22 +108,24 @@ public class EngineJobsTests
             Assert.True(UILoadingConnectionError.isErrorShown);
 
             // The settings button meanwhile: the scene's download fails, the screen stays shut and
-            // the scene is no longer loading.
+            // the scene is no longer loading. Its request still waits for the scene under the loading
+            // cover, which the player leaves.
             UISettingsPanel settings = game.Scene.State.GetSceneComponent<UISettingsPanel>();
             game.Scene.State.GetSceneComponent<UIMainMenu>().ShowHideSettingsPanel();
             game.Scene.RunUntil(() => false, 1f);
             Assert.False(settings.gameObject.activeSelf);
             Assert.DoesNotContain("uisettingspanel", StateMachine.TBSL.L_loading_scenes);
+            GameObject cover = UILoading.inst.transform.Find("Lock2").gameObject;
+            Assert.True(cover.activeSelf);
+            UILoading.inst.Leave();
+            Assert.True(game.Scene.RunUntil(() => !cover.activeSelf, 1f));
 
-            // Once the server has it, the next try gets it and the error goes. The next tap (its
-            // request waits in the queue until the first one's time is up, 20 s) opens the screen
-            // from the cache.
+            // Once the server has it, the next try gets it and the error goes. The next tap opens
+            // the screen from the cache.
             File.WriteAllText(Path.Combine(replies.Folder, bundle), kept);
             Assert.True(game.Scene.RunUntil(() => !UILoadingConnectionError.isErrorShown, 3f));
             Assert.Equal(1, server.Count("/uisettingspanel.unity3d query={} form={} -> 200"));
-            game.Scene.State.GetSceneComponent<UIMainMenu>().ShowHideSettingsPanel();
-            game.Scene.RunRealTime(30f, () => settings.gameObject.activeSelf);
-            Assert.True(settings.gameObject.activeSelf);
+            OpenSettings(game);
             Assert.Equal(1, server.Count("/uisettingspanel.unity3d query={} form={} -> 200"));
         }
     }
