@@ -161,6 +161,10 @@ public class LoginTests
         {
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
             Assert.Equal(I2.Loc.FENNOVO_Localization.Langs.English, I2.Loc.FENNOVO_Localization.currentLang);
+            // The settings screen (a bundle) opens from the main menu, in English; its language button.
+            game.Scene.State.GetSceneComponent<UIMainMenu>().ShowHideSettingsPanel();
+            Assert.True(game.Scene.RunUntil(() => UISettingsPanel.inst.gameObject.activeSelf, 30f));
+            Assert.Equal("Your ID: 1001", UISettingsPanel.inst.label_id.text);
 
             UISettingsPanel.inst.SwitchLang();
             Assert.True(UISwitchLang.inst.gameObject.activeSelf);
