@@ -326,11 +326,7 @@ namespace Host
             item.L_item_name.transform.SetParent(Child(item.itemInfoFrame, "Title").transform);
             item.itemInfoFrame.GetComponent<FENNOVO_TableFormat>();
             profile.GetComponent<UIProfileMain_ColorSpritePrefabCollection>().JoinAnimation.AddComponent<EffectInitializer>();
-            var giftRow = new GameObject("GiftRow");
-            giftRow.SetActive(false);
-            giftRow.AddComponent<RULE_Gift>();
-            Engine.FillPlaceholders(giftRow);
-            profile.GetComponent<UIProfileMain_Gifts>().unlimitedList.prefab = giftRow;
+            profile.GetComponent<UIProfileMain_Gifts>().unlimitedList.prefab = Row("GiftRow", typeof(RULE_Gift));
             // The other player's profile: the moderator's button opens the moderation window.
             EventDelegate.Add(profile.GetComponent<UIProfileMain_Ban>().Obj_moder_edit.GetComponent<UIButton>().onClick, Screen<UIModeration>(pool).Show);
 
@@ -527,13 +523,8 @@ namespace Host
             UIArena2 arena = Screen<UIArena2>(pool);
             foreach (Component part in new Component[] { arena.progressHpPlayer, arena.paramPlayerDef, arena.paramPlayerHealth, arena.paramPlayerStr })
                 InHolder(part.gameObject);
-            var lootRow = new GameObject("LootRow");
-            lootRow.SetActive(false);
-            lootRow.AddComponent<UILootItem>();
-            lootRow.AddComponent<FENNOVO_parallax_object>();
-            Engine.FillPlaceholders(lootRow);
             UnityEngine.Object.DestroyImmediate(arena.lootAnimator.loot_prefab);
-            arena.lootAnimator.loot_prefab = lootRow;
+            arena.lootAnimator.loot_prefab = Row("LootRow", typeof(UILootItem), typeof(FENNOVO_parallax_object));
 
             // Travel: the wait panel's time-left row (hidden until a journey waits), which lays out
             // "time left" and the time.
