@@ -134,7 +134,8 @@ namespace Host
             // stay hidden until it shows them. A field that refers to a screen gets the pool's, never a
             // placeholder screen.
             GameObject pool = Child(uiRoot, "Scenes");
-            foreach (Type screen in ScreenTypes())
+            Type[] screens = ScreenTypes();
+            foreach (Type screen in screens)
             {
                 Type[] parts;
                 screenParts.TryGetValue(screen, out parts);
@@ -176,7 +177,7 @@ namespace Host
             loader.L_sprite_path.Add("assets/ui/main/bg.png");
             loader.L_sprite_subsprite.Add("bg");
             loader.L_sprite_low.Add(false);
-            foreach (Type screen in ScreenTypes())
+            foreach (Type screen in screens)
             {
                 string name = screen.Name.ToLower();
                 bool bundle = screen == typeof(UISettingsPanel) || screen == typeof(UIGold);

@@ -52,7 +52,7 @@ namespace GameCore.UI.ClanBudget
 
 		private void Button_Add_Budget()
 		{
-			GameCore.Common.ActionManager.Instance.request_pool.GetRequest<GameCore.Net.ClanBudgetRequest>().SendClanBudget_add(panel_data.id, int.Parse(Input_gold.value), int.Parse(Input_silver.value));
+			GameCore.Common.ActionManager.Request<GameCore.Net.ClanBudgetRequest>().SendClanBudget_add(panel_data.id, int.Parse(Input_gold.value), int.Parse(Input_silver.value));
 		}
 
 		public class PanelData
