@@ -467,6 +467,10 @@ namespace Host
             UIShopMain_ShowSets showSets = shop.Scene_sets.showSets;
             UnityEngine.Object.DestroyImmediate(showSets.shopMainSets.gameObject);
             showSets.shopMainSets = shop.Scene_sets;
+            // Its avatar carries both figures with their parts (they get their gender below).
+            UnityEngine.Object.DestroyImmediate(showSets.maniken.gameObject);
+            showSets.maniken = Child(showSets.gameObject, "maniken", typeof(UIManikenMasterNGUI)).GetComponent<UIManikenMasterNGUI>();
+            Engine.FillPlaceholders(showSets.maniken.gameObject);
             EventDelegate.Add(showSets.darkOverlayTA.onFinished, showSets.StartAnimation);
             // The main part carries a set store of its own, whose quality and rune sprites its rows take.
             shop.Scene_main.gameObject.AddComponent<UIShopMain_sets>();

@@ -15,6 +15,7 @@ using GameCore.UI.GoldLairGold;
 using GameCore.UI.MainMenu;
 using GameCore.UI.Shop;
 using GameCore.UI.ShopMain;
+using GameCore.UI.Maniken;
 using GameCore.UI.Training;
 using Host;
 using UnityEngine;
@@ -143,6 +144,11 @@ public class ShopTests
             UIShopMain_ShowSets room = shop.Scene_sets.showSets;
             Assert.True(game.Scene.RunUntil(() => room.isActive, 10f));
             Assert.Equal("Iron Guard", room.labelName.text);
+            // set.json: 98_0_0_0_102_0_0_0_0_avatar0.png, a man in helm 98 and hip 102.
+            UIManikenNGUI man = room.maniken.maniken_man;
+            Assert.True(man.gameObject.activeSelf);
+            Assert.Equal("98_helm", man.helm_armor.sprite2D.name);
+            Assert.Equal("102_hip", man.hip_armor.sprite2D.name);
             EventDelegate.Execute(room.hideObject.transform.GetChild(0).GetComponent<FENNOVO_ExtraButton>().onClick);
             Assert.True(game.Scene.RunUntil(() => shop.speakBubble.label.text == "The set is yours", 10f));
             Assert.False(room.isActive);
