@@ -75,6 +75,7 @@ namespace EvnoNor
             else
             {
                 labelBBCodes.SetNull();
+                labelText.text = _message;
                 // Plain text grows to fit. If it is under two lines tall, the height is fixed at
                 // two lines and the text shrinks into it.
                 labelText.overflowMethod = UILabel.Overflow.ResizeHeight;
