@@ -404,10 +404,10 @@ public class FENNOVOLabel : MonoBehaviour
 				if(SaveText == _child.GetComponent<FENNOVOLabel>().Text_to_save)
 				{
 					this.V_spacing = _child.GetComponent<FENNOVOLabel>().V_spacing;
-					// These are array references, so this label and the pooled copy now share the
-					// same sprite arrays.
-					this.Spr_imgs = _child.GetComponent<FENNOVOLabel>().Spr_imgs;
-					this.Spr_imgs_name = _child.GetComponent<FENNOVOLabel>().Spr_imgs_name;
+					// The arrays are copied, so this label and the pooled copy keep separate
+					// sprite arrays.
+					this.Spr_imgs = (Sprite[])_child.GetComponent<FENNOVOLabel>().Spr_imgs.Clone();
+					this.Spr_imgs_name = (string[])_child.GetComponent<FENNOVOLabel>().Spr_imgs_name.Clone();
 					this.Spr_null = _child.GetComponent<FENNOVOLabel>().Spr_null;
 					this.V_img_scale = _child.GetComponent<FENNOVOLabel>().V_img_scale;
 					foreach(Transform child in _child) 
@@ -719,7 +719,7 @@ public class FENNOVOLabel : MonoBehaviour
             return txt.Replace(tag + "]", "[img=" + size + "]" + imgUrl + "[/img]");
         }
 
-        while (index >= 0 && end >= 0 && end - index < tag.Length + 6)
+        while (index >= 0 && end >= 0 && end > index + tag.Length && end - index < tag.Length + 6)
         {
             index += tag.Length + 1;
             string b = string.Empty;
@@ -742,20 +742,21 @@ public class FENNOVOLabel : MonoBehaviour
             string replcmnt = string.Empty;
             if (percent > 0)
             {
+                int tagSize;
                 if (plus)
                 {
-                    size = size + Mathf.RoundToInt((float)size * (float)percent * 0.01f);
+                    tagSize = size + Mathf.RoundToInt((float)size * (float)percent * 0.01f);
                 }
                 else if (minus)
                 {
-                    size = size - Mathf.RoundToInt((float)size * (float)percent * 0.01f);
+                    tagSize = size - Mathf.RoundToInt((float)size * (float)percent * 0.01f);
                 }
                 else
                 {
-                    size = percent;
+                    tagSize = percent;
                 }
 
-                replcmnt = "[img=" + size + "]" + imgUrl + "[/img]";
+                replcmnt = "[img=" + tagSize + "]" + imgUrl + "[/img]";
             }
             UnityEngine.Debug.LogError("Before: " + txt + " // " + b + " // " + tag);
             txt = txt.Replace(b, replcmnt);
@@ -766,8 +767,6 @@ public class FENNOVOLabel : MonoBehaviour
                 return txt;
             }
             end = txt.IndexOf("]", index);
-
-            return txt;
         }
 
         return txt;
