@@ -308,7 +308,7 @@ public class FENNOVO_UnlimitedList : MonoBehaviour
                 }
             }
 
-            if (bottomDiv - table.items[0].V_height > maxPanelDiv)
+            if (bottomDiv - table.items[table.V_last_index].V_height > maxPanelDiv)
             {
                 table.DeleteSome(1, true);
                 scrollView.InvalidateBounds();
