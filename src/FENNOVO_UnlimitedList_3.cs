@@ -300,8 +300,8 @@ public class FENNOVO_UnlimitedList_3 : MonoBehaviour {
 				if (tableElementsDict.ContainsKey(id))
 				{
 					id = tableElementsDict[id].prevId;
-					// Only positive ids count as a neighbour; -2 marks no link.
-					if (id > 0 && tableElementsDict.ContainsKey(id))
+					// Only non-negative ids count as a neighbour; -2 marks no link.
+					if (id >= 0 && tableElementsDict.ContainsKey(id))
 					{
 						isNeedRepeat = true;
 						AddElementToTable(id, tableElementsDict[id]);	
@@ -478,6 +478,18 @@ public class FENNOVO_UnlimitedList_3 : MonoBehaviour {
 				
 				tableElements[0].Init(obj, id);
 				tableElements[0].v3pos = Vector3.up * (tableElements[1].pos + (tableSpace + tableElements[1].halfHeight + tableElements[0].halfHeight));
+			} else {
+				int k = 0;
+				while (tableElements[k].id < id) {
+					k++;
+				}
+				for (int i=tableLastId-1; i>=k; i--) {
+					tableElements[i+1].CopyElement(tableElements[i]);
+				}
+				tableElements[k].Init(obj, id);
+				for (int i=k; i<=tableLastId; i++) {
+					tableElements[i].v3pos = Vector3.up * (tableElements[i-1].pos - (tableSpace + tableElements[i-1].halfHeight + tableElements[i].halfHeight));
+				}
 			}
 		}
 		
