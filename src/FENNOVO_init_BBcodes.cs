@@ -92,9 +92,11 @@ public class FENNOVO_init_BBcodes : MonoBehaviour {
 		foreach(Transform TTT in Label.transform){
 			DestroyObject(TTT.gameObject);
 		}
+		// The smiles-only setting (SwitchOnlySmiles) is kept for the label's new FENNOVOLabel.
+		bool only_smiles = Label.GetComponent<FENNOVOLabel>() != null && Label.GetComponent<FENNOVOLabel>().Is_only_smiles;
 		if (Is_BBtext) {
 			if (Label.GetComponent<FENNOVOLabel>() != null) {
-				DestroyObject(Label.GetComponent<FENNOVOLabel>());
+				DestroyImmediate(Label.GetComponent<FENNOVOLabel>());
 			}
 		}
 		Label.GetComponent<UILabel> ().overflowMethod = UILabel.Overflow.ResizeHeight;
@@ -124,6 +126,7 @@ public class FENNOVO_init_BBcodes : MonoBehaviour {
 			gameObject.SetActive(true);
 			Label.GetComponent<UILabel> ().pivot = UIWidget.Pivot.TopLeft;
 			FENNOVOLabel rl = NGUITools.AddMissingComponent<FENNOVOLabel> (Label);
+			rl.Is_only_smiles = only_smiles;
 			if (is_need_width) {
 				Label.GetComponent<FENNOVOLabel>().Is_need_width = true;
 			}
