@@ -63,6 +63,9 @@ namespace GameCore.Common
 		GameState mState;
 		#endregion
 
+		// Grows on every accepted state transition.
+		int stateVersion;
+
 		public RequestPool request_pool;
 
 		#region Статик синглтона
@@ -604,6 +607,7 @@ namespace GameCore.Common
 				UICommonPanel.is_update_maneken = false;
 
 				bool b_is = false;
+				stateVersion++;
 
 				// The keep list is rebuilt on every transition. It is cleared here, then each case
 				// adds the lowercase keys it needs, so a case that needs a screen kept must add it
@@ -1624,6 +1628,7 @@ namespace GameCore.Common
 		{
 
 			GameObject Obj_panel = GetScene (panel_name);
+			int V_state_version = stateVersion;
 		
 			DeactivateAllPanels (Obj_panel);
 		
@@ -1633,6 +1638,10 @@ namespace GameCore.Common
 			// while this waits.
 			while (!ActionManager.Instance.State.SceneReady (panel_name)) {
 				yield return new WaitForSeconds (V_waitfor_scene);
+				if (V_state_version != stateVersion) {
+					HideLoading ();
+					yield break;
+				}
 			}
 		
 			GeneralPrefs.SetObjActive (Obj_panel, true);
