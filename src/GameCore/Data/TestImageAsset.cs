@@ -29,7 +29,7 @@ namespace GameCore.Data
         {
             WWW www = null;
             int count = 10;
-            isDone = true;
+            isDone = false;
 
             // Up to 10 attempts. A 404, or an error on the last attempt, stops without touching
             // the targets. Other errors retry.
@@ -94,6 +94,8 @@ namespace GameCore.Data
 					}
                 }
             }
+
+            isDone = true;
         }
     }
 }
