@@ -301,7 +301,7 @@ namespace GameCore.Net
 						// 17, so V_id_last becomes 17.
 						if (way == -1 && max_id < place_to) {
 							Debug.Log ("УСТАНОВЛЕН ПОСЛЕДНИЙ ЭЛЕМЕНТ С ID = "+ max_id);
-							ActionManager.Instance.State.GetSceneComponent<UIBest> ().GetUList().V_id_last = max_id;
+							ActionManager.Instance.State.GetSceneComponent<UIBest> ().GetUList().V_id_last = max_id == -2 ? place_to - V_pos_count : max_id;
 						}//\\
 					}
 				}//\\
@@ -386,6 +386,13 @@ namespace GameCore.Net
 							Set (data);
 						ActionManager.Instance.State.state = StateMachine.GameState.Best;
 					} else {
+						if (Request_number != ActionManager.Request_number) {
+							yield break;
+						}//\\
+						if (HardSwitch == false && ActionManager.Instance.State.GetSceneComponent<UIBest> ().GetListType () != UIBest.ListType.Clans) {
+							ActionManager.is_request_wait = false;
+							yield break;
+						}//\\
 						int min_id = -2;
 						int max_id = -2;
 						foreach (UIBest.PanelData_clans obj in data.clans) {
@@ -406,7 +413,7 @@ namespace GameCore.Net
 						Debug.Log("============================================================ "+way.ToString()+" _ "+max_id.ToString() + " _ " + place_to.ToString());
 						if (way == -1 && max_id < place_to) {
 							Debug.Log ("УСТАНОВЛЕН ПОСЛЕДНИЙ ЭЛЕМЕНТ С ID = "+ max_id);
-							ActionManager.Instance.State.GetSceneComponent<UIBest> ().GetUList().V_id_last = max_id;
+							ActionManager.Instance.State.GetSceneComponent<UIBest> ().GetUList().V_id_last = max_id == -2 ? place_to - V_pos_count : max_id;
 						}//\\
 					}
 				}//\\
