@@ -277,7 +277,7 @@ namespace GameCore.Net
 									data.posts.Add (posts_array [i]);
 								}//\\
 
-								// For a full load, both ends get next_id 0 and the last entry also
+								// For a full load, the first entry gets next_id 0 and the last entry
 								// gets prev_id 0. A single post gets 0 for both.
 								if (Is_main_request) {
 									if (i == 0 || i == count - 1) {
@@ -288,6 +288,7 @@ namespace GameCore.Net
 										} else {
 											posts_array [i].next_id = 0;
 											if (i == count - 1) {
+												posts_array [i].next_id = posts_array [i - 1].id;
 												posts_array [i].prev_id = 0;
 											} else {
 												posts_array [i].prev_id = posts_array [i + 1].id;
