@@ -23,7 +23,9 @@ namespace GameCore.Net
 				Dictionary<string, string> dict = StringTools.ParseReferrerString(refferal);
 				if(dict.ContainsKey("source"))
 				{
-					StartCoroutine(ProcessRequest(GameCore.Data.AppplicationData.server_api+"/api/auth/setRefGP?google_id=" + login + "&ref=" + dict["campaign"], null, stage));
+					string campaign;
+					dict.TryGetValue("campaign", out campaign);
+					StartCoroutine(ProcessRequest(GameCore.Data.AppplicationData.server_api+"/api/auth/setRefGP?google_id=" + login + "&ref=" + campaign, null, stage));
 				}
 			}
 		}//\\
