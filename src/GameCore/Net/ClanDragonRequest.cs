@@ -457,6 +457,11 @@ namespace GameCore.Net
                     ActionManager.is_request_wait = false;
                 }
 			}
+			else
+			{
+				ActionManager.is_need_resend = true;
+				ActionManager.is_request_wait = false;
+			}
 		}
 	
 	}
