@@ -371,6 +371,7 @@ namespace GameCore.Net
 
 				//если окошко показано заканчиваем вообще и отключаем ожидание
 				if (UIReward_v4.isRewardActive) {
+					isNeedReverseFlash = false;
 					ActionManager.is_request_wait = false;
 					yield break;
 				}
@@ -388,6 +389,7 @@ namespace GameCore.Net
 
 				//снова если окошко покалзано, показалось пока изучалась шапка, то экстренный выход
 				if (UIReward_v4.isRewardActive) {
+					isNeedReverseFlash = false;
 					ActionManager.is_request_wait = false;
 					yield break;
 				}
@@ -464,7 +466,7 @@ namespace GameCore.Net
 
 				// Any non-null response that gets past both reward-window exits clears this flag.
 				// That is what releases the wait loop in ProcessFinalize. If the reward window is
-				// active, the method exits before this line and the flag stays set.
+				// active, the method exits before this line after clearing the flag itself.
 				isNeedReverseFlash = false;
 
 
@@ -847,8 +849,8 @@ namespace GameCore.Net
 						{
 							JSONObject player = new JSONObject(j_player);
 							// Only the first player entry is examined. A win is decided by the
-							// presence of both "me" and "winner", not by their values.
-							if (player.ContainsKey("me") && player.ContainsKey("winner"))
+							// values of both "myself" and "winner".
+							if (player.ContainsKey("myself") && player.GetBoolean("myself") && player.ContainsKey("winner") && player.GetBoolean("winner"))
 							{
 								ActionManager.Instance.State.GetSceneComponent<UIFightMain_PVP>().WinFight(data);
 							}
@@ -993,9 +995,10 @@ namespace GameCore.Net
 			}
 			else
 			{
-				// A null response only raises is_need_resend. The request itself is not queued
-				// again here.
+				// A null response raises is_need_resend and releases the wait in ProcessFinalize.
+				// The request itself is not queued again here.
 				ActionManager.is_need_resend = true;
+				isNeedReverseFlash = false;
 			}
 
 			// The wait flag is cleared on every path that reaches the end of the method.
