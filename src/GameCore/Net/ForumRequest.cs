@@ -262,9 +262,9 @@ namespace GameCore.Net{
         /// </summary>
         public void SendLastTopic()
         {
-            // Replays lastUrl without a form and always parses it as ShowThread, whatever lastRt
-            // holds. lastUrl is null until a Main, ShowForum or ShowThread request has started.
-            StartCoroutine(ProcessRequest(lastUrl, null, RequestType.ShowThread));
+            // Replays lastUrl without a form and parses it as the type recorded in lastRt.
+            // lastUrl is null until a Main, ShowForum or ShowThread request has started.
+            StartCoroutine(ProcessRequest(lastUrl, null, lastRt));
         }
 
 
