@@ -58,12 +58,15 @@ namespace GameCore.Net.Gold
             {
                 yield return 0;
             }
-            // Network error: nothing is shown, the scene is not loaded and is_request_wait is not
+            // Network error: the error is shown, the scene is not loaded and is_request_wait is
             // cleared.
             if (!string.IsNullOrEmpty(www_.error))
             {
                 Log.Write(www_.error);
                 Debug.Log(www_.error);
+                ActionManager.Instance.ShowError(www_.error);
+                www_.Dispose();
+                ActionManager.is_request_wait = false; // последовательные запросы разрешаем
                 yield break;
             }
             Debug.Log(www_.text);
