@@ -79,7 +79,7 @@ namespace GameCore.Net
             }
 
 
-            if (response != null)
+            if (response != null && !(url.Contains("getreward") && response.ContainsKey("error")))
             {
                 if (response.ContainsKey("lair_gold_left"))
                 {
@@ -265,7 +265,7 @@ namespace GameCore.Net
                     ActionManager.Instance.State.GetScene("UIFight").GetComponent<UIFight>().boss_info.Set(data);
                 }
             }
-            else if (url.Contains("getreward") && response.ContainsKey("error"))
+            else if (response != null && url.Contains("getreward") && response.ContainsKey("error"))
             {
                 // ошибка награды в логове , прерываем цикл запросов 
                 ActionManager.is_need_resend = false;
