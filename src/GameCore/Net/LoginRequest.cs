@@ -266,6 +266,11 @@ namespace GameCore.Net
 
                 if (is_change_state)
 				    ActionManager.Instance.State.state = StateMachine.GameState.Login;
+
+                if (isNewGame && RT == RequestType.other)
+                {
+                    ActionManager.Instance.State.Flash.PlayReverse("PlayReverse 5");
+                }
 				
 			}
 			else
