@@ -157,7 +157,7 @@ namespace GameCore.Net{
 				requsts.Add(request);
 			}
 			else {
-				RequestClass request = new RequestClass("/api/post/deleteAllRead", null, RequestType.ChangePlayerStat, 4);
+				RequestClass request = new RequestClass("/api/post/removeBlack?player_id=" + id, null, RequestType.ChangePlayerStat, 4);
 				requsts.Add(request);
 			}
 		}
