@@ -417,7 +417,7 @@ namespace GameCore.Net
 						{
 							data.dragon_cooldown = main_screen.DefGetInt("dragonCoolDown");
 						}
-						if (data.dragon_open <= 0)
+						if (data.dragon_open <= 0 && !main_screen.ContainsKey("dragonCoolDown"))
 						{
 							data.dragon_open = main_screen.DefGetInt("dragonLeftTime");
 						}
