@@ -477,8 +477,8 @@ namespace GameCore.Net
 		}
 		/// <summary>
 		/// If "lose" is present, gold, silver and exp come from "history"; otherwise they come from
-		/// the top level. Either way "state" is overwritten by isWin at the end. For example,
-		/// {"lose":1,"history":{"gold":50}} gives gold 50, with state set by isWin.
+		/// the top level. At the end "state" stays true only if isWin is true and "lose" is absent. For example,
+		/// {"lose":1,"history":{"gold":50}} gives gold 50, with state false.
 		/// </summary>
 		private UIReward_v4.PanelData GetMazeReward(JSONObject reward, bool isWin) {
 			UIReward_v4.PanelData resultData = new UIReward_v4.PanelData();
@@ -534,7 +534,7 @@ namespace GameCore.Net
 			resultData.type = UIReward_v4.RewardType.Maze;
 			// The win count comes from UIMaze_Map.lastLevel, not from the reply.
 			resultData.winCount = UIMaze_Map.lastLevel;
-			resultData.state = isWin;
+			resultData.state = resultData.state && isWin;
 			
 			return resultData;
 		}
