@@ -41,6 +41,11 @@ namespace GameCore.Net
                 form.AddField("name", name);
             }
 
+            if (!string.IsNullOrEmpty(password))
+            {
+                form.AddField("password", password);
+            }
+
             // Only 0 or 1 is sent. Any other value leaves gender out of the form.
             if( gender == 0 || gender == 1)
             {
