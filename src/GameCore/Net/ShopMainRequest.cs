@@ -975,7 +975,7 @@ namespace GameCore.Net
 
                         newItems.Rune_list.Add(new_item);
                     }
-                    if (newItems.Item.rune_id > rc.id)
+                    if ((rc.type == RequestType.Rune_Buy) && response.ContainsKey("success") && (newItems.Item.rune_id > rc.id))
                     {
                         ActionManager.Instance.State.GetSceneComponent<UIShopMain>().Scene_main.BetterRuneBought(response.GetObject("success").GetString("message"));
                     }
