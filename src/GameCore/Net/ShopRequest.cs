@@ -112,12 +112,12 @@ namespace GameCore.Net
                 }
                 if (response.ContainsKey("store_item"))
                 {
-                    // The nested iterator is drained here without yielding to Unity. Its icon wait
-                    // therefore loops inside the current frame, and this coroutine does not go on
-                    // until the item view is set.
+                    // The nested iterator is stepped here, yielding to Unity each frame, and this
+                    // coroutine does not go on until the item view is set.
                     var store_item_process = ProcessStoreItem(response).GetEnumerator();
                     while (store_item_process.MoveNext())
                     {
+                        yield return store_item_process.Current;
                     }
                 }
                 // This is checked independently of store_item, so a reply holding both fills both
@@ -127,6 +127,7 @@ namespace GameCore.Net
                     var fitting_room_process = ProcessFittingRoom(response).GetEnumerator();
                     while (fitting_room_process.MoveNext())
                     {
+                        yield return fitting_room_process.Current;
                     }
                 }
                 // The rune, blacksmith and single-grind branches exclude each other. Only the
