@@ -63,7 +63,7 @@ namespace GameCore.Net
                                 info.rune_icon = null;
                             }
                             infos.Add(info);
-                            icons.Add(new WWW(obj.GetString("img")));
+                            icons.Add(new WWW(NetHelper.FormStaticDataURL(obj.GetString("img"))));
                         }
                     }
                     // Rune downloads follow all item icons, so icons[i] matches infos[i] for i
