@@ -23,6 +23,12 @@ namespace GameCore.Net
 			{
 				Log.Write("SocialMenuRequest = SendMain");
 				
+				if (scene == null)
+				{
+					StartCoroutine(ProcessSceneThenMain());
+					return;
+				}
+				
 				var newActivity = UISocialMenu_v2.SocialActivity.None;
 				var directChange = false;
 				
@@ -349,6 +355,16 @@ namespace GameCore.Net
 		{
 			Log.WriteToScreen("SOCIAL = InitScene = " + activity);
 			StartCoroutine( ProcessSceneLoadingRequest(activity, isNeedFinishRequest));
+		}
+
+		IEnumerator ProcessSceneThenMain()
+		{
+			StateMachine.LoadScene("UISocialMenu_v2");
+			while(!ActionManager.Instance.State.SceneReady("UISocialMenu_v2"))
+			{
+				yield return new WaitForSeconds(StateMachine.V_waitfor_scene);
+			}
+			SendMain();
 		}
 
 		IEnumerator ProcessSceneLoadingRequest(UISocialMenu_v2.SocialActivity activity, bool isNeedFinishRequest)
