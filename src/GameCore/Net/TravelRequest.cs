@@ -166,6 +166,7 @@ namespace GameCore.Net
         
                         MiniJSON.JSONArray fightLog = travelFight.GetArray("log");
 
+                        bool? fightWin = null;
                         pdata.fightSequence.Clear();
                         foreach (object o in fightLog)
                         {
@@ -188,7 +189,7 @@ namespace GameCore.Net
                             if (step.ContainsKey("win"))
                             {
                                 Debug.Log("1");
-                                ActionManager.Instance.State.GetSceneComponent<UIFightTravel>().isWin = step.GetBoolean("win");
+                                fightWin = step.GetBoolean("win");
                             }
                         }
                         
@@ -213,6 +214,8 @@ namespace GameCore.Net
                         // The fight scene is loaded only when a fight is present, after any flash.
                         StateMachine.LoadScene("UIFightTravel");
                         while (!ActionManager.Instance.State.SceneReady("UIFightTravel", Request_number)) { yield return new WaitForSeconds(StateMachine.V_waitfor_scene); }
+                        if (fightWin.HasValue)
+                            ActionManager.Instance.State.GetSceneComponent<UIFightTravel>().isWin = fightWin.Value;
 
                         // The state is switched before the panel gets its data.
                         ActionManager.Instance.State.state = StateMachine.GameState.TravelFight;
