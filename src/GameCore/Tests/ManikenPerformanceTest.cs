@@ -189,7 +189,7 @@ namespace GameCore.Tests
             EventDelegate.Add(Btn_texture_size.onClick, () =>
             {
                 V_texture_size++;
-                if (V_texture_size == Str_texture_size.Length - 1) V_texture_size = 0;
+                if (V_texture_size == Str_texture_size.Length) V_texture_size = 0;
                 PlayerPrefs.SetInt("texture_size", V_texture_size);
                 UpdateButtons();
             });            
