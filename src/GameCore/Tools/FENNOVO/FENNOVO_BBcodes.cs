@@ -320,13 +320,13 @@ namespace GameCore.Tools.FENNOVO
 
         public bool CheckSmileChar(char tChar)
         {
-            // The first-character set is built once, so tags added later are not seen. Every tag
-            // must be non-empty, because tStr[0] is read.
+            // The first-character set is built once, so tags added later are not seen. Empty tags
+            // are skipped, because tStr[0] is read.
             if (!isCheckSmileCharInited)
             {
                 foreach (string tStr in listSmilesTags)
                 {
-                    if (!listSmilesTagsChars.Contains(tStr[0]))
+                    if (tStr.Length >= 1 && !listSmilesTagsChars.Contains(tStr[0]))
                     {
                         listSmilesTagsChars.Add(tStr[0]);
                     }
@@ -456,6 +456,7 @@ namespace GameCore.Tools.FENNOVO
                             // created.
                             if (loadedSprite != null)
                             {
+                                Destroy(loadedSprite.texture);
                                 Destroy(loadedSprite);
                                 FENNOVO_BBcodes.dictImageLoaders.Remove(key);
                                 FENNOVO_BBcodes.dictImageLoadersKeys.Remove(key);
@@ -477,8 +478,20 @@ namespace GameCore.Tools.FENNOVO
             string url = imageLoader.url;
             LogError(" ### загружаем картинку по адресу " + url);
             WWW imgRes = new WWW(url);
-            // Waits for the request to finish. The texture it yields is passed on as is.
+            // Waits for the request to finish. On success the texture it yields is passed on as is;
+            // a failed request drops the loader so that a later request starts the download again.
             yield return imgRes;
+            if (!string.IsNullOrEmpty(imgRes.error))
+            {
+                LogError("Image load failed: " + url + "    " + imgRes.error);
+                string failedKey = dictImageLoaders.FirstOrDefault(p => p.Value == imageLoader).Key;
+                if (failedKey != null)
+                {
+                    dictImageLoaders.Remove(failedKey);
+                    dictImageLoadersKeys.Remove(failedKey);
+                }
+                yield break;
+            }
             Texture2D mainTexture = imgRes.texture;
             LogError(" ### картинка загружена по адресу " + url + "    " + mainTexture.width.ToString());
             imageLoader.SpriteLoaded(mainTexture);
