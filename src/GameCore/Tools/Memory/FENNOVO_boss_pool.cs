@@ -191,11 +191,11 @@ namespace GameCore.Tools.Memory
         }
 		public static void Init_BossSet(int id, GameObject parent_obj){
 			
-			// Only instantiating calls outside preloading are recorded, so cache-only calls with a
+			// Only instantiating calls are recorded and checked, so cache-only calls with a
 			// null parent can repeat for the same id.
-			if(L_boss_id.Contains(id)) return;
+			if(parent_obj!=null && L_boss_id.Contains(id)) return;
 			
-			if(!is_boss_preloading && parent_obj!=null)
+			if(parent_obj!=null)
 			{
 				L_boss_id.Add(id);
 			}
@@ -310,8 +310,12 @@ namespace GameCore.Tools.Memory
                     // Check for error.
                     if(www.error != null)
                     {
-                        // A download error ends the coroutine here by throwing.
-                        throw new System.Exception("WWW download had an error:" + Str_bundle_path + "   ERROR:" + www.error);
+                        // A download error is logged and the load is released so the id can be tried again.
+                        Log.Write("WWW download had an error:" + Str_bundle_path + "   ERROR:" + www.error);
+                        if(parent_obj==null) is_corutine_action = false;
+                        else L_boss_id.Remove(id);
+                        isCorutineLoading = false;
+                        yield break;
                     }
                     // Load from the cached AssetBundle. 
                     if(parent_obj==null)
@@ -366,7 +370,7 @@ namespace GameCore.Tools.Memory
 				return;
 			}
 			string tmp = GetBossBundleURL_file (GetBossString (id) + ".prefab.unity");
-			if (!Caching.IsVersionCached (tmp, version)) {
+			if (id > 4 && !Caching.IsVersionCached (tmp, version)) {
 				FENNOVO_boss_pool.Init_BossSet (id, null);
 				return;
 			}
@@ -374,7 +378,7 @@ namespace GameCore.Tools.Memory
 			if (id < Player.get_lair_id_max) {
 				id++;
 				tmp = GetBossBundleURL_file (GetBossString (id) + ".prefab.unity");
-				if (!Caching.IsVersionCached (tmp, version)) {
+				if (id > 4 && !Caching.IsVersionCached (tmp, version)) {
 					FENNOVO_boss_pool.Init_BossSet (id, null);
 					return;
 				}
