@@ -169,14 +169,14 @@ namespace GameCore.Tools.Memory
                 }
             }
 
-            // Callbacks run on success and failure alike. The entry is removed only after all of
-            // them have run.
+            // Callbacks run on success and failure alike. The entry is removed before they run,
+            // so a callback may request the bundle again.
             if (bundles_at_load.ContainsKey(bundle_name))
             {
-                foreach (var f in bundles_at_load[bundle_name])
-                    f.Invoke(bundle_name);
-
+                var callbacks = bundles_at_load[bundle_name];
                 bundles_at_load.Remove(bundle_name);
+                foreach (var f in callbacks)
+                    f.Invoke(bundle_name);
             }
         }
 
@@ -273,10 +273,20 @@ namespace GameCore.Tools.Memory
                 www.Dispose();
 
                 // The entry is written even when the download failed, with a null bundle, and it
-                // replaces any entry that had no bundle. LoadAsset and the check below treat a
+                // replaces any entry that had no bundle. An entry whose bundle was loaded by
+                // another call meanwhile is kept. LoadAsset and the check below treat a
                 // null bundle as not loaded.
-                data[bundle_name] = new DataToken();
-                data[bundle_name].bundle = bundle;
+                if (data.ContainsKey(bundle_name) && data[bundle_name].bundle != null)
+                {
+                    if (bundle != null && bundle != data[bundle_name].bundle)
+                        bundle.Unload(false);
+                    bundle = data[bundle_name].bundle;
+                }
+                else
+                {
+                    data[bundle_name] = new DataToken();
+                    data[bundle_name].bundle = bundle;
+                }
             }
 
             // With no asset list the coroutine ends here and func is not invoked.
@@ -742,7 +752,7 @@ namespace GameCore.Tools.Memory
         /// </summary>
         public static T[] LoadAllAssets<T>(string bundle_name) where T: Object
         {
-            if (data.ContainsKey(bundle_name))
+            if (data.ContainsKey(bundle_name) && data[bundle_name].bundle != null)
             {
                 T[] result = null;
                 System.Type type = typeof(T);
@@ -770,7 +780,7 @@ namespace GameCore.Tools.Memory
             if (data.ContainsKey(bundle_name))
             {
                 T result = null;
-                if (!data[bundle_name].asset_with_subs.ContainsKey(asset_name))
+                if (!data[bundle_name].asset_with_subs.ContainsKey(asset_name) && data[bundle_name].bundle != null)
                 {
                     var objects = data[bundle_name].bundle.LoadAssetWithSubAssets(asset_name);
                     if(objects != null)
@@ -807,7 +817,8 @@ namespace GameCore.Tools.Memory
                 // Unload(true) also destroys every object loaded from the bundle, so references
                 // held by callers become invalid. The cached asset maps are discarded with the
                 // entry.
-                data[bundle_name].bundle.Unload(true);
+                if (data[bundle_name].bundle != null)
+                    data[bundle_name].bundle.Unload(true);
                 data.Remove(bundle_name);
             }
         }
