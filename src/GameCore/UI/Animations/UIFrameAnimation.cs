@@ -65,6 +65,7 @@ namespace GameCore.UI.Animations {
 						return;
 					} else if(FrameCurrent == 0 && Loop && Loop_delay > 0 && delay != -1f) {
 						delay = Loop_delay;
+						FrameCurrent = FrameNum - 1;
 					} else {
 						UpdateOffsetValue();
 						delay = 0f;
@@ -84,7 +85,7 @@ namespace GameCore.UI.Animations {
 		private void UpdateOffsetValue() {
 			// The column comes from the frame modulo DimX, and rows are counted down from the top.
 			// With a 4×4 sheet, frame 5 gives offset (0.25, 0.5).
-			Offset = new Vector2((FrameCurrent + FrameOffset)%DimX * (1/(DimX)),(1-((FrameCurrent + FrameOffset)/(int)DimY+1)* (1/(DimY))));
+			Offset = new Vector2((FrameCurrent + FrameOffset)%DimX * (1/(DimX)),(1-((FrameCurrent + FrameOffset)/(int)DimX+1)* (1/(DimY))));
 		}
 
 		void OnRenderCallback(Material mat)
