@@ -214,7 +214,7 @@ public class ProfileTests
             Assert.False(screen.Toggle_female.startsActive);
 
             screen.Label_city.value = "Lakeside";
-            screen.Toggle_onlydate.startsActive = true;
+            screen.Toggle_onlydate.OnClick();
             screen.Save();
             ActionManager.Request<AnketaRequest>().SendAnketa_update();
             Assert.True(game.Scene.RunUntil(() => server.Count("/api/anketa/update") == 1, 5f));

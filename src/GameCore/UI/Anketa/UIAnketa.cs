@@ -52,7 +52,7 @@ namespace GameCore.UI.Anketa {
 			data.about_max = Label_about.characterLimit;
 			data.about = Label_about.value;
 
-			if(Toggle_female.startsActive) {
+			if(Toggle_female.value) {
 				data.gendre = "female";
 			} else {
 				data.gendre = "male";
@@ -63,7 +63,7 @@ namespace GameCore.UI.Anketa {
 			data.city = Label_city.value;
 			data.birth_date = Label_birth_date.value;
 			data.info = Label_info.value;
-			data.only_date = Toggle_onlydate.startsActive;
+			data.only_date = Toggle_onlydate.value;
 
 			panel_data_sv = data;
 
