@@ -83,6 +83,9 @@ namespace GameCore.UI.ArenaPanel {
 					trans.GetComponent<UI2DSprite>().sprite2D = null;
 				}
 			}
+			if(!Is_awaked) {
+				Awake();
+			}
 			enemy_icon.transform.localPosition = defeat_animation_start;
 
 			if(data.enemy_texture_str!=null) {
@@ -211,7 +214,7 @@ namespace GameCore.UI.ArenaPanel {
 					isDefeatAnimation = false;
 				}
 			}
-			if(isNewEnemyAnimation) {
+			if(isNewEnemyAnimation && !isDefeatAnimation) {
 				new_enemy_Animation_progress += Time.deltaTime * defeat_animation_speed;
 				// Slides in from the chosen off-screen point. Lerp clamps progress past 1, and the
 				// final assignment makes the rest position exact.
