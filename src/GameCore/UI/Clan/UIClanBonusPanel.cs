@@ -239,20 +239,22 @@ namespace GameCore.UI.Clan
     public void Set(ClanBonusesInfo bonusesInfo)
     {
       ClearLevelList();
+      UnityEngine.GameObject lastObj = null;
       for(int i = 0; i < bonusesInfo.bonuses.Count; i++)
       {
         BonusInfo bonus = bonusesInfo.bonuses[i];
         UnityEngine.GameObject obj;
-        // A cb_silver bonus does not get a row of its own: its data is written onto the row at
-        // index i - 1.
-        if(bonus.type == "cb_silver" && levelTable.gameObject.transform.GetChild(i - 1) != null)
+        // A cb_silver bonus does not get a row of its own: its data is written onto the row
+        // added for the previous bonus.
+        if(bonus.type == "cb_silver" && lastObj != null)
         {
-          obj = levelTable.gameObject.transform.GetChild(i - 1).gameObject;
+          obj = lastObj;
         }
         else
         {
           obj = NGUITools.AddChild(levelTable.gameObject, levelPanelPrefub);
           obj.SetActive(true);
+          lastObj = obj;
         }
         obj.GetComponent<UILevelBonusPanel>().Set(bonus);
       }
