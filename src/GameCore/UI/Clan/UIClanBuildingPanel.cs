@@ -365,7 +365,7 @@ namespace GameCore.UI.Clan
 				sui.clan_info = pdata.clan_info;
 				sui.uType = UIBuildUpgrade.UpgradeType.buff;
 				sui.buildType = pdata.build_id;
-				string ssTimeToBuffAdditional = string.Format(StringTools.GetColorHash(cNoBonusLight) + "{0}{1}", (pdata.buff_gold_time / 3600), ScriptLocalization.main_time_hours);
+				string ssTimeToBuffAdditional = string.Format(StringTools.GetColorHash(cNoBonusLight) + "{0}{1}", (pdata.buff_silver_time / 3600), ScriptLocalization.main_time_hours);
 				string ssBonusAdditionalCaption = StringTools.GetColorHash(cNoBonusLight) + " +30" + ScriptLocalization.Get("%") + "\n" + StringTools.GetColorHash(cNoBonus);
 				sui.description = StringTools.GetColorHash(cNoBonus) + string.Format(ScriptLocalization.clan_build_bonusAdditional,ssBonusAdditionalCaption) +
 																		string.Format(ScriptLocalization.clan_build_bonusExtend,ssTimeToBuffAdditional);
