@@ -444,7 +444,7 @@ namespace GameCore.UI.ClanQuest
                     OnSilverBuy();                    
                 };
 
-                var text = string.Format("[center]" + ScriptLocalization.clan_quest_forceFinish + "[/center]", "[img=20]/view/image/icons/silver.png[/img] 1000000");
+                var text = string.Format("[center]" + ScriptLocalization.clan_quest_forceFinish + "[/center]", "[img=20]/view/image/icons/silver.png[/img] " + panel_data.silverPrice);
                 ActionManager.Instance.ShowYesNo(text, close, ok, true, true, true, ScriptLocalization.main_no, ScriptLocalization.main_yes);
             }
         }
