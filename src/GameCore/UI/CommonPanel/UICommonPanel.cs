@@ -321,6 +321,7 @@ namespace GameCore.UI.CommonPanel
                 ActionManager.RequestClass_add(ActionManager.RequestTypes.Clan);
             });
             cback[9] = new EventDelegate(cBack);
+            cback[1] = new EventDelegate(cBack);
             
         }
 
