@@ -1075,7 +1075,7 @@ namespace GameCore.UI.Fight
 
             ///Здесь была загрузка 3 варианта - она регулировалась булевой настройкой.
             ///В новой версии такой функции нет, так как грамотно на лету поменять слои нельзя.
-            Maniken_class.can_replace = true;
+            if (Maniken_class != null) Maniken_class.can_replace = true;
             if (PlayerPrefs.GetInt("Is_Preload", 1) == 0){
                 Debug.Log("// 2 // ============== " + panel_data.enemy_texture_str);
                 if (panel_data.enemy_texture_str == null)
