@@ -348,6 +348,7 @@ namespace GameCore.UI.Fight {
 
                 if (!UIArena2.inst.HasElements(fightId))
                 {
+                    if (finStat != 0) isAnimationInPlay = false;
                     yield break;
                 }
 
@@ -359,6 +360,7 @@ namespace GameCore.UI.Fight {
                 yield return new WaitForSeconds(0.1f);
                 if (!UIArena2.inst.HasElements(fightId))
                 {
+                    if (finStat != 0) isAnimationInPlay = false;
                     yield break;
                 }
 
