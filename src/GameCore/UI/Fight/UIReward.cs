@@ -431,6 +431,8 @@ namespace GameCore.UI.Fight
 				Vector3 cur_pos = new Vector3(0, 180 + 35, 0);
 				int flag_length = 0;
 
+				AddTrophyTitleBlock();
+				AddPSEDBlock();
 				UIWidget item_block = AddItemBlock();
 				UIWidget item_trash_block = AddItemTrashBlock();
 				UIWidget button_block = AddButtonBlock();
