@@ -114,7 +114,7 @@ namespace GameCore.UI.Fight {
             this.time_last_set = Time.realtimeSinceStartup;
             List<UnityEngine.GameObject> items = new List<UnityEngine.GameObject>();
             List<UnityEngine.GameObject> lines = new List<UnityEngine.GameObject>();
-            int num = 10;
+            int num = this.line_root.transform.childCount;
             while (this.line_root.transform.childCount > 0)
             {
                 object[] args = new object[] { this.line_root.transform.GetChild(0).gameObject.name };
@@ -127,7 +127,7 @@ namespace GameCore.UI.Fight {
                     break;
                 }
             }
-            num = 10;
+            num = this.table_root.transform.childCount;
             while (this.table_root.transform.childCount > 0)
             {
                 UnityEngine.Object.DestroyImmediate(this.table_root.transform.GetChild(0).gameObject);
