@@ -279,7 +279,7 @@ namespace GameCore.UI.Fight
                         slice.SetVertexCount(1);
                         data.vertex_count = 1;
                         slice.SetPosition(0, NGUIMath.ScreenToParentPixels(data.position, slice.gameObject.transform.parent));
-                        SetLineRendererAlpha(1f);
+                        slice.SetColors(Color.white, Color.white);
                         data.fade_timer = 0f;
                         data.is_fading = false;
 
@@ -392,7 +392,7 @@ namespace GameCore.UI.Fight
                     {
                         foreach (int index in touch_list)
                         {
-                            Touch touch = Input.GetTouch(index);
+                            Touch touch = Input.GetTouch(Array.FindIndex(Input.touches, t => t.fingerId == index));
                             data.position = touch.position;
                             data.phase = touch.phase;
 
