@@ -1434,14 +1434,14 @@ namespace GameCore.UI.FightMain_PVP
 			float div_pos = 50;
 			bool is_reverse = false;
 			
-			if(!is_start_pos_init)
+			if(!is_big_start_pos_init)
 			{
-				is_start_pos_init = true;
-				Start_pos = TP.transform.localPosition;
+				is_big_start_pos_init = true;
+				Big_start_pos = TP.transform.localPosition;
 			}
 			else
 			{
-				TP.transform.localPosition = Start_pos;
+				TP.transform.localPosition = Big_start_pos;
 			}
 			
 			TP.from = TP.transform.localPosition;
@@ -1684,6 +1684,8 @@ namespace GameCore.UI.FightMain_PVP
 
 		bool is_start_pos_init = false;
 		Vector3 Start_pos = Vector3.zero;
+		bool is_big_start_pos_init = false;
+		Vector3 Big_start_pos = Vector3.zero;
 
 		void AnimateFireball()
 		{
