@@ -624,7 +624,7 @@ namespace GameCore.UI.FightMain_PVP
                     Spr2D_progress_fg.rightAnchor.relative = (float)task.progress_current / (float)task.progress_max;
                 }
 
-                bool can = (task.progress_current == 2);
+                bool can = (task.progress_current >= task.progress_max);
                 if (Btn_get_quest_reward.gameObject.activeSelf != can) Btn_get_quest_reward.gameObject.SetActive(can);
             }
             else
@@ -892,6 +892,7 @@ namespace GameCore.UI.FightMain_PVP
         public void Set(PanelData_fight data, bool isFinalLog)
         {
             Awake();
+            panel_data_fight = data;
             UIFightPvpArena.Set(UIFightPvpArena.BattleType.Colisey, data, isFinalLog);
         }
 
