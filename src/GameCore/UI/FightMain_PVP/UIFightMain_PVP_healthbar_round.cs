@@ -71,7 +71,7 @@ namespace GameCore.UI.FightMain_PVP
 
         public void SetDamage(int damage)
         {
-            health_current -= damage;
+            health_current = Mathf.Max(0, health_current - damage);
             SetHealth((float)(health_current) / (float)(health_max), true);
         }
 
