@@ -937,7 +937,7 @@ namespace GameCore.UI.Forum
 				{
 					Set_additional_messages(item);
 				}
-            if(data.messages.Count>0)
+            if(data.messages != null && data.messages.Count>0)
 			{
 				// Initial scroll is worked out only when the loaded messages are taller than the
 				// view; otherwise the table sits at the top position 280.
