@@ -561,6 +561,10 @@ namespace GameCore.UI.HeroTournament
                 enableTimer--;
             }
 
+            if (panel_data == null)
+            {
+                return;
+            }
             UpdateTimer();
             if (panel_data != null && panel_data.phase < 2)
             {
