@@ -62,6 +62,8 @@ namespace GameCore.UI
                 this.CurrentHealth = currentHealth;
                 filler_outer.width = (int)((double)this.CurrentHealth / this.MaxHealth * maxWidth);
                 filler_inner.width = (int)((double)this.CurrentHealth / this.MaxHealth * maxWidth);
+                filler_outer.enabled = true;
+                filler_inner.enabled = true;
                 if (CurrentHealth == 0)
                     filler_outer.enabled = false;
                 if (CurrentHealth == 0)
