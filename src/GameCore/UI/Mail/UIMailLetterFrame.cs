@@ -59,6 +59,7 @@ namespace GameCore.UI.Mail
                 {
                     gift.gameObject.SetActive(false);
                 }
+                GameCore.Data.GeneralPrefs.SetObjActive(buttons_root, false);
             }
             else
             {
@@ -68,8 +69,8 @@ namespace GameCore.UI.Mail
                 }
                 gift.mainTexture = info.gift_icon;
 
-                // buttons_root is toggled only when a gift is present. A letter without a gift
-                // leaves it as the previous letter in this frame left it.
+                // buttons_root follows gift_controls when a gift is present. A letter without a gift
+                // hides it.
                 GameCore.Data.GeneralPrefs.SetObjActive(buttons_root, info.gift_controls);
             }
 
