@@ -54,7 +54,7 @@ namespace GameCore.UI.MainMenu {
                         positioner.UpdatePositions();
                     }
                 } else {
-                    if (Player.ChestNumber(chestNum).isEnabled) {
+                    if (!Player.ChestNumber(chestNum).isEnabled) {
                         isRewardGetted = false;
                     }
 
@@ -99,8 +99,8 @@ namespace GameCore.UI.MainMenu {
         public void GetReward() {
             if (isCanOpen && chestNum >= 0) {
                 AudioManager.PlaySound(AudioManager.SoundList.MenuClick);
-                // Makes isCanOpen false at once, so repeated taps before UpdateText next clears
-                // this send no further request.
+                // Makes isCanOpen false at once, so repeated taps send no further request until
+                // UpdateText clears this once the chest is no longer enabled.
                 isRewardGetted = true;
                 ActionManager.RequestClass_add(ActionManager.RequestTypes.ChestsRequest, chestNum, new string[0]);
             }
