@@ -560,7 +560,7 @@ namespace GameCore.UI.MainMenu
         public void GetPlayerDataFromVk()
         {
             var vkr = new VKRequest();
-            vkr.url = "users.get?fields=photo_100&v=5.29&access_token=" + VkApi.CurrentToken.user_id;
+            vkr.url = "users.get?fields=photo_100&v=5.29&access_token=" + VkApi.CurrentToken.access_token;
             vkr.CallBackFunction = OnGetPlayerDataCompleted;
             vkapi.Call(vkr);
         }
@@ -600,7 +600,7 @@ namespace GameCore.UI.MainMenu
         public void Get3FriendsDataFromVk()
         {
             var vkr = new VKRequest();
-            vkr.url = "apps.getFriendsList?extended=1&count=25&type=invite&fields=photo_100&v=5.44&access_token=" + VkApi.CurrentToken.user_id;
+            vkr.url = "apps.getFriendsList?extended=1&count=25&type=invite&fields=photo_100&v=5.44&access_token=" + VkApi.CurrentToken.access_token;
             vkr.CallBackFunction = OnGet5FriendsCompleted;
             vkapi.Call(vkr);
 
