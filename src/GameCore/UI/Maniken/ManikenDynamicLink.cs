@@ -65,6 +65,7 @@ namespace GameCore.UI.Maniken
             if (maniken != null)
             {
                 ManikenHost.ReturnDynamicMini(current_id);
+                maniken = null;
                 current_id = -1;
             }
         }
