@@ -28,6 +28,7 @@ namespace GameCore.UI.Maniken
                 this.maniken.transform.localPosition = Vector3.zero;
                 this.maniken.transform.localRotation = Quaternion.identity;
                 this.maniken.transform.localScale = this.scale_vector;
+                this.url_current = null;
 
                 if (!this.maniken.gameObject.activeSelf)
                     this.maniken.gameObject.SetActive(true);
@@ -49,6 +50,8 @@ namespace GameCore.UI.Maniken
         public void WearAvatar(string url)
         {
             this.Link();
+            if (this.maniken == null)
+                return;
 
             // Repeated calls with the same url are skipped. url_current starts null, so the first
             // non-null url always goes through.
@@ -89,11 +92,12 @@ namespace GameCore.UI.Maniken
         }
 
         /// <summary>
-        /// Hands the model back to the host when this object is destroyed.
+        /// Hands the model back to the host when this object is destroyed while still holding it.
         /// </summary>
         void OnDestroy()
         {
-            this.UnLink();
+            if (this.maniken == null || this.maniken.transform.parent == this.gameObject.transform)
+                this.UnLink();
         }
     }
 }
