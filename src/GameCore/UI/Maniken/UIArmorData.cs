@@ -173,7 +173,7 @@ namespace GameCore.UI.Maniken
                         ar.Add("width", ap.rect_width);
                     if (ap.rect_height != 0)
                         ar.Add("height", ap.rect_height);
-                    ar.Add("pos", String.Format("{0}*{1}", ap.pos.x, ap.pos.y));
+                    ar.Add("pos", String.Format(CultureInfo.InvariantCulture, "{0}*{1}", ap.pos.x, ap.pos.y));
                     ar.Add("part_id", ap.part_id);
 
                     list.Add(ar);
