@@ -80,9 +80,8 @@ namespace GameCore.UI.Maniken
                         var wornSprite = FindSpriteByPartId(x.part_id);
                         if (wornSprite != null && wornSprite.gameObject.activeSelf)
                             wornSprite.gameObject.SetActive(false);
-                        // This return ends the whole loop, so pieces after this one in the item
-                        // are not processed.
-                        return;
+                        // This piece has no bundle to load, so the loop moves on to the next piece.
+                        continue;
                     }
                     if (!armor_at_load.ContainsKey(x.bundle_url))
                         armor_at_load[x.bundle_url] = new List<UIArmorData.ArmorPeaceData>();
