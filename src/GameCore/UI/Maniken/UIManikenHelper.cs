@@ -171,32 +171,36 @@ namespace GameCore.UI.Maniken
 		public void Process()
 		{
 			int safe_counter = 100;
+			int skipped = 0;
 			UIArmorData data = new UIArmorData();
 			data.data = new Dictionary<int, ArmorPeaceData[]>();
 			Dictionary<int, List<ArmorPeaceData>> ldata = new Dictionary<int, List<ArmorPeaceData>>();
 			
 			
-			// Each pass takes child 0. Reparenting moves that child out of source, so the next
-			// child moves up to index 0.
-			while(source.transform.childCount > 0)
+			// Each pass takes the first child not yet skipped. Reparenting moves that child out of
+			// source, so the next child moves up to that index.
+			while(source.transform.childCount > skipped)
 			{
-				GameObject child = source.transform.GetChild(0).gameObject;
+				GameObject child = source.transform.GetChild(skipped).gameObject;
 				UI2DSprite sprite = child.GetComponent<UI2DSprite>();
 				if(sprite == null)
 				{
 					Debug.Log("sprite is null");
+					++skipped;
 					continue;
 				}
 				
 				if(!maniken_sprites.ContainsKey(child.name))
 				{
 					Debug.Log("no such sprite = " + child.name);
+					++skipped;
 					continue;
 				}
 				
 				if(!maniken_ids.ContainsKey(child.name))
 				{
 					Debug.Log("no id for name = " + child.name);
+					++skipped;
 					continue;
 				}
 				try
