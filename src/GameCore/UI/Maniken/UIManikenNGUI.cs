@@ -502,7 +502,7 @@ namespace GameCore.UI.Maniken
 				armR_armor.depth = depth + 12;
 
 			if (weapon_body_armor != null)
-				weapon_body_armor.depth = depth + 2;
+				weapon_body_armor.depth = depth + 14;
 
 			if (helm_bottom_armor != null)
 				helm_bottom_armor.depth = depth + 16;
@@ -532,7 +532,7 @@ namespace GameCore.UI.Maniken
 				body_baldhead.depth = depth + 34;
 
 			if (body_hair != null)
-				body_hair.depth = depth + 20;
+				body_hair.depth = depth + 36;
 
 			if (body_head != null)
 				body_head.depth = depth + 38;
