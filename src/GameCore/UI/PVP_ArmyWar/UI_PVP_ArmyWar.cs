@@ -545,9 +545,9 @@ namespace GameCore.UI.PVP_ArmyWar
 							int id = jocmd.DefGetInt("id", 1) - 1;
 							counters[id] = jocmd.DefGetInt("aliveUserCount", 0);
 						}
-					} else {
-						// When "commands" is absent, the counts from the previous battle data are
-						// carried over.
+					} else if (Inst.lastBattleData != null) {
+						// When "commands" is absent, the counts from the previous battle data, if
+						// any, are carried over.
 						for (int i = 0; i < 4; i++)
 							counters [i] = Inst.lastBattleData.counters [i];
 					}
