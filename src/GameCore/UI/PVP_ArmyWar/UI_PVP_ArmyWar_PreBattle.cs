@@ -125,7 +125,7 @@ public class UI_PVP_ArmyWar_preBattle : MonoBehaviour
 			GeneralPrefs.PlayTweenAnimation_show(GeneralPrefs.AnimationSpeed.medium, GetComponent<TweenPosition>());
 		}
 
-		if (data.myCommandId < 0)
+		if (data.myCommandId < 0 || data.myId < 0)
 		{
 			GeneralPrefs.SetObjActive(objIn, false);
 			GeneralPrefs.SetObjActive(objOut);
