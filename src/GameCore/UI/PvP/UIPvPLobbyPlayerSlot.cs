@@ -31,9 +31,12 @@ namespace GameCore.UI.PvP
 
         public void Set(UIPvPLobby.PlayerData data)
         {
+            avatar_downloader = null;
+
             if (data == null)
             {
                 leader_mark.gameObject.SetActive(false);
+                defeated_mark.gameObject.SetActive(false);
                 rating_background.gameObject.SetActive(false);
                 rating_label.gameObject.SetActive(false);
                 avatar.gameObject.SetActive(false);
