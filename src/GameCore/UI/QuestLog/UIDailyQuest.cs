@@ -126,6 +126,7 @@ namespace GameCore.UI.QuestLog
 
                 textLine1.color = mainDailyQuestUI.colNormal;
 
+                textLine1.gameObject.SetActive(true);
                 textLine2.gameObject.SetActive(false);
                 textLine3.gameObject.SetActive(false);
 
