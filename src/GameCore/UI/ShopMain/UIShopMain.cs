@@ -484,9 +484,9 @@ namespace GameCore.UI.ShopMain
 
         public void Set(SetMainStore data)
         {
-			// Because last_id is 1 after the main screen, a following Set_rune_store calls
-			// SetBackCommon(1). Its close then goes through UICommonPanel.BackButtonAction.
-			last_id = 1;
+			// With last_id reset on the main screen, a following Set_rune_store binds back to
+			// the rune item list.
+			last_id = -1;
             ActionManager.Instance.State.CommonPanels.GetComponent<UICommonPanel>().CheckNotif();
             panel_data_SetMainStore = data;
 			
