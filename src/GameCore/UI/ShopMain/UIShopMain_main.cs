@@ -666,12 +666,11 @@ namespace GameCore.UI.ShopMain
 				// When the grind panel is already shown, the existing rows are reused so that the
 				// upgrade animation plays on the same objects. A fresh build stores each new row
 				// in Obj_memory.
-				if (PType != PanelType.Grind)
+				if (PType != PanelType.Grind || Obj_memory[i] == null)
 				{
 					Obj = NGUITools.AddChild(Scroll.transform.Find("Table").gameObject, Item_grind);
 					// Obj_memory has 25 slots, so a list may hold at most 25 items. When the panel
-					// is reused, the new list must not be longer than the one that built the rows,
-					// or the slot here is null.
+					// is reused, a slot that holds no row yet gets a new one here.
 					Obj_memory[i] = Obj;
 				}
 				else Obj = Obj_memory[i];
@@ -680,7 +679,7 @@ namespace GameCore.UI.ShopMain
 
 				// The upgrade effect plays only for a row whose item_id at the same index matches
 				// the previous data and whose grind went up. A reordered list shows no effect.
-				if (grind_data_last != null && grind_data.items[i].item_id == grind_data_last.items[i].item_id && grind_data.items[i].grind > grind_data_last.items[i].grind)
+				if (grind_data_last != null && i < grind_data_last.items.Count && grind_data.items[i].item_id == grind_data_last.items[i].item_id && grind_data.items[i].grind > grind_data_last.items[i].grind)
 				{
 					GameCore.Common.AudioManager.PlaySound(GameCore.Common.AudioManager.SoundList.GrindItem);
 
@@ -1648,7 +1647,7 @@ namespace GameCore.UI.ShopMain
 					//Анимашки процесса кача
 					if (ability_data_old != null)
 						for (int j = 0; j < ability_data_old.abilities.Length; j++)
-							if (ability_data_old.abilities[j].name == ability_data.abilities[i].name)
+							if (ability_data_old.abilities[j] != null && ability_data_old.abilities[j].name == ability_data.abilities[i].name)
 							{
 								// Old and new entries are matched by name, not by index. Any
 								// change of level plays the effect.
