@@ -273,7 +273,7 @@ namespace GameCore.UI.Social
 		public void OnFriends()
 		{
 			VKRequest request = new VKRequest
-			{ url = "apps.getFriendsList?extended=1&count=25&type=invite&fields=photo_100&v=5.44&access_token=" + com.playGenesis.VkUnityPlugin.VkApi.CurrentToken.user_id, CallBackFunction = OnGetFriendsCompleted };
+			{ url = "apps.getFriendsList?extended=1&count=25&type=invite&fields=photo_100&v=5.44&access_token=" + com.playGenesis.VkUnityPlugin.VkApi.CurrentToken.access_token, CallBackFunction = OnGetFriendsCompleted };
 			vkapi.Call(request);
 		}
 
@@ -292,7 +292,7 @@ namespace GameCore.UI.Social
 		public void ActionVkLogin()
 		{
 			VKRequest request = new VKRequest
-			{ url = "users.get?fields=photo_100&v=5.29&access_token=" + com.playGenesis.VkUnityPlugin.VkApi.CurrentToken.user_id, CallBackFunction = GetCurrentUserDataFinish };
+			{ url = "users.get?fields=photo_100&v=5.29&access_token=" + com.playGenesis.VkUnityPlugin.VkApi.CurrentToken.access_token, CallBackFunction = GetCurrentUserDataFinish };
 			vkapi.Call(request);
 		}
 
@@ -346,12 +346,17 @@ namespace GameCore.UI.Social
 		//scene is not loaded!
 		public void UpdateNameLabel(UILabel label,string form)
 		{
+			labelToUpdateName = label;
+			formToUpdateName = form;
 			VKRequest request = new VKRequest
-			{ url = "users.get?fields=photo_100&v=5.29&access_token=" + com.playGenesis.VkUnityPlugin.VkApi.CurrentToken.user_id, CallBackFunction = GetCurrentUserDataFinish };
+			{ url = "users.get?fields=photo_100&v=5.29&access_token=" + com.playGenesis.VkUnityPlugin.VkApi.CurrentToken.access_token, CallBackFunction = UpdateLabelCallback };
 			vkapi.Call(request);
 		}
 		public void UpdateLabelCallback(VKRequest arg1)
 		{
+			if (CheckVkError(arg1))
+				return;
+
 			// Returns without parsing unless both a label and a format string have been set.
 			if(labelToUpdateName==null || formToUpdateName==null)
 				return;
