@@ -292,7 +292,7 @@ namespace GameCore.UI.Ticket
 		}
 
 		/// <summary>
-		/// The request depends on Is_comments, set by whichever of Set or Set_ticket ran last.
+		/// The request depends on Is_comments, set by whichever of Set or Set_ticket ran last and cleared by CloseTicket.
 		/// Comment paging needs panel_data_ticket, which only Set_ticket assigns.
 		/// </summary>
 		public void GoToPage(int page)
@@ -365,6 +365,7 @@ namespace GameCore.UI.Ticket
 
 		public void CloseTicket()
 		{
+			Is_comments = false;
 			Obj_ticket_panel.gameObject.SetActive (false);
 		}
 
