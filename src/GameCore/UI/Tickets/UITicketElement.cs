@@ -24,7 +24,7 @@ namespace GameCore.UI.Tickets
 			System.DateTime time = new System.DateTime(1970, 1, 1).Add(System.TimeSpan.FromSeconds(data.date)).ToLocalTime();
 			this.desc.text = UITickets.CutInfoTag(data.desc);
 			// MMM gives the current culture's abbreviated month name.
-			this.date.text = time.ToString("dd MMM hh:mm");
+			this.date.text = time.ToString("dd MMM HH:mm");
 
 			// support
 			if(data.isSupport)
