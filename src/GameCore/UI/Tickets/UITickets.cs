@@ -290,7 +290,7 @@ namespace GameCore.UI.Tickets
                     // local time.
                     DateTime sent = new DateTime(1970, 1, 1).Add(TimeSpan.FromSeconds((float)comment.date)).ToLocalTime();
 
-                    obj.GetComponent<UITicketComment>().Init(CutInfoTag(comment.comment), sent.ToString("dd MMM hh:mm"), comment.support);
+                    obj.GetComponent<UITicketComment>().Init(CutInfoTag(comment.comment), sent.ToString("dd MMM HH:mm"), comment.support);
                 }
                 commentPrefab.SetActive(false);
                 AlignScrollElements(commentParent.parent.GetComponent<UIScrollView>());
@@ -309,9 +309,9 @@ namespace GameCore.UI.Tickets
         {
             try
             {
-                // Example: 10 tickets gives 10 / 4 + 1 = 3 pages, and 0 to 3 tickets give a single
+                // Example: 10 tickets gives 3 pages, and 0 to 4 tickets give a single
                 // page.
-                int maxPage = tickets.Count / elementsOnPage + 1;
+                int maxPage = Mathf.Max(1, (tickets.Count + elementsOnPage - 1) / elementsOnPage);
                 if (maxPage == 1)
                 {
                     pagingLabel.text = string.Format("{0} / {1}", 1, 1);
@@ -731,6 +731,8 @@ namespace GameCore.UI.Tickets
                     Log.WriteToScreen("Tweener open 1");
                     ticketsPanel.SetActive(true);
                     newTicketPanel.SetActive(false);
+                    ticketListPanel.SetActive(true);
+                    forumPanel.SetActive(false);
                     CreateTickets(tickets);
 
                     GeneralPrefs.SetTweensToNull(true, tweener);
