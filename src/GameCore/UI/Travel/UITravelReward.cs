@@ -24,7 +24,7 @@ namespace GameCore.UI.Travel
         {
             win_status_label.text = status ? Localization.Get("Victory") : Localization.Get("Defeat");
 
-            silver_value_label.text = String.Format("{0}, {1} ", silver, Localization.Get("Exp"));
+            silver_value_label.text = silver.ToString();
             exp_value_label.text = exp.ToString();
 
             if (items != null && items.Count > 0)
