@@ -48,7 +48,7 @@ namespace GameCore.UI
         void Awake()
         {
             GeneralPrefs.SetObjActive(objBlackScreen, false);
-            GeneralPrefs.SetObjActive(objSystemNoInternet);
+            GeneralPrefs.SetObjActive(objSystemNoInternet, false);
             UI.Loading.UILoadingConnectionError.CloseInstance();
         }
         public void ShowSystemRequirementsError()
