@@ -91,7 +91,11 @@ namespace Odnoklassniki
 
 			if(!OK.IsLoggedIn){
 				OK.Auth(new OKAuthCallback((success) => {
-					LoginSecondStep();
+					if(success){
+						LoginSecondStep();
+					}else{
+						GameCore.Tools.Log.Write("OK.Auth() failed");
+					}
 				}));
 			}else{
 				LoginSecondStep();
@@ -213,7 +217,7 @@ namespace Odnoklassniki
 			if(OK.IsInitialized && OK.IsLoggedIn){
 				LogDisplay.LogD (1, "ODNOKLASSNOKO TrackLaunch");
 
-				long time = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
+				long time = (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).Ticks / TimeSpan.TicksPerMillisecond;
 				
 				Dictionary<string, object> stat = new Dictionary<string, object>() {
 					{"time", time},
