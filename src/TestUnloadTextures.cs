@@ -60,6 +60,7 @@ public class TestUnloadTextures : MonoBehaviour {
         public int[] ids = new int[8];
 
         public bool Loadig_finished = true;
+        public int waiting = 0;
 
         /// <summary>
         /// True once no load is running and the applied avatar matches the last request.
@@ -562,6 +563,8 @@ public class TestUnloadTextures : MonoBehaviour {
             // and are read as integers, and field 9 holds the gender marker.
             if (parts.Length != 10) {
                 Log.WriteToScreen("unsupported maniken string type (" + new_maniken.avatar + "), lenght = " + parts.Length);
+                loading_started--;
+                new_maniken.is_Corutine_playing = false;
                 yield break;
             }
 
@@ -595,6 +598,7 @@ public class TestUnloadTextures : MonoBehaviour {
             // Both gender mannequins must exist on the chosen master; otherwise the load stops
             // here.
             if (manik_ngui == null || manik_ngui.maniken_man == null || manik_ngui.maniken_woman == null) {
+                loading_started--;
                 new_maniken.is_Corutine_playing = false;
                 yield break;
             }
@@ -653,7 +657,7 @@ public class TestUnloadTextures : MonoBehaviour {
             //загружаем спрайты
             foreach (var e in new_maniken.Elements_list) {
                 ReplaceSprite(e.Spr2D, e.Spr, e.p_data);
-                if (!new_maniken.List_new_textures.Contains(e.Spr2D.sprite2D.texture)) {
+                if (e.Spr2D.sprite2D != null && !new_maniken.List_new_textures.Contains(e.Spr2D.sprite2D.texture)) {
                     new_maniken.List_new_textures.Add(e.Spr2D.sprite2D.texture);
                 }
                 if (!new_maniken.List_new_spr2d.Contains(e.Spr2D)) {
@@ -809,7 +813,6 @@ public class TestUnloadTextures : MonoBehaviour {
         new_maniken.is_Corutine_playing = false;
         yield break;
     }
-    int waiting = 0;
 
     static List<string> listOfPreloadTextures = new List<string>();
     static Dictionary<string, Sprite> dictOfPreloadTextures = new Dictionary<string, Sprite>();
@@ -823,13 +826,13 @@ public class TestUnloadTextures : MonoBehaviour {
     void Load_sync_1(int id, ManikenClass m) {
         // Types 0 to 3 load from Resources through the old coroutine. Type 4 runs one coroutine
         // over all eight slots (slot -1). Type 5 runs eight coroutines, one per slot, and the
-        // shared waiting count of 8 lets the last one to finish mark the load done.
+        // mannequin's waiting count of 8 lets the last one to finish mark the load done.
         if (V_load_type < 4) {
             StartCoroutine(Load_sync_1_cor_old(m));
         } else if (V_load_type == 4) {
             StartCoroutine(Load_async_1_cor(id, m));
         }else if (V_load_type == 5) {
-            waiting = 8;
+            m.waiting = 8;
             StartCoroutine(Load_async_1_cor(0, m));
             StartCoroutine(Load_async_1_cor(1, m));
             StartCoroutine(Load_async_1_cor(2, m));
@@ -973,7 +976,10 @@ public class TestUnloadTextures : MonoBehaviour {
             
             int id = m.ids[i];
 
-            if (id != 0 && m.data.data.ContainsKey(id) == false) continue;//если нет в файле - пропускаем, чтобы был естественный вид
+            if (id != 0 && m.data.data.ContainsKey(id) == false) {
+                if (id_const >= 0) { m.waiting--; if (m.waiting == 0) m.Loadig_finished = true; break; }
+                continue;//если нет в файле - пропускаем, чтобы был естественный вид
+            }
 
             bool is_need_to_load_this_item = false;
             if (id != 0) {
@@ -1083,9 +1089,9 @@ public class TestUnloadTextures : MonoBehaviour {
                 }
             }
 
-            // Each per-slot coroutine decrements the shared counter, and only the one reaching 0
+            // Each per-slot coroutine decrements its mannequin's counter, and only the one reaching 0
             // marks the load finished.
-            if (id_const >= 0) { waiting--; if(waiting==0) m.Loadig_finished = true; break; }
+            if (id_const >= 0) { m.waiting--; if(m.waiting==0) m.Loadig_finished = true; break; }
         }
         if (id_const < 0) {
             m.Loadig_finished = true;
