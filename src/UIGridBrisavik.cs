@@ -32,6 +32,9 @@ public class UIGridBrisavik : MonoBehaviour
 
 	List<UI2DSprite> spriteList = new List<UI2DSprite>();
 
+	//исходные размеры спрайтов до масштабирования
+	Dictionary<UI2DSprite, Vector2> baseSizes = new Dictionary<UI2DSprite, Vector2>();
+
 	void Start ()
 	{
 	}
@@ -42,6 +45,7 @@ public class UIGridBrisavik : MonoBehaviour
 	public void resetPosition()
 	{
 		height = 0;
+		spriteList.Clear();
 		for (int i = 0; i < gameObject.transform.childCount;i++)
 		{
 			if(gameObject.transform.GetChild(i).gameObject.GetComponent<UI2DSprite>() != null)
@@ -66,8 +70,10 @@ public class UIGridBrisavik : MonoBehaviour
 			Debug.Log("position " + i);
 			
 			//задаем новые значений ширин для спрайтов
-			spriteList[i].width = Mathf.RoundToInt(spriteList[i].width * resizeValue);
-			spriteList[i].height = Mathf.RoundToInt(spriteList[i].height * resizeValue);
+			if (!baseSizes.ContainsKey(spriteList[i]))
+			{ baseSizes[spriteList[i]] = new Vector2(spriteList[i].width, spriteList[i].height); }
+			spriteList[i].width = Mathf.RoundToInt(baseSizes[spriteList[i]].x * resizeValue);
+			spriteList[i].height = Mathf.RoundToInt(baseSizes[spriteList[i]].y * resizeValue);
 			
 			spriteList[i].gameObject.transform.localPosition = position;
 			
@@ -76,6 +82,11 @@ public class UIGridBrisavik : MonoBehaviour
 			{
 				rowResize = spriteList[i].height;
 			}
+
+			// The width is measured for every sprite. Three 40-wide sprites with
+			// columnSpace 10 give 40+10+40+10+40 = 140.
+			if (position.x + spriteList[i].width > maxRowWidth)
+			{ maxRowWidth = position.x + spriteList[i].width; }
 
 			// The last sprite does not advance the position, so position.y stays on the last row's
 			// top.
@@ -88,10 +99,6 @@ public class UIGridBrisavik : MonoBehaviour
             //если номер колонки больше наибольшего номера колонки, переходим на новый ряд
             if (whereColumn >= columnCount)
             {
-                // The width is measured only when a row wraps. Three 40-wide sprites with
-                // columnSpace 10 give 40+10+40+10+40 = 140.
-                if (position.x + spriteList[i].width > maxRowWidth)
-                { maxRowWidth = position.x + spriteList[i].width; }
                 whereColumn = 0;
                 whereRow += 1;
                 position = new Vector3(0, position.y - (rowResize + rowSpace), 0);
