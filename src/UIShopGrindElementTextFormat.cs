@@ -78,8 +78,8 @@ public class UIShopGrindElementTextFormat : MonoBehaviour {
 							string last_text = string.Empty;
 							while(listTwoLineLabels[line_number].width > maxWidth) {
 								int temp = listTwoLineLabels[line_number].text.Length;
-								last_text += listTwoLineLabels[line_number].text[temp-1];
-								listTwoLineLabels[line_number].text = listTwoLineLabels[line_number].text.Substring(0, temp-2);
+								last_text = listTwoLineLabels[line_number].text[temp-1] + last_text;
+								listTwoLineLabels[line_number].text = listTwoLineLabels[line_number].text.Substring(0, temp-1);
 								listTwoLineLabels[line_number].UpdateNGUIText();
 							}
 							// The cut-off characters go back into words[i] and i steps back, so
@@ -145,14 +145,15 @@ public class UIShopGrindElementTextFormat : MonoBehaviour {
 				}
 				if(showEditButton) {
 					objChangeAbout.SetActive(true);
-					objChangeAbout.transform.parent = listTwoLineLabels[line_number].transform;
+					objChangeAbout.GetComponent<UILabel>().enabled = true;
+					objChangeAbout.transform.parent = listTwoLineLabels[line_number].transform.parent;
 					if(listTwoLineLabels[line_number].text == colorText) {
-						objChangeAbout.transform.localPosition = Vector3.right * -4f + Vector3.up * 4f;
+						objChangeAbout.transform.localPosition = listTwoLineLabels[line_number].transform.localPosition + Vector3.right * -4f + Vector3.up * 4f;
 					}
 					else {
-						// The edit button sits 5 units right of the last line's text, e.g. x = 125
-						// for a 120-wide label.
-						objChangeAbout.transform.localPosition = Vector3.right * (listTwoLineLabels[line_number].width + 5f) + Vector3.up * 4f;
+						// The edit button sits 5 units right of the last line's text, e.g. 125 past
+						// the label's x for a 120-wide label.
+						objChangeAbout.transform.localPosition = listTwoLineLabels[line_number].transform.localPosition + Vector3.right * (listTwoLineLabels[line_number].width + 5f) + Vector3.up * 4f;
 					}
 				}
 			}
