@@ -174,7 +174,7 @@ public class UITable_Galvaro : MonoBehaviour
 				if (num > 0)
 				{
 					items[i - num] = items[i];
-					items[i].GObject = null;
+					items[i] = new Obj();
 				}
 			}
 			else
