@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -382,6 +383,24 @@ public class ClanTests
             Assert.Equal("0", fight.enemyStats.health_label.text);
             Assert.Equal(1, requests.Count(r => r.StartsWith("GET /api/clanDragon/fight ")));
             Assert.Equal(1, requests.Count(r => r.StartsWith("GET /api/clanDragon/getReward ")));
+        }
+    }
+
+    [Fact]
+    public void TheDragonTreasureIsAskedForAgainWhenTheServersReplyFailsAndThenOpensTheLair()
+    {
+        using (var replies = new RepliesCopy("clan"))
+        using (var game = Start(replies.Folder))
+        {
+            var requests = Requests();
+            string kept = replies.Remove("api/clanDragon.json");
+            game.Scene.State.GetSceneComponent<UIBackground>().OnDragonTreasure();
+            Assert.True(game.Scene.RunUntil(() => requests.Any(r => r.StartsWith("GET /api/clanDragon ") && r.EndsWith("-> 404")), 5f));
+
+            // The server answers again: the request goes out once more and the lair opens.
+            File.WriteAllText(Path.Combine(replies.Folder, "api/clanDragon.json"), kept);
+            Assert.True(game.RunUntilState(StateMachine.GameState.ClanDragonEnter, 10f));
+            Assert.Equal("Fire cave", game.Scene.State.GetSceneComponent<UIClanDragonEnter>().CaveName.text);
         }
     }
 
