@@ -154,6 +154,26 @@ public class LoginTests
     }
 
     [Fact]
+    public void TheSettingsSaveANewNameAndPasswordTogether()
+    {
+        using (var server = new ServerLog())
+        using (var game = new Game("login"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            game.Scene.State.GetSceneComponent<UIMainMenu>().ShowHideSettingsPanel();
+            UISettingsPanel panel = UISettingsPanel.inst;
+            Assert.True(game.Scene.RunUntil(() => panel.gameObject.activeSelf, 30f));
+
+            panel.input_name.value = "Hero2";
+            panel.input_pass.value = "secret7";
+            panel.Save();
+            Assert.True(game.Scene.RunUntil(() => server.Count("POST /api/profile/settings") == 1, 30f));
+            Assert.Contains("password=secret7", server.First("POST /api/profile/settings"));
+            Assert.Contains("name=Hero2", server.First("POST /api/profile/settings"));
+        }
+    }
+
+    [Fact]
     public void TheLanguageSwitchChangesTheLanguageOnceTheServerAgrees()
     {
         using (var server = new ServerLog())
