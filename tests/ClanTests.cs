@@ -12,6 +12,7 @@ using GameCore.UI;
 using GameCore.UI.Clan;
 using GameCore.UI.Common;
 using GameCore.UI.ClanDragon;
+using GameCore.UI.CommonPanel;
 using GameCore.UI.Fight;
 using GameCore.UI.MainMenu;
 using GameCore.UI.ProfileMain;
@@ -41,6 +42,19 @@ public class ClanTests
             UIBuildingButton shop = Building(main, BuildingType.MagicShop);
             Assert.True(shop.iconConstruct.gameObject.activeSelf);
             Assert.Equal("1:30:00", shop.cooldown.text);
+        }
+    }
+
+    [Fact]
+    public void TheFootersClanSlotOpensThePlayersClan()
+    {
+        using (var game = Start())
+        {
+            // The default footer: main, profile, clan, shop.
+            UICommonPanel panel = game.Scene.State.CommonPanels.GetComponent<UICommonPanel>();
+            panel.Obj_footer_buttons[2].GetComponent<UIButton>().OnClick();
+            Assert.True(game.RunUntilState(StateMachine.GameState.Clan, 5f));
+            Assert.Equal("Wolves", Label(game.Scene.State.GetSceneComponent<UIClanMain>(), "caption").text);
         }
     }
 
