@@ -367,6 +367,9 @@ namespace Host
             var ticketRow = (GameObject)typeof(UITickets).GetField("ticketPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tickets);
             ticketRow.GetComponent<UITicketElement>();
             ticketRow.transform.Find("icon").SetParent(Child(ticketRow, "icon_frame").transform);
+            // The panel's slide calls the screen back when it ends.
+            var ticketsTween = (TweenPosition)typeof(UITickets).GetField("tweener", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tickets);
+            EventDelegate.Add(ticketsTween.onFinished, tickets.OnTweenComplete);
 
             // Clan building panel: the gold label two levels under the resources frame.
             UIClanBuildingPanel building = Screen<UIClanBuildingPanel>(pool);

@@ -203,6 +203,29 @@ public class CommunityTests
     }
 
     [Fact]
+    public void AFirstTicketWrittenFromTheForumViewShowsInTheTicketList()
+    {
+        using (var replies = new RepliesCopy("community"))
+        using (var game = new Game(replies.Folder))
+        {
+            replies.Answer("api/ticket.json", "community/notickets/api/ticket.json");
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            game.Screen<UIMainMenu>().OnTickets();
+            Assert.True(game.RunUntilState(StateMachine.GameState.Ticket));
+            UITickets tickets = game.Screen<UITickets>();
+
+            // No tickets yet: the forum view's question button opens the form, and the sent ticket
+            // brings the list once the form has slid out.
+            tickets.OnQuestion();
+            replies.Answer("api/ticket.json", "community/api/ticket.json");
+            Field<UIInput>(tickets, "input").value = "Lost my sword";
+            tickets.SendTicket();
+            Assert.True(game.Scene.RunUntil(() => Field<GameObject>(tickets, "ticketListPanel").activeSelf, 5f));
+            Assert.Equal(2, tickets.GetComponentsInChildren<UITicketElement>().Length);
+        }
+    }
+
+    [Fact]
     public void BbCodesBecomeNguiColoursStylesSizesLinesAndLinks()
     {
         using (var game = new Game("community"))
