@@ -138,6 +138,29 @@ public class LoginTests
     }
 
     [Fact]
+    public void TappingTheDailyChestAgainBeforeItsReplyAsksForNoSecondPrize()
+    {
+        using (var server = new ServerLog())
+        using (var game = new Game("login"))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+            UIChestRetantion chest = game.Screen<UIMainMenu>().GetComponentsInChildren<UIChestRetantion>().Single(c => c.chestNum == 1);
+
+            // The player taps again while the first tap's reply is still on its way.
+            server.Hold("/api/profile/dailyChestOpen");
+            chest.GetReward();
+            Assert.True(game.Scene.RunUntil(() => server.Count("/api/profile/dailyChestOpen") == 1, 30f));
+            game.Scene.RunUntil(() => false, 0.5f);
+            chest.GetReward();
+            server.Release();
+
+            Assert.True(game.Scene.RunUntil(() => chest.objClose.activeSelf, 30f));
+            game.Scene.RunUntil(() => false, 2f);
+            Assert.Equal(1, server.Count("/api/profile/dailyChestOpen"));
+        }
+    }
+
+    [Fact]
     public void TheSettingsButtonOpensTheSettingsWithThePlayersName()
     {
         using (var game = new Game("login"))
