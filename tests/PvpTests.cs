@@ -221,6 +221,27 @@ public class PvpTests
     }
 
     [Fact]
+    public void AnArmyWarBattleWhoseFirstReplyCarriesNoArmyCountsStillOpens()
+    {
+        using (var replies = new RepliesCopy("pvp"))
+        using (var game = new Game(replies.Folder))
+        {
+            Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
+
+            game.Screen<UIBackground>().OnArmyWar();
+            Assert.True(game.RunUntilState(StateMachine.GameState.ArmyWar));
+            UI_PVP_ArmyWar army = game.Screen<UI_PVP_ArmyWar>();
+            EventDelegate.Execute(army.btnDoor.onClick);
+            Assert.True(game.Scene.RunUntil(() => army.labelCounter.text == "Heroes: 4", 5f));
+
+            // The war begins with a reply that leaves out the armies' counts.
+            replies.Answer("api/army.json", "pvp/army/api/battle_counts_later.json");
+            Assert.True(game.RunUntilState(StateMachine.GameState.ArmyWarBattle));
+            Assert.Equal("Bjorn", UIFightPvpArena.AnimationManager.labelEnemyName.text);
+        }
+    }
+
+    [Fact]
     public void TheBattleForLandsButtonOpensTheMapAndACastleOpensItsWindow()
     {
         using (var game = new Game("pvp"))
