@@ -33,6 +33,9 @@ namespace GameCore.Net.Gold
             if (!string.IsNullOrEmpty(www_.error))
             {
                 Log.Write(www_.error);
+                ActionManager.Instance.ShowError(www_.error);
+                www_.Dispose();
+                ActionManager.is_request_wait = false; // последовательные запросы разрешаем
                 yield break;
             }
             Debug.Log(www_.text);
