@@ -814,6 +814,5 @@ namespace GameCore.UI.ProfileMain
 		
 		
 		
-		private static EventDelegate.Callback ana;
 	}
 }

@@ -18,7 +18,6 @@ namespace GameCore.UI.ProfileMain
         public UILabel price;
         public UILabel description;
         private int gold;
-        private static Action anc;
 
         public void OnActivate()
         {
