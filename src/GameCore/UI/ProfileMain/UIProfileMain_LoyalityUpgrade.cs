@@ -61,12 +61,9 @@ namespace GameCore.UI.ProfileMain
             // The first assignment replaces the old text, so reopening the panel does not append
             // the bullet lines twice.
             this.description.text = "• " + ScriptLocalization.Get("Влияет на получаемый клановый опыт");
-            UILabel local1 = this.description;
-            local1.text = local1.text + "\n• " + string.Format(ScriptLocalization.Get("Начальная верность 0"), "10" + ScriptLocalization.Get("%"));
-            UILabel local2 = this.description;
-            local2.text = local2.text + "\n• " + string.Format(ScriptLocalization.Get("Каждый день в клане повышает верность на 0"), "3" + ScriptLocalization.Get("%"));
-            UILabel local3 = this.description;
-            local3.text = local3.text + "\n• " + string.Format(ScriptLocalization.Get("Максимальная верность 0"), "150" + ScriptLocalization.Get("%"));
+            this.description.text += "\n• " + string.Format(ScriptLocalization.Get("Начальная верность 0"), "10" + ScriptLocalization.Get("%"));
+            this.description.text += "\n• " + string.Format(ScriptLocalization.Get("Каждый день в клане повышает верность на 0"), "3" + ScriptLocalization.Get("%"));
+            this.description.text += "\n• " + string.Format(ScriptLocalization.Get("Максимальная верность 0"), "150" + ScriptLocalization.Get("%"));
             // Resets the colour and scale tweens so a reopened panel does not start with a
             // half-played pop.
             GeneralPrefs.SetTweensToNull(true, new UITweener[] { this.currentValue.GetComponent<TweenColor>(), this.currentValue.GetComponent<TweenScale>() });
