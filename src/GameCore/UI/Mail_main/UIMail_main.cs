@@ -1325,9 +1325,9 @@ namespace GameCore.UI.Mail_main
 		/// </summary>
 		private const int V_max_array = 160;
 
-		private PanelData_element[] PDE = new PanelData_element[160];
+		private PanelData_element[] PDE = new PanelData_element[V_max_array];
 		
-		private PanelData_element_show[] PDE_show = new PanelData_element_show[160];
+		private PanelData_element_show[] PDE_show = new PanelData_element_show[V_max_array];
 		
 		private PanelData panel_data;
 		public PanelData_show panel_data_show;
