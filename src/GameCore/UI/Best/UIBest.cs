@@ -420,19 +420,19 @@ namespace GameCore.UI.Best{
 		int ResetNums = 0;
 
 		/// <summary>
-		/// The three slot arrays are created with the literal 300. They must stay this size, since
-		/// every scan and reset loop runs to V_max_array.
+		/// The three slot arrays are created with this size, since every scan and reset loop runs
+		/// to V_max_array.
 		/// </summary>
 		const int V_max_array = 300;
 
 		//=================================================
 		//=================================================
 		//=================================================
-		PanelData_players[] Best_players_array = new PanelData_players[300];
+		PanelData_players[] Best_players_array = new PanelData_players[V_max_array];
 		int Best_players_array_num = 0;
-		PanelData_players[] Best_pvp_array = new PanelData_players[300];
+		PanelData_players[] Best_pvp_array = new PanelData_players[V_max_array];
 		int Best_pvp_array_num = 0;
-		PanelData_clans[] Best_clans_array = new PanelData_clans[300];
+		PanelData_clans[] Best_clans_array = new PanelData_clans[V_max_array];
 		int Best_clans_array_num = 0;
 		
 		//=================================================
