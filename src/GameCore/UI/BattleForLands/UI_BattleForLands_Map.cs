@@ -166,9 +166,9 @@ namespace GameCore.UI.BattleForLands {
 			public bool isClanOut;
 
 			public bool hasLandInfo;
-			public PanelDataCastle[] castleData = new PanelDataCastle[3 * 4 + 3];
-			public PanelDataCastle[] capitals = new PanelDataCastle[3];
-			public PanelDataCastle[] castles = new PanelDataCastle[4*3];
+			public PanelDataCastle[] castleData = new PanelDataCastle[capitalsCount * castlesCount + capitalsCount];
+			public PanelDataCastle[] capitals = new PanelDataCastle[capitalsCount];
+			public PanelDataCastle[] castles = new PanelDataCastle[castlesCount * capitalsCount];
             #endregion
 
             #region Main Inits
@@ -200,7 +200,7 @@ namespace GameCore.UI.BattleForLands {
 					JSONArray landsArray = throne.GetArray("lands");
 					int k = 0;
 					foreach (object objLand in landsArray) {
-						if (k >= 3) {
+						if (k >= capitalsCount) {
 							break;
 						}
 
@@ -213,7 +213,7 @@ namespace GameCore.UI.BattleForLands {
 
 						int i = 0;
 						foreach (object objCastle in castlesArray) {
-							if (i >= 4) {
+							if (i >= castlesCount) {
 								break;
 							}
 
@@ -221,7 +221,7 @@ namespace GameCore.UI.BattleForLands {
 
 							Debug.LogFormat("Castle name = {0}", castle.GetString("name"));
 
-							this.castles[k * 4 + i] = new PanelDataCastle(castle);
+							this.castles[k * castlesCount + i] = new PanelDataCastle(castle);
 
 							i++;
 						}
