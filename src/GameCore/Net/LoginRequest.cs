@@ -246,7 +246,7 @@ namespace GameCore.Net
 				{
                     ActionManager.Instance.State.GetSceneComponent<UILogin>().ShowWrongPass(); 
 				}
-				else if (code == 102)  // auth_player_banned  
+				else if (code == JSONWWW.ErrorPlayerBanned)
 				{
                     if (error.ContainsKey("banned_time"))
                     {
