@@ -37,7 +37,7 @@ namespace GameCore.UI.Chat
         private bool Is_wait_request;
         private float V_wait_time;
         private int V_send_try_num;
-        private GameObject[] Post_object = new GameObject[160];
+        private GameObject[] Post_object = new GameObject[V_max_array];
         private bool Is_last_goto_stat;
         private int V_last_id;
         private int V_goto = -1;
