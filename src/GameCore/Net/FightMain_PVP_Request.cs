@@ -397,7 +397,7 @@ namespace GameCore.Net
 				PrepareWaitPanel(response);
 
 				//определяет ли нужный рейтинг для получения стороны
-				ActionManager.Instance.State.GetSceneComponent<UIFightMain_PVP>().SetNeededRating(response.ContainsKey("php_need_rating") ? (int)response.GetInt("php_need_rating") : -1);
+				ActionManager.Instance.State.GetSceneComponent<UIFightMain_PVP>().SetNeededRating(response.ContainsKey("php_need_rating") ? response.GetInt("php_need_rating") : -1);
 
 				Debug.Log("Обработка запроса колизея response != null " + rc.type);
 				//показываем окошко с статистикой, тут же делаем вычисления какой вид награды показавыать
@@ -412,13 +412,13 @@ namespace GameCore.Net
 						JSONObject rewards = j_pvp_result.GetObject("rewards");
 						int silver_all = 0;
 						if (rewards.ContainsKey("silver_all")) {
-							silver_all = (int)rewards.GetInt("silver_all");
+							silver_all = rewards.GetInt("silver_all");
 						}
 						if (rewards.ContainsKey("silver_kill")) {
-							pvp_result.PVP_result_reward_kill = (int)rewards.GetInt("silver_kill");
+							pvp_result.PVP_result_reward_kill = rewards.GetInt("silver_kill");
 						}
 						if (rewards.ContainsKey("silver_kill_best")) {
-							pvp_result.PVP_result_reward_kill_best = (int)rewards.GetInt("silver_kill_best");
+							pvp_result.PVP_result_reward_kill_best = rewards.GetInt("silver_kill_best");
 						}
 
 						// The base reward is the total minus the kill bonuses. Example: silver_all
@@ -441,13 +441,13 @@ namespace GameCore.Net
 						UIFightMain_PVP.players pl = new UIFightMain_PVP.players();
 						pl.img = player.GetString("img");
 						pl.name = player.GetString("name");
-						pl.rating = (int)player.GetInt("rating");
+						pl.rating = player.GetInt("rating");
 						if (player.ContainsKey("myself")) {
 							pl.myself = player.GetBoolean("myself");
 						}
 
 						if (player.ContainsKey("id")) {
-							pl.id = (int)player.GetInt("id");
+							pl.id = player.GetInt("id");
 						}
 
 						if (player.ContainsKey("winner")) {
@@ -455,7 +455,7 @@ namespace GameCore.Net
 						}
 
 						if (player.ContainsKey("points")) {
-							pl.points = (int)player.GetInt("points");
+							pl.points = player.GetInt("points");
 						}
 
 						pvp_result.List_players.Add(pl);
@@ -530,7 +530,7 @@ namespace GameCore.Net
 								// A countdown shows as a wait count of 5 with the server's
 								// time_left.
 								data.PVP_wait_num = 5;
-								data.PVP_wait_time = (int)pvp_status.GetInt("time_left");
+								data.PVP_wait_time = pvp_status.GetInt("time_left");
 							}
 
 							// в колизее побеждая выходит окошко наград
@@ -544,15 +544,15 @@ namespace GameCore.Net
 									int silver_all = 0;
 									if (rewards.ContainsKey("silver_all"))
 									{
-										silver_all = (int)rewards.GetInt("silver_all");
+										silver_all = rewards.GetInt("silver_all");
 									}
 									if (rewards.ContainsKey("silver_kill"))
 									{
-										data.PVP_result_reward_kill = (int)rewards.GetInt("silver_kill");
+										data.PVP_result_reward_kill = rewards.GetInt("silver_kill");
 									}
 									if (rewards.ContainsKey("silver_kill_best"))
 									{
-										data.PVP_result_reward_kill_best = (int)rewards.GetInt("silver_kill_best");
+										data.PVP_result_reward_kill_best = rewards.GetInt("silver_kill_best");
 									}
 
 									// This uses the same split as the reward calculation above:
@@ -574,7 +574,7 @@ namespace GameCore.Net
 									UIFightMain_PVP.players pl = new UIFightMain_PVP.players();
 									pl.img = player.GetString("img");
 									pl.name = player.GetString("name");
-									pl.rating = (int)player.GetInt("rating");
+									pl.rating = player.GetInt("rating");
 									if (player.ContainsKey("myself"))
 									{
 										pl.myself = player.GetBoolean("myself");
@@ -582,7 +582,7 @@ namespace GameCore.Net
 
 									if (player.ContainsKey("id"))
 									{
-										pl.id = (int)player.GetInt("id");
+										pl.id = player.GetInt("id");
 									}
 
 									if (player.ContainsKey("winner"))
@@ -592,7 +592,7 @@ namespace GameCore.Net
 
 									if (player.ContainsKey("points"))
 									{
-										pl.points = (int)player.GetInt("points");
+										pl.points = player.GetInt("points");
 									}
 
 									data.List_players.Add(pl);
@@ -610,7 +610,7 @@ namespace GameCore.Net
 									UIFightMain_PVP.players pl = new UIFightMain_PVP.players();
 									pl.img = p.GetString("img");
 									pl.name = p.GetString("name");
-									pl.rating = (int)p.GetInt("rating");
+									pl.rating = p.GetInt("rating");
 									if (p.ContainsKey("myself"))
 									{
 										pl.myself = p.GetBoolean("myself");
@@ -618,7 +618,7 @@ namespace GameCore.Net
 
 									if (p.ContainsKey("id"))
 									{
-										pl.id = (int)p.GetInt("id");
+										pl.id = p.GetInt("id");
 									}
 
 									data.List_players.Add(pl);
@@ -627,8 +627,8 @@ namespace GameCore.Net
 
 							// затем что - то парсится, что интересна только лига и рейтинг игрока
 
-							data.PVP_stat.league_id = (int)pvp_status.GetInt("league_id");
-							data.PVP_stat.rating = (int)pvp_status.GetInt("rating");
+							data.PVP_stat.league_id = pvp_status.GetInt("league_id");
+							data.PVP_stat.rating = pvp_status.GetInt("rating");
 
 							//вот это - награда за какой- то квест существующий только в колизее
 							if (response.ContainsKey("pvp_task"))
@@ -637,15 +637,15 @@ namespace GameCore.Net
 								data.PVP_Task = new UIFightMain_PVP.PanelData_pvp_Task();
 								data.PVP_Task.name = pvp_task.GetString("name");
 								data.PVP_Task.description = pvp_task.GetString("description");
-								data.PVP_Task.progress_current = (int)pvp_task.GetInt("progress_current");
-								data.PVP_Task.progress_max = (int)pvp_task.GetInt("progress_max");
+								data.PVP_Task.progress_current = pvp_task.GetInt("progress_current");
+								data.PVP_Task.progress_max = pvp_task.GetInt("progress_max");
 								if (pvp_task.ContainsKey("reward"))
 								{
 									JSONObject pvp_task_reward = pvp_task.GetObject("reward");
 									data.PVP_TaskReward = new UIFightMain_PVP.PanelData_pvp_TaskReward();
-									data.PVP_TaskReward.gold = (int)pvp_task_reward.GetInt("gold");
-									data.PVP_TaskReward.exp = (int)pvp_task_reward.GetInt("exp");
-									data.PVP_TaskReward.diamond = (int)pvp_task_reward.GetInt("diamond");
+									data.PVP_TaskReward.gold = pvp_task_reward.GetInt("gold");
+									data.PVP_TaskReward.exp = pvp_task_reward.GetInt("exp");
+									data.PVP_TaskReward.diamond = pvp_task_reward.GetInt("diamond");
 								}
 							}
 
@@ -685,27 +685,27 @@ namespace GameCore.Net
 						UIFightMain_PVP.PanelData_fight data = new UIFightMain_PVP.PanelData_fight();
                         data.isSyncronus = rc.isSynchronus;
 
-						data.enemies_left = (int)Arenainfo.GetInt("players_left");
+						data.enemies_left = Arenainfo.GetInt("players_left");
 						data.player_name = player.GetString("player_name");
 						data.player_strength = Player.strength;
 						data.player_defense = Player.defense;
 						data.player_health_max = Player.health;
-						data.player_health = (int)player.GetInt("health_left");
+						data.player_health = player.GetInt("health_left");
 						//Корректируем здоровье до боя
-						data.player_health_prev = data.player_health + (int)player.GetInt("last_damage");
-						data.attack_counter = (int)player.GetInt("attack_count");
+						data.player_health_prev = data.player_health + player.GetInt("last_damage");
+						data.attack_counter = player.GetInt("attack_count");
 						//Плюс коррекция с нерсинхронным временем ударгов
-						data.playerAttackNumber = (int)player.GetInt("attack_number");
+						data.playerAttackNumber = player.GetInt("attack_number");
 						// Attacks still queued locally, and not yet sent, are added to the server
 						// count. Example: a server count of 10 with 2 queued attacks gives 12.
 						data.playerAttackNumber += FightPVPcomponent.attacksTime.Count;
 
 						if(player.ContainsKey("coef_rage")) {
-							data.coefRage = (float)player.GetFloat("coef_rage");
+							data.coefRage = player.GetFloat("coef_rage");
 						}				
 									
 						if(player.ContainsKey("coef_punch")) {
-							data.coefPunch = (float)player.GetFloat("coef_punch");
+							data.coefPunch = player.GetFloat("coef_punch");
 						}				
 
 						if (player.ContainsKey("dodge")) {
@@ -714,7 +714,7 @@ namespace GameCore.Net
 							data.is_can_dodge = false;
 						}
 						if (player.ContainsKey("dodge_cooldown")) {
-							data.wait_dodge = (int)player.GetInt("dodge_cooldown");
+							data.wait_dodge = player.GetInt("dodge_cooldown");
 						}
 						data.healButtonStat = 0;
 						// isCanHealing takes priority, giving 2. isCanHeal gives 1. If neither is
@@ -729,16 +729,16 @@ namespace GameCore.Net
 						data.player_texture_str = Arenainfo.GetString("player_avatar");
 
 						if (enemy != null) {
-							data.enemy_id = (int)enemy.GetInt("player_id");
+							data.enemy_id = enemy.GetInt("player_id");
 							data.enemy_name = enemy.GetString("name");
-							data.enemy_strength = (int)enemy.GetInt("strength");
-							data.enemy_defense = (int)enemy.GetInt("defense");
-							data.enemy_health_max = (int)enemy.GetInt("health");
-							data.enemy_health = (int)enemy.GetInt("health_left");
-							data.enemy_health_prev = data.enemy_health + (int)enemy.GetInt("last_damage");
+							data.enemy_strength = enemy.GetInt("strength");
+							data.enemy_defense = enemy.GetInt("defense");
+							data.enemy_health_max = enemy.GetInt("health");
+							data.enemy_health = enemy.GetInt("health_left");
+							data.enemy_health_prev = data.enemy_health + enemy.GetInt("last_damage");
 
 							if (enemy.ContainsKey("last_damage_id")) {
-								data.enemy_last_damage_id = (int)enemy.GetInt("last_damage_id");
+								data.enemy_last_damage_id = enemy.GetInt("last_damage_id");
 							}
 							data.enemy_texture_str = enemy.GetString("avatar");
 							if (enemy.ContainsKey("leader")) {
@@ -750,13 +750,13 @@ namespace GameCore.Net
 								data.enemy_dodged = enemy.GetBoolean("enemy_dodged");
 							}
 							if (enemy.ContainsKey("coef_block")) {
-								data.coefBlock = (float)enemy.GetFloat("coef_block");
+								data.coefBlock = enemy.GetFloat("coef_block");
 							}
 							if (enemy.ContainsKey("coef_protect")) {
-								data.coefProtect = (float)enemy.GetFloat("coef_protect");
+								data.coefProtect = enemy.GetFloat("coef_protect");
 							}
 							if (enemy.ContainsKey("dodge_time")) {
-								data.enemyDodgeTime = (int)enemy.GetInt("dodge_time");
+								data.enemyDodgeTime = enemy.GetInt("dodge_time");
 							}else{
 								// When dodge_time is missing, 1000 is used.
 								data.enemyDodgeTime = 1000;
@@ -774,16 +774,16 @@ namespace GameCore.Net
 									JSONObject mess = new JSONObject(mess_);
 									UIFightMain_PVP.PanelData_fight_log log = new UIFightMain_PVP.PanelData_fight_log();
 
-									log.id = (int)mess.GetInt("id");
-									log.code = (int)mess.GetInt("code");
-									log.player_id = (int)mess.GetInt("player_id");
+									log.id = mess.GetInt("id");
+									log.code = mess.GetInt("code");
+									log.player_id = mess.GetInt("player_id");
 									log.player_name = mess.GetString("name");
 									if (mess.ContainsKey("ab")) {
 										log.ab = mess.GetString("ab");
 									}
-									log.damage = (int)mess.GetInt("damage");
-									log.value = (int)mess.GetInt("value");
-									log.target_id = (int)mess.GetInt("target_id");
+									log.damage = mess.GetInt("damage");
+									log.value = mess.GetInt("value");
+									log.target_id = mess.GetInt("target_id");
 									log.target_name = mess.GetString("target_name");
 
 									data.L_log.Add(log);
@@ -833,14 +833,14 @@ namespace GameCore.Net
 						if (response.ContainsKey("pvp_result_target"))
 						{
 							JSONObject pvp_result_target = response.GetObject("pvp_result_target");
-							data.enemy_id = (int)pvp_result_target.GetInt("player_id");
+							data.enemy_id = pvp_result_target.GetInt("player_id");
 							data.enemy_name = pvp_result_target.GetString("name");
 							data.enemy_texture_str = pvp_result_target.GetString("avatar");
-							data.enemy_strength = (int)pvp_result_target.GetInt("strength");
-							data.enemy_defense = (int)pvp_result_target.GetInt("defense");
-							data.enemy_health_max = (int)pvp_result_target.GetInt("health");
-							data.enemy_health = (int)pvp_result_target.GetInt("health_left");
-							data.enemy_health_prev = data.enemy_health + (int)pvp_result_target.GetInt("last_damage");
+							data.enemy_strength = pvp_result_target.GetInt("strength");
+							data.enemy_defense = pvp_result_target.GetInt("defense");
+							data.enemy_health_max = pvp_result_target.GetInt("health");
+							data.enemy_health = pvp_result_target.GetInt("health_left");
+							data.enemy_health_prev = data.enemy_health + pvp_result_target.GetInt("last_damage");
 						}
 
 						JSONArray j_pvp_result_players = response.GetObject("pvp_result").GetArray("players");
@@ -890,22 +890,22 @@ namespace GameCore.Net
 										UIFightMain_PVP.players pl = new UIFightMain_PVP.players();
 										pl.img = p.GetString("img");
 										pl.name = p.GetString("name");
-										pl.rating = (int)p.GetInt("rating");
+										pl.rating = p.GetInt("rating");
 										if (p.ContainsKey("myself"))
 										{
 											pl.myself = p.GetBoolean("myself");
 										}
 										if (p.ContainsKey("id"))
 										{
-											pl.id = (int)p.GetInt("id");
+											pl.id = p.GetInt("id");
 										}
 										if (p.ContainsKey("health_left"))
 										{
-											pl.health_left = (int)p.GetInt("health_left");
+											pl.health_left = p.GetInt("health_left");
 										}
 										if (p.ContainsKey("health_max"))
 										{
-											pl.health_max = (int)p.GetInt("health_max");
+											pl.health_max = p.GetInt("health_max");
 										}
 
 										data.List_players.Add(pl);
@@ -920,14 +920,14 @@ namespace GameCore.Net
 							if (response.ContainsKey("pvp_result"))
 							{
 								JSONObject pvp_result = response.GetObject("pvp_result");
-								data.PVP_stat.league_id = (int)pvp_result.GetInt("league_id");
-								data.PVP_stat.rating = (int)pvp_result.GetInt("rating");
+								data.PVP_stat.league_id = pvp_result.GetInt("league_id");
+								data.PVP_stat.rating = pvp_result.GetInt("rating");
 							}
 							else if (response.ContainsKey("pvp_wait_result"))
 							{
 								JSONObject pvp_result = response.GetObject("pvp_wait_result");
-								data.PVP_stat.league_id = (int)pvp_result.GetInt("league_id");
-								data.PVP_stat.rating = (int)pvp_result.GetInt("rating");
+								data.PVP_stat.league_id = pvp_result.GetInt("league_id");
+								data.PVP_stat.rating = pvp_result.GetInt("rating");
 							}
 
 
@@ -943,14 +943,14 @@ namespace GameCore.Net
 								if (response.ContainsKey("pvp_result_target"))
 								{
 									JSONObject pvp_result_target = response.GetObject("pvp_result_target");
-									dat.enemy_id = (int)pvp_result_target.GetInt("player_id");
+									dat.enemy_id = pvp_result_target.GetInt("player_id");
 									dat.enemy_name = pvp_result_target.GetString("name");
 									dat.enemy_texture_str = pvp_result_target.GetString("avatar");
-									dat.enemy_strength = (int)pvp_result_target.GetInt("strength");
-									dat.enemy_defense = (int)pvp_result_target.GetInt("defense");
-									dat.enemy_health_max = (int)pvp_result_target.GetInt("health");
-									dat.enemy_health = (int)pvp_result_target.GetInt("health_left");
-									dat.enemy_health_prev = dat.enemy_health + (int)pvp_result_target.GetInt("last_damage");
+									dat.enemy_strength = pvp_result_target.GetInt("strength");
+									dat.enemy_defense = pvp_result_target.GetInt("defense");
+									dat.enemy_health_max = pvp_result_target.GetInt("health");
+									dat.enemy_health = pvp_result_target.GetInt("health_left");
+									dat.enemy_health_prev = dat.enemy_health + pvp_result_target.GetInt("last_damage");
 								}
 
 								//проигрывание урона от боя   
@@ -1087,17 +1087,17 @@ namespace GameCore.Net
 					JSONObject mess = new JSONObject(mess_);
 					UIFightMain_PVP.PanelData_fight_log log = new UIFightMain_PVP.PanelData_fight_log();
 
-					log.id = (int)mess.GetInt("id");
-					log.code = (int)mess.GetInt("code");
-					log.player_id = (int)mess.GetInt("player_id");
+					log.id = mess.GetInt("id");
+					log.code = mess.GetInt("code");
+					log.player_id = mess.GetInt("player_id");
 					log.player_name = mess.GetString("name");
 					if (mess.ContainsKey("ab"))
 					{
 						log.ab = mess.GetString("ab");
 					}
-					log.damage = (int)mess.GetInt("damage");
-					log.value = (int)mess.GetInt("value");
-					log.target_id = (int)mess.GetInt("target_id");
+					log.damage = mess.GetInt("damage");
+					log.value = mess.GetInt("value");
+					log.target_id = mess.GetInt("target_id");
 					log.target_name = mess.GetString("target_name");
 
 					L_log.Add(log);
@@ -1124,18 +1124,18 @@ namespace GameCore.Net
 						UIFightMain_PVP.players pl = new UIFightMain_PVP.players();
 						pl.img = p.GetString("img");
 						pl.name = p.GetString("name");
-						pl.rating = (int)p.GetInt("rating");
+						pl.rating = p.GetInt("rating");
 						if (p.ContainsKey("myself")) {
 							pl.myself = p.GetBoolean("myself");
 						}
 						if (p.ContainsKey("id")) {
-							pl.id = (int)p.GetInt("id");
+							pl.id = p.GetInt("id");
 						}
 						if (p.ContainsKey("health_left")) {
-							pl.health_left = (int)p.GetInt("health_left");
+							pl.health_left = p.GetInt("health_left");
 						}
 						if (p.ContainsKey("health_max")) {
-							pl.health_max = (int)p.GetInt("health_max");
+							pl.health_max = p.GetInt("health_max");
 						}
 						data.List_players.Add(pl);
 					}
@@ -1147,7 +1147,7 @@ namespace GameCore.Net
 						foreach (var m_ in messages) {
 							JSONObject m = new JSONObject(m_);
 							if (m.ContainsKey("id")) {
-								int id = (int)m.GetInt("id");
+								int id = m.GetInt("id");
 								if (id > log_last_id) {
 									log_last_id = id;
 								}
