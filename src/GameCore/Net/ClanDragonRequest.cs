@@ -148,7 +148,7 @@ namespace GameCore.Net
 				// RType.
 				if (response.ContainsKey("minClanLevel"))
 				{
-					UIClanDragonEnter.minClanLevel = (int)response.GetInt("minClanLevel");
+					UIClanDragonEnter.minClanLevel = response.GetInt("minClanLevel");
 				}
 
                 if (response.ContainsKey("clan"))

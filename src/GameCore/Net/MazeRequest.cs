@@ -313,22 +313,22 @@ namespace GameCore.Net
                                 }
                                 if (cell_info.ContainsKey("d"))
                                 {
-                                    panelData.cells[y,x].dir = (int)cell_info.GetInt("d");
+                                    panelData.cells[y,x].dir = cell_info.GetInt("d");
                                 }
                                 if (cell_info.ContainsKey("id"))
                                 {
-                                    panelData.cells[y,x].item = (int)cell_info.GetInt("id");
+                                    panelData.cells[y,x].item = cell_info.GetInt("id");
                                 }
                                 if (cell_info.ContainsKey("type"))
                                 {
-                                    panelData.cells[y,x].monstr_id = (int)cell_info.GetInt("type");
+                                    panelData.cells[y,x].monstr_id = cell_info.GetInt("type");
                                 }
                                 // The keys and price apply to the whole panel. If several cells
                                 // carry them, the last one wins.
                                 if (cell_info.ContainsKey("keys") && cell_info.ContainsKey("price"))
                                 {
-                                    panelData.ariadnaKeys = (int)cell_info.GetInt("keys");
-                                    panelData.ariadnaPrice = (int)cell_info.GetInt("price");
+                                    panelData.ariadnaKeys = cell_info.GetInt("keys");
+                                    panelData.ariadnaPrice = cell_info.GetInt("price");
                                 }
                                 // Stores where the door is. Whether it opens follows the top-level
                                 // "canOpen", not the cell. If there are several doors, the last
