@@ -231,7 +231,7 @@ namespace GameCore.UI.FightMain_PVP
 			TweenPosition tp = players_map[message.player_id].healthbar_root.GetComponent<TweenPosition>();
 			// Lerp at 0.99 stops the lunge just short of the target offset, measured from tp.from.
 			// The duration of 0.3 overrides the 0.35 set in Awake.
-			tp.to = Vector3.Lerp(tp.from, ((Component)players_map[message.target_id]).transform.localPosition - ((Component)players_map[message.player_id]).transform.localPosition, 0.99f);
+			tp.to = Vector3.Lerp(tp.from, players_map[message.target_id].transform.localPosition - players_map[message.player_id].transform.localPosition, 0.99f);
 			tp.duration = 0.3f;
 
 			TweenScale ts = players_map[message.player_id].healthbar_root.GetComponent<TweenScale>();
@@ -268,8 +268,8 @@ namespace GameCore.UI.FightMain_PVP
 		{
 			GameObject go1 = NGUITools.AddChild(anim_root, ammo_type);
 			TweenPosition tp = NGUITools.AddMissingComponent<TweenPosition>(go1);
-			tp.from = ((Component)players_map[message.player_id]).transform.localPosition;
-			tp.to = ((Component)players_map[message.target_id]).transform.localPosition;
+			tp.from = players_map[message.player_id].transform.localPosition;
+			tp.to = players_map[message.target_id].transform.localPosition;
 			tp.duration = 0.2f;
 			
 			Vector3 dir = tp.to - tp.from;
@@ -306,7 +306,7 @@ namespace GameCore.UI.FightMain_PVP
 			TweenPosition tp = go.GetComponent<TweenPosition>();
 			TweenAlpha ta = go.GetComponent<TweenAlpha>();
 			
-			go.transform.localPosition = ((Component)players_map[message.target_id]).transform.localPosition;
+			go.transform.localPosition = players_map[message.target_id].transform.localPosition;
 			tp.from = go.transform.localPosition;
 			// The damage label rises 100 units and is destroyed when its position tween ends.
 			tp.to = go.transform.localPosition + Vector3.up * 100;
@@ -318,7 +318,7 @@ namespace GameCore.UI.FightMain_PVP
 			ta.Play();
 			UnityEngine.Object.Destroy(go, tp.duration);
 
-			((Component)BloodAnim).transform.localPosition = ((Component)players_map[message.target_id]).transform.localPosition;
+			BloodAnim.transform.localPosition = players_map[message.target_id].transform.localPosition;
 			BloodAnim.Play();
 			
 			players_map[message.target_id].SetDamage(message.damage);
@@ -334,7 +334,7 @@ namespace GameCore.UI.FightMain_PVP
 					// Snaps every bar back to its home position so the next fight does not start
 					// mid-lunge.
 					players_tween[i].value = players_tween[i].from;
-					((Component)players_tween[i]).transform.localPosition = players_tween[i].from;
+					players_tween[i].transform.localPosition = players_tween[i].from;
 				}
 			}
 			
