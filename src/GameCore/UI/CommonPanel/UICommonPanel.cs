@@ -88,25 +88,25 @@ namespace GameCore.UI.CommonPanel
         {
             switch (num)
             {
-                case (int)0:
+                case 0:
                     return ScriptLocalization.main_category_main;
-                case (int)1:
+                case 1:
                     return ScriptLocalization.main_category_clan;
-                case (int)2:
+                case 2:
                     return ScriptLocalization.main_category_shop;
-                case (int)3:
+                case 3:
                     return ScriptLocalization.main_category_profile;
-                case (int)4:
+                case 4:
                     return ScriptLocalization.main_category_chest;
-                case (int)5:
+                case 5:
                     return ScriptLocalization.main_category_info;
-                case (int)6:
+                case 6:
                     return ScriptLocalization.main_category_myMail;
-                case (int)7:
+                case 7:
                     return ScriptLocalization.main_category_write;
-                case (int)8:
+                case 8:
                     return ScriptLocalization.main_category_about;
-                case (int)9:
+                case 9:
                     return string.Empty;
                 default:
                     return string.Empty;
