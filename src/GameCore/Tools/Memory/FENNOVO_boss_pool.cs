@@ -256,7 +256,7 @@ namespace GameCore.Tools.Memory
 
                 FPSMeter.DontClear(10);
                 GameObject Prefab;
-                Prefab = (GameObject) Resources.Load<GameObject>("Bosses/"+Str_boss);
+                Prefab = Resources.Load<GameObject>("Bosses/"+Str_boss);
                 GameObject Profab_obj = NGUITools.AddChild(parent_obj, Prefab );
                 Profab_obj.name = Str_boss;
                 Dict_boss.Add(id, Profab_obj.transform);
