@@ -313,7 +313,7 @@ namespace GameCore.UI.Fight {
             // parentTr and this object. For example, slice (100, 50) with chain offsets summing to
             // (20, -10) gives (80, 60). parentTr must lie under this object, or the walk reaches
             // null.
-            Transform parentTr = UIArena2.inst.ManikenMaster.transform.parent as Transform;
+            Transform parentTr = UIArena2.inst.ManikenMaster.transform.parent;
 			Transform parentTrCompensator = parentTr;
             Vector3 vectorCompensator = Vector3.zero;
 

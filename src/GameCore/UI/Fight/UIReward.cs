@@ -167,7 +167,7 @@ namespace GameCore.UI.Fight
 			{
 				if (obj.gameObject.activeSelf)
 				{
-					var copy = NGUITools.AddChild(animation_pick_root, obj.gameObject) as GameObject;
+					var copy = NGUITools.AddChild(animation_pick_root, obj.gameObject);
 					// Placed through viewport coordinates, so a copy sits over its source even
 					// when the two layers use different cameras.
 					PlaceObjectOnTopOfAnother(copy, obj.gameObject);
@@ -185,7 +185,7 @@ namespace GameCore.UI.Fight
 			if (item_trash_widget.gameObject.activeSelf)
 			{
 				var target = item_trash_widget.transform.Find("background").gameObject;
-				var copy = NGUITools.AddChild(animation_pick_root, target) as GameObject;
+				var copy = NGUITools.AddChild(animation_pick_root, target);
 				PlaceObjectOnTopOfAnother(copy, target);
 				var panel_for_hide = copy.GetComponent<UIWidget>();
 				objects.Add(panel_for_hide);
@@ -205,7 +205,7 @@ namespace GameCore.UI.Fight
 					var target = obj.gameObject;
 					// Currency widgets are rebuilt from their Ico, Label and BG children under a
 					// fresh centred widget, so scaling grows around the middle.
-					var copy = NGUITools.AddChild(animation_pick_root) as GameObject;
+					var copy = NGUITools.AddChild(animation_pick_root);
 					copy.AddComponent<UIWidget>();
 					PlaceObjectOnTopOfAnother(copy, target);
 					var panel_for_hide = copy.GetComponent<UIWidget>();
