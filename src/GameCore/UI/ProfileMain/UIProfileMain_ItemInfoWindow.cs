@@ -773,7 +773,7 @@ namespace GameCore.UI.ProfileMain
 				// example, 199 of 200 gives 99.5. A value that rounds to 100 is shown as 99.99, so
 				// the bar never reads full before the max. A points_next of 0 gives Infinity or
 				// NaN here, not an exception.
-				float percent = (float)System.Math.Round((float)(100.0f * item.points/item.points_next), (int)2);
+				float percent = (float)System.Math.Round(100.0f * item.points/item.points_next, 2);
 				if (percent == 100) {
 					percent = 99.99f;
 				}
