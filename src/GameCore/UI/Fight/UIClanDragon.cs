@@ -120,7 +120,7 @@ namespace GameCore.UI.Fight
 
         public float allHealth = 30;
 
-        private float oneEnemyHealts = (float)10;
+        private float oneEnemyHealts = 10;
 
         private Random SysRand = new Random();
 
