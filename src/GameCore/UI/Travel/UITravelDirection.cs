@@ -307,7 +307,7 @@ namespace GameCore.UI.Travel
 			this.W_root.ResetAndUpdateAnchors();
 			// Goblins sit 100 units in from each edge. For example, a width of 1280 places them at
 			// x = ±540.
-			float goblin_x = (float)((float)this.W_root.width * 0.5f - 100f);
+			float goblin_x = (float)this.W_root.width * 0.5f - 100f;
 			this.T_left_goblin.localPosition = new Vector3((0f - goblin_x), 300f, 0f);
 			this.T_right_goblin.localPosition = new Vector3(goblin_x, 300f, 0f);
 		}
