@@ -714,13 +714,13 @@ namespace GameCore.UI.HeroTournament
             {
                 if (lastTimeUpdateCounter == -1)
                 {
-                    lastTimeUpdateCounter = (int)(tts / SecsBetweenCounterUpdate);
+                    lastTimeUpdateCounter = tts / SecsBetweenCounterUpdate;
                 }
                 else
                 {
-                    if (lastTimeUpdateCounter != (int)(tts / SecsBetweenCounterUpdate))
+                    if (lastTimeUpdateCounter != tts / SecsBetweenCounterUpdate)
                     {
-                        lastTimeUpdateCounter = (int)(tts / SecsBetweenCounterUpdate);
+                        lastTimeUpdateCounter = tts / SecsBetweenCounterUpdate;
                         ActionManager.RequestAdd(() => { ActionManager.Request<HeroTournament_Request>().Send(); });
                     }
                 }
