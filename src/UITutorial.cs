@@ -328,8 +328,7 @@ public class UITutorial : MonoBehaviour
                 }
                 break;
             case 8:
-                int stgd = Tutor_stage;
-                switch (stgd){
+                switch (Tutor_stage){
                     case 1:
                         AddSpeach(GirlName, I2.Loc.ScriptLocalization.tutorial_num8_step1);
                         break;
