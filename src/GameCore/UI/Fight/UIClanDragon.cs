@@ -1146,14 +1146,13 @@ namespace GameCore.UI.Fight
         /// </summary>
         public void ShowAnimBlood(bool isBig, Transform parent, float x, float y, float scale)
         {
-            GameObject gameObject = null;
-            gameObject = NGUITools.AddChild(parent.gameObject, prefabBigBloodAnimation);
-            if (!gameObject.activeSelf)
+            GameObject bloodAnimation = NGUITools.AddChild(parent.gameObject, prefabBigBloodAnimation);
+            if (!bloodAnimation.activeSelf)
             {
-                gameObject.SetActive(true);
+                bloodAnimation.SetActive(true);
             }
-            gameObject.transform.localScale = Vector3.one * scale;
-            gameObject.transform.localPosition = new Vector3(x, y, 0);
+            bloodAnimation.transform.localScale = Vector3.one * scale;
+            bloodAnimation.transform.localPosition = new Vector3(x, y, 0);
         }
 
         [SerializeField]

@@ -505,14 +505,13 @@ namespace GameCore.UI.Fight
 
 		public void ShowAnimBlood(bool isBig, Transform parent, float x, float y, float scale)
 		{
-			GameObject gameObject = null;
-			gameObject = NGUITools.AddChild(parent.gameObject, this.prefabBigBloodAnimation);
-			if (!gameObject.activeSelf)
+			GameObject bloodAnimation = NGUITools.AddChild(parent.gameObject, this.prefabBigBloodAnimation);
+			if (!bloodAnimation.activeSelf)
 			{
-				gameObject.SetActive(true);
+				bloodAnimation.SetActive(true);
 			}
-			gameObject.transform.localScale = Vector3.one * scale;
-			gameObject.transform.localPosition = new Vector3(x, y, 0f);
+			bloodAnimation.transform.localScale = Vector3.one * scale;
+			bloodAnimation.transform.localPosition = new Vector3(x, y, 0f);
 		}
 
 		public void ShowAnimHP(int num, Transform parent)
