@@ -624,8 +624,7 @@ public class FENNOVOLabel : MonoBehaviour
 						// With no pending word, a run of spaces is sent as one piece holding all
 						// but one of the spaces, and n ends on the last space. For example, "a
 						// b" gives "a", " " and "b".
-						int bsn = 0;
-						bsn = n;
+						int bsn = n;
 						
 						while(bsn<Text.Length-1)
 						{
