@@ -165,75 +165,75 @@ namespace GameCore.UI.Chat
             {
                 element.text = ModerationRequest.strDeletedMessage;
             }
-            bool flag = false;
-            UILabel component = post.transform.Find("Label_Message").GetComponent<UILabel>();
+            bool hasMarkup = false;
+            UILabel messageLabel = post.transform.Find("Label_Message").GetComponent<UILabel>();
             foreach (string str in FENNOVO_BBcodes.inst.listSmilesTags)
             {
                 if ((str.Length >= 1) && (element.text.IndexOf(str) >= 0))
                 {
-                    flag = true;
-                    string str2 = "[/color][color=#502E10]";
+                    hasMarkup = true;
+                    string bbTextColor = "[/color][color=#502E10]";
                     if (element.msg_from_moder)
                     {
-                        str2 = "[/color][color=#143D57]";
+                        bbTextColor = "[/color][color=#143D57]";
                     }
                     else if (element.msg_for_me)
                     {
-                        str2 = "[/color][color=#273E00]";
+                        bbTextColor = "[/color][color=#273E00]";
                     }
-                    component.text = "[color=#251A12]      " + element.name + ": " + str2 + element.text + "[/color]";
+                    messageLabel.text = "[color=#251A12]      " + element.name + ": " + bbTextColor + element.text + "[/color]";
                     post.GetComponent<UIForum_mesage_BBcode>().Init_BB_code(element.player_id > 1);
                     // Adding (target - current y) sets the label to an absolute y of 13 on every
                     // init, whatever position the object kept from before. Plain posts use 5
                     // instead.
-                    component.transform.localPosition += Vector3.up * (13f - component.transform.localPosition.y);
+                    messageLabel.transform.localPosition += Vector3.up * (13f - messageLabel.transform.localPosition.y);
                     break;
                 }
             }
             // Posts from player_id 1 that contain "[" take the BB-code path even without smiles.
-            if (!flag && ((element.player_id == 1) && (element.text.IndexOf("[") >= 0)))
+            if (!hasMarkup && ((element.player_id == 1) && (element.text.IndexOf("[") >= 0)))
             {
-                flag = true;
-                string str3 = "[/color][color=#502E10]";
+                hasMarkup = true;
+                string bbTextColor = "[/color][color=#502E10]";
                 if (element.msg_from_moder)
                 {
-                    str3 = "[/color][color=#143D57]";
+                    bbTextColor = "[/color][color=#143D57]";
                 }
                 else if (element.msg_for_me)
                 {
-                    str3 = "[/color][color=#273E00]";
+                    bbTextColor = "[/color][color=#273E00]";
                 }
-                component.text = "[color=#251A12]      " + element.name + ": " + str3 + element.text + "[/color]";
+                messageLabel.text = "[color=#251A12]      " + element.name + ": " + bbTextColor + element.text + "[/color]";
                 post.GetComponent<UIForum_mesage_BBcode>().Init_BB_code(element.player_id > 1);
-                component.transform.localPosition += Vector3.up * (13f - component.transform.localPosition.y);
+                messageLabel.transform.localPosition += Vector3.up * (13f - messageLabel.transform.localPosition.y);
             }
-            if (!flag)
+            if (!hasMarkup)
             {
-                component.transform.localPosition += Vector3.up * (5f - component.transform.localPosition.y);
+                messageLabel.transform.localPosition += Vector3.up * (5f - messageLabel.transform.localPosition.y);
             }
-            string str4 = "[502E10]";
+            string textColor = "[502E10]";
             if (element.msg_from_moder)
             {
-                str4 = "[143D57]";
+                textColor = "[143D57]";
             }
             else if (element.msg_for_me)
             {
-                str4 = "[273E00]";
+                textColor = "[273E00]";
             }
             if (element.Is_deleted)
             {
-                str4 = "[-]";
+                textColor = "[-]";
             }
-            string str5 = "[251A12]";
+            string nameColor = "[251A12]";
             if (element.player_id == 1)
             {
-                str5 = "[143D57]";
+                nameColor = "[143D57]";
             }
-            if (!flag)
+            if (!hasMarkup)
             {
                 post.transform.Find("Label_Message").GetComponent<UILabel>().overflowMethod = UILabel.Overflow.ResizeHeight;
                 post.transform.Find("Label_Message").GetComponent<UILabel>().UpdateNGUIText();
-                post.transform.Find("Label_Message").GetComponent<UILabel>().text = str5 + "      " + element.name + ": " + str4 + element.text;
+                post.transform.Find("Label_Message").GetComponent<UILabel>().text = nameColor + "      " + element.name + ": " + textColor + element.text;
                 post.transform.Find("Label_name").GetComponent<UILabel>().text = "      " + element.name + ": ";
             }
             string profile_name = element.name;
@@ -374,7 +374,7 @@ namespace GameCore.UI.Chat
                 post.transform.Find("Background").GetComponent<UIWidget>().bottomAnchor.absolute = -55;
             }
             // BB-code posts get 5 more units below the text.
-            if (flag)
+            if (hasMarkup)
             {
                 post.transform.Find("Background").GetComponent<UIWidget>().bottomAnchor.absolute -= 5;
             }
@@ -461,17 +461,17 @@ namespace GameCore.UI.Chat
                     // a very long frame does not jump the list. At 60 fps deltaTime is about
                     // 0.0167, giving a step of -0.025. The cap only applies once deltaTime exceeds
                     // 0.1, which is below 10 fps.
-                    float num = -1.5f * Time.deltaTime;
-                    float num2 = -0.15f;
-                    if (num < num2)
+                    float step = -1.5f * Time.deltaTime;
+                    float stepLimit = -0.15f;
+                    if (step < stepLimit)
                     {
-                        num = num2;
+                        step = stepLimit;
                     }
-                    else if (num > -num2)
+                    else if (step > -stepLimit)
                     {
-                        num = -num2;
+                        step = -stepLimit;
                     }
-                    this.Obj_panel_anchor.transform.parent.GetComponent<UIScrollView>().Scroll(num);
+                    this.Obj_panel_anchor.transform.parent.GetComponent<UIScrollView>().Scroll(step);
                 }
             }
         }
