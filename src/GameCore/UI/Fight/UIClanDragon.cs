@@ -650,19 +650,19 @@ namespace GameCore.UI.Fight
                 DragonHeadSprite1.SetActive(false);
                 DragonHeadSprite2.SetActive(true);
             }
-            TweenScale component = Dragon.GetComponent<TweenScale>();
-            component.duration = duration;
+            TweenScale scaleTween = Dragon.GetComponent<TweenScale>();
+            scaleTween.duration = duration;
             // The scale target is relative to the start value. For example, from 1 with
             // ScaleBossParam 2 grows to 2.
-            component.to = component.from * this.ScaleBossParam;
-            component.animationCurve = this.bossScaleCurve;
-            component.method = UITweener.Method.Linear;
+            scaleTween.to = scaleTween.from * this.ScaleBossParam;
+            scaleTween.animationCurve = this.bossScaleCurve;
+            scaleTween.method = UITweener.Method.Linear;
 
-            component.ResetToBeginning();
+            scaleTween.ResetToBeginning();
             // onFinished is cleared before adding the handler so repeated punches do not stack
             // head-restore callbacks.
-            component.onFinished.Clear();
-            EventDelegate.Add(component.onFinished, delegate ()
+            scaleTween.onFinished.Clear();
+            EventDelegate.Add(scaleTween.onFinished, delegate ()
             {
                 if (idDragon == 1)
                 {
@@ -672,17 +672,17 @@ namespace GameCore.UI.Fight
             }
                                       );
 
-            TweenPosition component2 = Dragon.transform.parent.GetComponent<TweenPosition>();
-            component2.duration = duration;
-            component2.animationCurve = this.bossScaleCurve;
-            component2.method = UITweener.Method.Linear;
+            TweenPosition parentMoveTween = Dragon.transform.parent.GetComponent<TweenPosition>();
+            parentMoveTween.duration = duration;
+            parentMoveTween.animationCurve = this.bossScaleCurve;
+            parentMoveTween.method = UITweener.Method.Linear;
 
-            component2.ResetToBeginning();
-            component2.Play();
+            parentMoveTween.ResetToBeginning();
+            parentMoveTween.Play();
             // The scale pulse only plays once a step has been applied.
             if (IsHit == true)
             {
-                component.Play();
+                scaleTween.Play();
             }
             // On the last step of a won fight the red-lines effect is not scheduled.
             if ((fightSteps.Count <= 1) && (isWin == true))
@@ -694,28 +694,28 @@ namespace GameCore.UI.Fight
                 Invoke("ThreeLinesFunc", 0.8f);
             }
 
-            TweenPosition component3 = this.Dragon.GetComponent<TweenPosition>();
-            component3.duration = duration;
-            component3.animationCurve = this.bossPositionCurve;
-            component3.method = UITweener.Method.Linear;
-            component3.ResetToBeginning();
-            component3.Play();
+            TweenPosition moveTween = this.Dragon.GetComponent<TweenPosition>();
+            moveTween.duration = duration;
+            moveTween.animationCurve = this.bossPositionCurve;
+            moveTween.method = UITweener.Method.Linear;
+            moveTween.ResetToBeginning();
+            moveTween.Play();
         }
         /// <summary>
         /// Acts only while the scale tween is enabled, and stops both dragon tweens.
         /// </summary>
         private void ResetDragonAnimation()
         {
-            TweenScale component = Dragon.GetComponent<TweenScale>();
-            TweenPosition component2 = Dragon.GetComponent<TweenPosition>();
-            if (component.enabled)
+            TweenScale scaleTween = Dragon.GetComponent<TweenScale>();
+            TweenPosition moveTween = Dragon.GetComponent<TweenPosition>();
+            if (scaleTween.enabled)
             {
-                component.enabled = false;
-                component2.enabled = false;
+                scaleTween.enabled = false;
+                moveTween.enabled = false;
                 GeneralPrefs.SetTweensToNull(true, new UITweener[]
                 {
-                    component,
-                    component2
+                    scaleTween,
+                    moveTween
                 });
             }
         }
