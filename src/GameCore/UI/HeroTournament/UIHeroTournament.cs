@@ -993,10 +993,10 @@ namespace GameCore.UI.HeroTournament
             GameObject obj = NGUITools.AddChild(root, objHeaderTitul[indexObj]);
             obj.transform.localPosition = Vector3.zero;
 
-            UI2DSprite hui_z = root.GetComponent<UI2DSprite>();
+            UI2DSprite rootSprite = root.GetComponent<UI2DSprite>();
             UI2DSprite[] ui2d = obj.GetComponentsInChildren<UI2DSprite>(true);
 
-            if (hui_z == null || ui2d == null)
+            if (rootSprite == null || ui2d == null)
             {
                 return;
             }
@@ -1005,7 +1005,7 @@ namespace GameCore.UI.HeroTournament
             // its frame.
             foreach (UI2DSprite ui2 in ui2d)
             {
-                ui2.depth = hui_z.depth;
+                ui2.depth = rootSprite.depth;
             }
 
             obj.SetActive(true);
