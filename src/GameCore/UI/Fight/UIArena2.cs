@@ -624,8 +624,6 @@ namespace GameCore.UI.Fight
             TestUnloadTextures.ClearPreloadedAvatarTextures();
         }
 
-        static System.Action aeo;
-
         void Update()
         {
             if (sceneType == SceneType.Main)
