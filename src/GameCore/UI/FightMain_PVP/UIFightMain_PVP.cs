@@ -1591,11 +1591,8 @@ namespace GameCore.UI.FightMain_PVP
         #endregion
 
         float currTime = 0;
-        BattleAnimation anmt;
         public UI2DSprite sprIndicatorSendAttack;
 
         bool is_battle_finished = false;
-
-        private static Action afi;
     }
 }
