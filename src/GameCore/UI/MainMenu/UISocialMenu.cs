@@ -686,7 +686,5 @@ namespace GameCore.UI.MainMenu
 
         PanelData panel_data;
         
-
-        static System.Action<DownloadRequest> auh;
     }
 }
