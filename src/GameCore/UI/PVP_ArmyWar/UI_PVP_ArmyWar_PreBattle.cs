@@ -214,7 +214,6 @@ public class UI_PVP_ArmyWar_preBattle : MonoBehaviour
 		// Run at once so the overlay matches the slide on the first frame.
 		Update();
 	}
-	private static EventDelegate.Callback zt = null;
 	void OnDisable()
 	{
 		GeneralPrefs.SetObjActive(tweenBlack.gameObject, false);
