@@ -1317,8 +1317,5 @@ public class TestUnloadTextures : MonoBehaviour {
         }
     }
 	
-	static Dictionary<string, int> aub;
-	static Dictionary<string, int> auc;
-
     static UIArmorData armorMan, armorWoman;
 }
