@@ -110,14 +110,14 @@ public class UIShopMain_sets : MonoBehaviour
 		{
 			BuyAllSet();
 		}));
-		FENNOVOLabel component = gameObject.transform.Find("button_panel/Button/fennovo_label").GetComponent<FENNOVOLabel>();
+		FENNOVOLabel buyAllLabel = gameObject.transform.Find("button_panel/Button/fennovo_label").GetComponent<FENNOVOLabel>();
 		// The localized text becomes part of the format string. Any braces in it are read as
 		// placeholders.
 		string txt = string.Format("[center]" + ScriptLocalization.Get("shop.equip.buyAll") + " [img=18]/view/image/icons/gold.png[/img] {0} [/center]", items_data.price.gold);
-		component.GenerateLabelObjects(txt);
+		buyAllLabel.GenerateLabelObjects(txt);
 		// This is the top of the item grid: just under the set block centred at -250, plus one
 		// padding.
-		float num = gameObject.transform.localPosition.y - Item_main.GetComponent<UIWidget>().height / 2f - V_padding;
+		float gridTop = gameObject.transform.localPosition.y - Item_main.GetComponent<UIWidget>().height / 2f - V_padding;
 		for (int i = 0; i < items_data.items.Count; i++)
 		{
 			gameObject = AddItemElement(items_data.items[i], i, Item_items.transform.localPosition);
@@ -125,26 +125,26 @@ public class UIShopMain_sets : MonoBehaviour
 			// so items go two per row, mirrored about x = 0. For example, i = 3 gives row 1 and
 			// sign +1, so x is the negated template x. Each row sits height + V_padding lower;
 			// with height 200 and padding 15, row 1 is 215 below row 0.
-			float num2 = i / 2;
-			float num3 = ((float)i - num2 * 2f) * 2f - 1f;
-			gameObject.transform.localPosition = new Vector3(0f - gameObject.transform.localPosition.x * num3, num - num2 * (gameObject.GetComponent<UI2DSprite>().height + V_padding), gameObject.transform.localPosition.z);
+			float row = i / 2;
+			float side = ((float)i - row * 2f) * 2f - 1f;
+			gameObject.transform.localPosition = new Vector3(0f - gameObject.transform.localPosition.x * side, gridTop - row * (gameObject.GetComponent<UI2DSprite>().height + V_padding), gameObject.transform.localPosition.z);
 			y = gameObject.transform.localPosition.y;
 			shopItems.Add(gameObject);
 		}
-		GameObject gameObject2 = NGUITools.AddChild(Scroll.transform.Find("Table").gameObject, Item);
-		if (!gameObject2.activeSelf)
+		GameObject spacer = NGUITools.AddChild(Scroll.transform.Find("Table").gameObject, Item);
+		if (!spacer.activeSelf)
 		{
-			gameObject2.SetActive(value: true);
+			spacer.SetActive(value: true);
 		}
 		// A blank, non-clickable element placed 320 below the last row; with no items, y stays 0
 		// and it lands at -320.
-		gameObject2.GetComponent<UI2DSprite>().depth = -10;
-		gameObject2.GetComponent<UI2DSprite>().sprite2D = null;
-		gameObject2.GetComponent<BoxCollider>().enabled = false;
-		gameObject2.transform.localPosition = Item.transform.localPosition;
-		gameObject2.transform.localPosition = new Vector3(gameObject2.transform.localPosition.x, y - 320f, gameObject2.transform.localPosition.z);
-		gameObject2.transform.Find("Label").GetComponent<UILabel>().text = string.Empty;
-		GeneralPrefs.SetObjActive(gameObject2.transform.Find("SaleBadge"), setActive: false);
+		spacer.GetComponent<UI2DSprite>().depth = -10;
+		spacer.GetComponent<UI2DSprite>().sprite2D = null;
+		spacer.GetComponent<BoxCollider>().enabled = false;
+		spacer.transform.localPosition = Item.transform.localPosition;
+		spacer.transform.localPosition = new Vector3(spacer.transform.localPosition.x, y - 320f, spacer.transform.localPosition.z);
+		spacer.transform.Find("Label").GetComponent<UILabel>().text = string.Empty;
+		GeneralPrefs.SetObjActive(spacer.transform.Find("SaleBadge"), setActive: false);
 		V_reset_times = 2;
 		Scroll.GetComponent<FENNOVO_panel_drag_scroller>().Add_space_up = 0f;
 	}
@@ -233,34 +233,34 @@ public class UIShopMain_sets : MonoBehaviour
 
 	private GameObject AddItemElement(UIShopMain.SetItemsData_items data, int index, Vector3 position)
 	{
-		GameObject gameObject = NGUITools.AddChild(Scroll.transform.Find("Table").gameObject, Item_items);
-		gameObject.transform.localPosition = position;
+		GameObject element = NGUITools.AddChild(Scroll.transform.Find("Table").gameObject, Item_items);
+		element.transform.localPosition = position;
 		// The suffix is the item index; the single-item screen gives "_-1".
-		gameObject.name = gameObject.name + "_" + index;
-		if (!gameObject.activeSelf)
+		element.name = element.name + "_" + index;
+		if (!element.activeSelf)
 		{
-			gameObject.SetActive(value: true);
+			element.SetActive(value: true);
 		}
-		gameObject.transform.Find("Spr").GetComponent<UI2DSprite>().sprite2D = ActionManager.Instance.GetComponent<FENNOVO_Armor_icons_pool>().Get_armor_icon(data.id);
-		GeneralPrefs.SetObjActive(gameObject.transform.Find("SaleBadge").gameObject, data.isPromoSale);
-		gameObject.transform.Find("Label_name").GetComponent<UILabel>().text = data.name;
+		element.transform.Find("Spr").GetComponent<UI2DSprite>().sprite2D = ActionManager.Instance.GetComponent<FENNOVO_Armor_icons_pool>().Get_armor_icon(data.id);
+		GeneralPrefs.SetObjActive(element.transform.Find("SaleBadge").gameObject, data.isPromoSale);
+		element.transform.Find("Label_name").GetComponent<UILabel>().text = data.name;
 		// A nonzero best is appended in green after the level range.
 		if (data.best == 0)
 		{
-			gameObject.transform.Find("Label_level").GetComponent<UILabel>().text = "[ " + data.level + "/" + data.level_max + " ]";
+			element.transform.Find("Label_level").GetComponent<UILabel>().text = "[ " + data.level + "/" + data.level_max + " ]";
 		}
 		else
 		{
-			gameObject.transform.Find("Label_level").GetComponent<UILabel>().text = "[ " + data.level + "/" + data.level_max + " ] [00FF00]+" + data.best;
+			element.transform.Find("Label_level").GetComponent<UILabel>().text = "[ " + data.level + "/" + data.level_max + " ] [00FF00]+" + data.best;
 		}
-		gameObject.transform.Find("Label_quality").GetComponent<UILabel>().text = StringTools.GetRarityString(data.quality);
-		gameObject.transform.Find("Spr_quality").GetComponent<UI2DSprite>().sprite2D = Spr_quality[data.quality - 1];
-		gameObject.transform.Find("Spr/Border").GetComponent<UI2DSprite>().color = StringTools.GetRarityColor(data.quality);
-		gameObject.transform.Find("Label_name").GetComponent<UILabel>().color = StringTools.GetRarityColor(data.quality);
-		gameObject.transform.Find("Label_quality").GetComponent<UILabel>().color = StringTools.GetRarityColor(data.quality);
-		UIButton component = gameObject.transform.Find("Spr").GetComponent<UIButton>();
-		component.onClick.Clear();
-		component.onClick.Add(new EventDelegate(delegate
+		element.transform.Find("Label_quality").GetComponent<UILabel>().text = StringTools.GetRarityString(data.quality);
+		element.transform.Find("Spr_quality").GetComponent<UI2DSprite>().sprite2D = Spr_quality[data.quality - 1];
+		element.transform.Find("Spr/Border").GetComponent<UI2DSprite>().color = StringTools.GetRarityColor(data.quality);
+		element.transform.Find("Label_name").GetComponent<UILabel>().color = StringTools.GetRarityColor(data.quality);
+		element.transform.Find("Label_quality").GetComponent<UILabel>().color = StringTools.GetRarityColor(data.quality);
+		UIButton iconButton = element.transform.Find("Spr").GetComponent<UIButton>();
+		iconButton.onClick.Clear();
+		iconButton.onClick.Add(new EventDelegate(delegate
 		{
 			AudioManager.PlaySound(AudioManager.SoundList.MenuClick);
 			// shopItems[0] is always the element added first: the set block, or the single item.
@@ -269,9 +269,9 @@ public class UIShopMain_sets : MonoBehaviour
 			lastClickedItem = shopItems[index + 1];
 			ItemInfoShow(data);
 		}));
-		gameObject.transform.Find("Button").GetComponent<FENNOVO_ExtraButton>().onClick.Clear();
-		SetButtonBuy(data.price, gameObject.transform.Find("Button"));
-		gameObject.transform.Find("Button").GetComponent<FENNOVO_ExtraButton>().onClick.Add(new EventDelegate(delegate
+		element.transform.Find("Button").GetComponent<FENNOVO_ExtraButton>().onClick.Clear();
+		SetButtonBuy(data.price, element.transform.Find("Button"));
+		element.transform.Find("Button").GetComponent<FENNOVO_ExtraButton>().onClick.Add(new EventDelegate(delegate
 		{
 			if (panel_items_data.V_chest_free_space < 1)
 			{
@@ -292,7 +292,7 @@ public class UIShopMain_sets : MonoBehaviour
 				ActionManager.RequestClass_add(ActionManager.RequestTypes.Shop_Set_Store_BuyOneItem, data.id);
 			}
 		}));
-		return gameObject;
+		return element;
 	}
 
 	private void SetNull()
@@ -331,40 +331,40 @@ public class UIShopMain_sets : MonoBehaviour
 		{
 			panel_items_data.V_chest_free_space--;
 		}
-		GameObject gameObject = NGUITools.AddChild(base.gameObject, animIconPrefab);
-		gameObject.SetActive(value: true);
+		GameObject iconObject = NGUITools.AddChild(base.gameObject, animIconPrefab);
+		iconObject.SetActive(value: true);
 		// ItemBought always animates the "Spr" child, so lastClickedItem must be an item element,
 		// not the set block.
-		UI2DSprite component = lastClickedItem.transform.Find("Spr").GetComponent<UI2DSprite>();
+		UI2DSprite sourceSprite = lastClickedItem.transform.Find("Spr").GetComponent<UI2DSprite>();
 		bool flip = false;
-		gameObject.transform.position = component.transform.position;
-		UIShopItemAnimatedIcon component2 = gameObject.GetComponent<UIShopItemAnimatedIcon>();
-		component2.Init(component, flip);
-		component2.Play(heroAvatar.localPosition);
+		iconObject.transform.position = sourceSprite.transform.position;
+		UIShopItemAnimatedIcon animatedIcon = iconObject.GetComponent<UIShopItemAnimatedIcon>();
+		animatedIcon.Init(sourceSprite, flip);
+		animatedIcon.Play(heroAvatar.localPosition);
 	}
 
 	private void CreateItemAnimationEffect()
 	{
-		GameObject gameObject = NGUITools.AddChild(base.gameObject, animIconPrefab);
-		gameObject.SetActive(value: true);
-		UI2DSprite component;
+		GameObject iconObject = NGUITools.AddChild(base.gameObject, animIconPrefab);
+		iconObject.SetActive(value: true);
+		UI2DSprite sourceSprite;
 		bool flip = false;
 		// Only the set block has a ManekenPanel. In that case the mannequin sprite flies, and it
 		// is flipped.
 		if (lastClickedItem.transform.Find("ManekenPanel") != null)
 		{
-			component = lastClickedItem.transform.Find("ManekenPanel").Find("Maneken").GetComponent<UI2DSprite>();
+			sourceSprite = lastClickedItem.transform.Find("ManekenPanel").Find("Maneken").GetComponent<UI2DSprite>();
 			flip = true;
 		}
 		else
 		{
-			component = lastClickedItem.transform.Find("Spr").GetComponent<UI2DSprite>();
+			sourceSprite = lastClickedItem.transform.Find("Spr").GetComponent<UI2DSprite>();
 		}
 		UnityEngine.Debug.Log("lastClickedItem " + lastClickedItem.gameObject.name);
-		gameObject.transform.position = component.transform.position;
-		UIShopItemAnimatedIcon component2 = gameObject.GetComponent<UIShopItemAnimatedIcon>();
-		component2.Init(component, flip);
-		component2.Play(heroAvatar.localPosition);
+		iconObject.transform.position = sourceSprite.transform.position;
+		UIShopItemAnimatedIcon animatedIcon = iconObject.GetComponent<UIShopItemAnimatedIcon>();
+		animatedIcon.Init(sourceSprite, flip);
+		animatedIcon.Play(heroAvatar.localPosition);
 	}
 
 	public void SetButtonBuy(UIShopMain.PriceClass price, Transform Button)
@@ -423,49 +423,49 @@ public class UIShopMain_sets : MonoBehaviour
 	private void ItemInfoShow(UIShopMain.SetItemsData_items item)
 	{
 		GeneralPrefs.SetObjActive(screen_item_info.gameObject, setActive: true);
-		Transform transform = screen_item_info.transform.Find("TweenScale").Find("background");
-		UILabel component = transform.Find("name").GetComponent<UILabel>();
-		UILabel component2 = transform.Find("label_level").GetComponent<UILabel>();
-		UILabel component3 = transform.Find("label_about").GetComponent<UILabel>();
-		UI2DSprite component4 = component3.transform.Find("Ico").GetComponent<UI2DSprite>();
-		Transform transform2 = transform.Find("Anchor");
-		UILabel component5 = transform2.Find("param_1/param").GetComponent<UILabel>();
-		UILabel component6 = transform2.Find("param_2/param").GetComponent<UILabel>();
-		UILabel component7 = transform2.Find("param_3/param").GetComponent<UILabel>();
-		UI2DSprite component8 = transform.Find("Ico").GetComponent<UI2DSprite>();
-		UI2DSprite component9 = transform.Find("Ico/Border").GetComponent<UI2DSprite>();
-		UILabel component10 = transform.Find("Label_better_item").GetComponent<UILabel>();
-		FENNOVO_ExtraButton component11 = transform.Find("Button_buy_it").GetComponent<FENNOVO_ExtraButton>();
-		component.text = StringTools.GetRarityColor_string(item.quality, true) + item.name + "[-]";
+		Transform background = screen_item_info.transform.Find("TweenScale").Find("background");
+		UILabel nameLabel = background.Find("name").GetComponent<UILabel>();
+		UILabel levelLabel = background.Find("label_level").GetComponent<UILabel>();
+		UILabel aboutLabel = background.Find("label_about").GetComponent<UILabel>();
+		UI2DSprite qualityIcon = aboutLabel.transform.Find("Ico").GetComponent<UI2DSprite>();
+		Transform anchor = background.Find("Anchor");
+		UILabel strengthLabel = anchor.Find("param_1/param").GetComponent<UILabel>();
+		UILabel healthLabel = anchor.Find("param_2/param").GetComponent<UILabel>();
+		UILabel defenseLabel = anchor.Find("param_3/param").GetComponent<UILabel>();
+		UI2DSprite itemIcon = background.Find("Ico").GetComponent<UI2DSprite>();
+		UI2DSprite iconBorder = background.Find("Ico/Border").GetComponent<UI2DSprite>();
+		UILabel betterItemLabel = background.Find("Label_better_item").GetComponent<UILabel>();
+		FENNOVO_ExtraButton buyButton = background.Find("Button_buy_it").GetComponent<FENNOVO_ExtraButton>();
+		nameLabel.text = StringTools.GetRarityColor_string(item.quality, true) + item.name + "[-]";
 		// With level 3 of 10 this gives "[[-]3[999999]/10][-]", which fills the placeholder of
 		// item_level.
-		string text = $"[[-]{item.level}[999999]/{item.level_max}][-]";
-		component2.text = string.Format("[999999]" + ScriptLocalization.item_level, text);
-		component3.text = StringTools.GetRarityColor_string(item.quality, true) + StringTools.GetRarityString(item.quality) + "[616161], " + StringTools.GetItemSlotString(item.place);
-		component4.sprite2D = Spr_quality[item.quality - 1];
-		component5.text = item.strength.ToString();
-		component6.text = item.health.ToString();
-		component7.text = item.defense.ToString();
-		component8.sprite2D = ActionManager.Instance.GetComponent<FENNOVO_Armor_icons_pool>().Get_armor_icon(item.id);
-		component9.color = StringTools.GetRarityColor(item.quality);
-		FENNOVO_WidgetPositioner component12 = transform.Find("Button_buy_it/Positioner").GetComponent<FENNOVO_WidgetPositioner>();
-		component12.transform.Find("price").GetComponent<UILabel>().text = item.price.gold.ToString();
-		component12.transform.Find("price").GetComponent<UILabel>().UpdateNGUIText();
-		component12.labelPrev.text = ScriptLocalization.Get("clan.build.buy") + " ";
-		component12.labelPrev.UpdateNGUIText();
-		component12.UpdatePositions();
+		string levelText = $"[[-]{item.level}[999999]/{item.level_max}][-]";
+		levelLabel.text = string.Format("[999999]" + ScriptLocalization.item_level, levelText);
+		aboutLabel.text = StringTools.GetRarityColor_string(item.quality, true) + StringTools.GetRarityString(item.quality) + "[616161], " + StringTools.GetItemSlotString(item.place);
+		qualityIcon.sprite2D = Spr_quality[item.quality - 1];
+		strengthLabel.text = item.strength.ToString();
+		healthLabel.text = item.health.ToString();
+		defenseLabel.text = item.defense.ToString();
+		itemIcon.sprite2D = ActionManager.Instance.GetComponent<FENNOVO_Armor_icons_pool>().Get_armor_icon(item.id);
+		iconBorder.color = StringTools.GetRarityColor(item.quality);
+		FENNOVO_WidgetPositioner pricePositioner = background.Find("Button_buy_it/Positioner").GetComponent<FENNOVO_WidgetPositioner>();
+		pricePositioner.transform.Find("price").GetComponent<UILabel>().text = item.price.gold.ToString();
+		pricePositioner.transform.Find("price").GetComponent<UILabel>().UpdateNGUIText();
+		pricePositioner.labelPrev.text = ScriptLocalization.Get("clan.build.buy") + " ";
+		pricePositioner.labelPrev.UpdateNGUIText();
+		pricePositioner.UpdatePositions();
 		// best adds a "+best" line. At 0 or below the line is hidden.
 		if (item.best > 0)
 		{
-			component10.text = string.Format(ScriptLocalization.item_better, "+" + item.best);
-			GeneralPrefs.SetObjActive(component10.gameObject, setActive: true);
+			betterItemLabel.text = string.Format(ScriptLocalization.item_better, "+" + item.best);
+			GeneralPrefs.SetObjActive(betterItemLabel.gameObject, setActive: true);
 		}
 		else
 		{
-			GeneralPrefs.SetObjActive(component10.gameObject, setActive: false);
+			GeneralPrefs.SetObjActive(betterItemLabel.gameObject, setActive: false);
 		}
-		component11.onClick.Clear();
-		component11.onClick.Add(new EventDelegate(delegate
+		buyButton.onClick.Clear();
+		buyButton.onClick.Add(new EventDelegate(delegate
 		{
 			if (panel_items_data != null && panel_items_data.V_chest_free_space < 1)
 			{
