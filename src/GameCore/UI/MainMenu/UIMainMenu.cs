@@ -953,19 +953,19 @@ namespace GameCore.UI.MainMenu
         /// </summary>
         private bool SetCooldownState(UIButton button, GameObject Anim, UI2DSprite state_enabled, UI2DSprite state_disabled, UIMainMenu.PanelData data, UIButton button_cooldown, UILabel button_cooldown_value, int value, ref bool ready)
         {
-            bool flag = true;
+            bool wasReady = true;
             if (state_disabled.gameObject.activeSelf)
             {
-                flag = false;
+                wasReady = false;
             }
-            int num = value - (Mathf.RoundToInt(Time.realtimeSinceStartup) - data.last_update);
-            bool flag2 = num > 0;
-            button.isEnabled = !flag2;
-            if (Anim.activeSelf != !flag2)
+            int secondsLeft = value - (Mathf.RoundToInt(Time.realtimeSinceStartup) - data.last_update);
+            bool onCooldown = secondsLeft > 0;
+            button.isEnabled = !onCooldown;
+            if (Anim.activeSelf != !onCooldown)
             {
-                Anim.SetActive(!flag2);
+                Anim.SetActive(!onCooldown);
             }
-            if (flag2)
+            if (onCooldown)
             {
                 if (!state_disabled.gameObject.activeSelf)
                 {
@@ -987,19 +987,19 @@ namespace GameCore.UI.MainMenu
                     state_enabled.gameObject.SetActive(true);
                 }
             }
-            if (button_cooldown.gameObject.activeSelf != flag2)
+            if (button_cooldown.gameObject.activeSelf != onCooldown)
             {
-                button_cooldown.gameObject.SetActive(flag2);
+                button_cooldown.gameObject.SetActive(onCooldown);
             }
-            if (flag2)
+            if (onCooldown)
             {
-                button_cooldown_value.text = StringTools.SecondsToCooldown(num);
+                button_cooldown_value.text = StringTools.SecondsToCooldown(secondsLeft);
             }
-            if (ready || (!flag && num <= 0))
+            if (ready || (!wasReady && secondsLeft <= 0))
             {
                 ready = true;
             }
-            return flag2;
+            return onCooldown;
         }
         private void SetWakeUpState(bool value)
         {
