@@ -287,16 +287,16 @@ namespace GameCore.UI.Fight {
         /// </summary>
         private void AddResource(List<UnityEngine.GameObject> items, UI2DSprite sprite)
         {
-            UnityEngine.GameObject obj2 = NGUITools.AddChild(this.line_root, this.resource_prefab);
-            UI2DSprite component = obj2.transform.Find("icon").GetComponent<UI2DSprite>();
-            if (component != null)
+            UnityEngine.GameObject entry = NGUITools.AddChild(this.line_root, this.resource_prefab);
+            UI2DSprite icon = entry.transform.Find("icon").GetComponent<UI2DSprite>();
+            if (icon != null)
             {
-                component.sprite2D = sprite.sprite2D;
-                component.transform.localPosition += sprite.transform.localPosition;
+                icon.sprite2D = sprite.sprite2D;
+                icon.transform.localPosition += sprite.transform.localPosition;
             }
-            obj2.transform.localPosition = new Vector3(100f * items.Count, 0f, 0f);
-            obj2.gameObject.SetActive(true);
-            items.Add(obj2);
+            entry.transform.localPosition = new Vector3(100f * items.Count, 0f, 0f);
+            entry.gameObject.SetActive(true);
+            items.Add(entry);
         }
 
         /// <summary>
@@ -305,17 +305,17 @@ namespace GameCore.UI.Fight {
         /// </summary>
         private void AddResource(List<UnityEngine.GameObject> items, Sprite sprite)
         {
-            UnityEngine.GameObject obj2 = NGUITools.AddChild(this.line_root, this.resource_prefab);
-            UI2DSprite component = obj2.transform.Find("icon").GetComponent<UI2DSprite>();
-            if (component != null)
+            UnityEngine.GameObject entry = NGUITools.AddChild(this.line_root, this.resource_prefab);
+            UI2DSprite icon = entry.transform.Find("icon").GetComponent<UI2DSprite>();
+            if (icon != null)
             {
-                component.sprite2D = sprite;
-                component.transform.localPosition = Vector3.up * 55f;
-                component.width = component.height = 110;
+                icon.sprite2D = sprite;
+                icon.transform.localPosition = Vector3.up * 55f;
+                icon.width = icon.height = 110;
             }
-            obj2.transform.localPosition = new Vector3(100f * items.Count, 0f, 0f);
-            obj2.gameObject.SetActive(true);
-            items.Add(obj2);
+            entry.transform.localPosition = new Vector3(100f * items.Count, 0f, 0f);
+            entry.gameObject.SetActive(true);
+            items.Add(entry);
         }
 
         private void AddResourceLine(List<UnityEngine.GameObject> lines, UI2DSprite sprite, int value, bool state)
@@ -371,17 +371,17 @@ namespace GameCore.UI.Fight {
 
         private void AddItem(List<UnityEngine.GameObject> items, ItemData item_data)
         {
-            UnityEngine.GameObject local1 = NGUITools.AddChild(this.line_root, this.item_prefab);
-            UI2DSprite component = local1.transform.Find("icon").GetComponent<UI2DSprite>();
-            if (component != null)
+            UnityEngine.GameObject entry = NGUITools.AddChild(this.line_root, this.item_prefab);
+            UI2DSprite icon = entry.transform.Find("icon").GetComponent<UI2DSprite>();
+            if (icon != null)
             {
                 // Pass the item's slot_id and false here; the table row in AddItemLine passes slot
                 // 0 and true.
-                ActionManager.Instance.GetComponent<FENNOVO_Armor_icons_pool>().Get_armor_icon_color(component, item_data.item_id, item_data.slot_id, false);
+                ActionManager.Instance.GetComponent<FENNOVO_Armor_icons_pool>().Get_armor_icon_color(icon, item_data.item_id, item_data.slot_id, false);
             }
-            local1.transform.localPosition = new Vector3(100f * items.Count, 0f, 0f);
-            local1.gameObject.SetActive(true);
-            items.Add(local1);
+            entry.transform.localPosition = new Vector3(100f * items.Count, 0f, 0f);
+            entry.gameObject.SetActive(true);
+            items.Add(entry);
         }
 
         private void AddItemLine(List<UnityEngine.GameObject> lines, ItemData item_data, bool state)
