@@ -80,15 +80,15 @@ public class UITable_Galvaro : MonoBehaviour
 
 			Reposition();
 
-			int num;
-			for (num = 0; num < items.Length; num++)
+			int index;
+			for (index = 0; index < items.Length; index++)
 			{
-				if (items[num].ID == id && items[num].Is_first == Is_first)
+				if (items[index].ID == id && items[index].Is_first == Is_first)
 				{
 					break;
 				}
 			}
-			if (num >= items.Length)
+			if (index >= items.Length)
 			{
 				Debug.LogError("Выход за пределы массива после сортировки");
 				return;
@@ -97,40 +97,40 @@ public class UITable_Galvaro : MonoBehaviour
 			if (V_last_index == 0)
 			{
 				if (Vers2) {
-					(items [num].GObject.transform).localPosition = new Vector3 (0, 0, 0); 
+					(items [index].GObject.transform).localPosition = new Vector3 (0, 0, 0); 
 				} else {
-					(items [num].GObject.transform).localPosition = new Vector3 (0, (items [num].GObject.transform).localPosition.y, 0);
+					(items [index].GObject.transform).localPosition = new Vector3 (0, (items [index].GObject.transform).localPosition.y, 0);
 				}
 				if (!SmartImidiatly)
 				{
 					Debug.Log("============================= 0000000000000000000000 1");
-					items[num].GObject.transform.localScale = new Vector3(0, 0, 1);
-					items[num].GObject.GetComponent<UIWidget>().alpha = 0;
-					items[num].Is_creating = true;
+					items[index].GObject.transform.localScale = new Vector3(0, 0, 1);
+					items[index].GObject.GetComponent<UIWidget>().alpha = 0;
+					items[index].Is_creating = true;
 				}
 
 			}else{
 				if (SmartImidiatly)
 				{
-					if (num == 0)
+					if (index == 0)
 					{
 						if (Vers2) {
 						} else {
-							if (items [num].DragObject == items [num].GObject) {
-								(items [num].GObject.transform).localPosition = new Vector3 (0, (items [1].V_top + V_padding + items [num].V_half_height), 0);
+							if (items [index].DragObject == items [index].GObject) {
+								(items [index].GObject.transform).localPosition = new Vector3 (0, (items [1].V_top + V_padding + items [index].V_half_height), 0);
 							} else {
-								(items [num].GObject.transform).localPosition = new Vector3 (0, (items [1].V_top + V_padding + items [num].V_half_height -items [num].DragObject.transform.localPosition.y), 0);
+								(items [index].GObject.transform).localPosition = new Vector3 (0, (items [1].V_top + V_padding + items [index].V_half_height -items [index].DragObject.transform.localPosition.y), 0);
 							}
 						}
 					}
-					else if (num == V_last_index)
+					else if (index == V_last_index)
 					{
 						if (Vers2) {
 						} else {
-							if (items [num].DragObject == items [num].GObject) {
-								(items [num].GObject.transform).localPosition = new Vector3 (0, (items [V_last_index - 1].V_bottom - V_padding - items [num].V_half_height), 0);
+							if (items [index].DragObject == items [index].GObject) {
+								(items [index].GObject.transform).localPosition = new Vector3 (0, (items [V_last_index - 1].V_bottom - V_padding - items [index].V_half_height), 0);
 							} else {
-								(items [num].GObject.transform).localPosition = new Vector3 (0, (items [V_last_index - 1].V_bottom - V_padding - items [num].V_half_height - items [num].DragObject.transform.localPosition.y), 0);
+								(items [index].GObject.transform).localPosition = new Vector3 (0, (items [V_last_index - 1].V_bottom - V_padding - items [index].V_half_height - items [index].DragObject.transform.localPosition.y), 0);
 							}
 						}
 					}
@@ -138,13 +138,13 @@ public class UITable_Galvaro : MonoBehaviour
 					{
 						// Lines up this entry's bottom with the next entry's bottom before it
 						// grows in.
-						float V_posit_y_center = items[num + 1].GObject.transform.localPosition.y - items[num + 1].V_half_height + items[num].V_half_height;
+						float V_posit_y_center = items[index + 1].GObject.transform.localPosition.y - items[index + 1].V_half_height + items[index].V_half_height;
 						Debug.Log("============================= 0000000000000000000000 2");
-						items[num].GObject.transform.localPosition = new Vector3(0, V_posit_y_center, 0);
+						items[index].GObject.transform.localPosition = new Vector3(0, V_posit_y_center, 0);
 
-						items[num].GObject.transform.localScale = new Vector3(0, 0, 1);
-						items[num].GObject.GetComponent<UIWidget>().alpha = 0;
-						items[num].Is_creating = true;
+						items[index].GObject.transform.localScale = new Vector3(0, 0, 1);
+						items[index].GObject.GetComponent<UIWidget>().alpha = 0;
+						items[index].Is_creating = true;
 					}
 				}
 			}
@@ -164,22 +164,22 @@ public class UITable_Galvaro : MonoBehaviour
 		V_last_index = -1;
 		// Afterwards V_last_index is the count of entries with a GObject minus one, or -1 when
 		// there are none.
-		int num = 0;
-		Obj obj = null;
+		int emptyCount = 0;
+		Obj swap = null;
 		for (int i = 0; i < items.Length; i++)
 		{
 			if (items[i].GObject != null)
 			{
 				V_last_index++;
-				if (num > 0)
+				if (emptyCount > 0)
 				{
-					items[i - num] = items[i];
+					items[i - emptyCount] = items[i];
 					items[i] = new Obj();
 				}
 			}
 			else
 			{
-				num++;
+				emptyCount++;
 			}
 		}
 		if (V_last_index > 0)
@@ -187,20 +187,20 @@ public class UITable_Galvaro : MonoBehaviour
 			//BubbleSort:
 			for (int l = 0; l <= V_last_index; l++)
 			{
-				bool flag = true;
+				bool sorted = true;
 				// Sorts by ID ascending and stops as soon as a pass makes no swap.
 				for (int k = 0; k <= V_last_index - 1; k++)
 				{
 					if (items[k].ID > items[k+1].ID)
 					{
-						obj = items[k];
+						swap = items[k];
 						items[k] = items[k + 1];
-						items[k + 1] = obj;
-						obj = null;
-						flag = false;
+						items[k + 1] = swap;
+						swap = null;
+						sorted = false;
 					}
 				}
-				if (flag)
+				if (sorted)
 				{
 					break;
 				}
@@ -228,17 +228,17 @@ public class UITable_Galvaro : MonoBehaviour
 			}
 			if (i > 0)
 			{
-				UITable_Galvaro.Obj obj = items[i - 1];
-				UITable_Galvaro.Obj obj2 = items[i];
+				UITable_Galvaro.Obj previous = items[i - 1];
+				UITable_Galvaro.Obj current = items[i];
 				if (items[i].DragObject == items[i].GObject) {
 					// Each entry sits below the one before: centre = previous bottom - V_padding -
 					// half height. Entry 0 is never moved here.
-					obj2.GObject.transform.localPosition = Vector3.up * (obj.V_bottom - V_padding - obj2.V_half_height + V_addition_y);
+					current.GObject.transform.localPosition = Vector3.up * (previous.V_bottom - V_padding - current.V_half_height + V_addition_y);
 				
 				}else{
 					// The DragObject's own offset is subtracted because LocalPosition_Y adds it to
 					// the item's y.
-					obj2.GObject.transform.localPosition = Vector3.up * (obj.V_bottom - V_padding - obj2.V_half_height - obj2.DragObject.transform.localPosition.y + V_addition_y);
+					current.GObject.transform.localPosition = Vector3.up * (previous.V_bottom - V_padding - current.V_half_height - current.DragObject.transform.localPosition.y + V_addition_y);
 				}
 			}
 		}
