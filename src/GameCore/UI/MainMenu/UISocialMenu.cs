@@ -616,18 +616,18 @@ namespace GameCore.UI.MainMenu
                 return;
             }
 
-            var item = com.playGenesis.VkUnityPlugin.MiniJSON.Json.Deserialize(arg1.response) as Dictionary<string, object>;
+            var reply = com.playGenesis.VkUnityPlugin.MiniJSON.Json.Deserialize(arg1.response) as Dictionary<string, object>;
 
 
             UnityEngine.Debug.Log(arg1.response);
-            Dictionary<string, object> o = (Dictionary<string, object>)item["response"];
-            List<object> g5 = (List<object>)o["items"];
-            long count = (long)o["count"]; //всего друзей
+            Dictionary<string, object> response = (Dictionary<string, object>)reply["response"];
+            List<object> items = (List<object>)response["items"];
+            long count = (long)response["count"]; //всего друзей
 
             friends.Clear();
-            foreach (object item2 in g5)
+            foreach (object friendJson in items)
             {
-                friends.Add(VKUser.Deserialize(item2));
+                friends.Add(VKUser.Deserialize(friendJson));
             }
 
             for (int i = 0; i < friends.Count; i++)
