@@ -885,10 +885,10 @@ namespace GameCore.UI.FightMain_PVP
 					// Three levels above targetManiken sits the object whose position, scale and
 					// alpha tweens show the enemy leaving and entering. switchAnimation uses the
 					// same object.
-					Transform tttt = targetManiken.transform.parent.parent.parent;
-					GeneralPrefs.PlayTweenAnimationFromStart( tttt.GetComponent<TweenPosition>(), false );
-					GeneralPrefs.PlayTweenAnimationFromStart( tttt.GetComponent<TweenScale>(), false );
-					GeneralPrefs.PlayTweenAnimationFromStart( tttt.GetComponent<TweenAlpha>(), false );
+					Transform enemyHolder = targetManiken.transform.parent.parent.parent;
+					GeneralPrefs.PlayTweenAnimationFromStart( enemyHolder.GetComponent<TweenPosition>(), false );
+					GeneralPrefs.PlayTweenAnimationFromStart( enemyHolder.GetComponent<TweenScale>(), false );
+					GeneralPrefs.PlayTweenAnimationFromStart( enemyHolder.GetComponent<TweenAlpha>(), false );
 
 					FightPVPcomponent.enemiesToDestroy -= 1;
 					FightPVPcomponent.UpdateCounter();
