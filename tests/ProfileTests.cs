@@ -361,9 +361,12 @@ public class ProfileTests
     [Fact]
     public void AFriendIsRemovedFromTheFriendsListAndAnotherAddedByName()
     {
-        using (var game = new Game("profile"))
+        using (var replies = new RepliesCopy("profile"))
+        using (var game = new Game(replies.Folder))
         using (var server = new ServerLog())
         {
+            // The build's copy of replies/ keeps one of two files whose names differ only in case.
+            replies.Answer("api/post/AddFriend.json", "profile/byname/api/post/AddFriend.json");
             Assert.True(game.RunUntilState(StateMachine.GameState.MainMenu));
             UIMailFriendPanel friends = game.Screen<UIMailFriendPanel>();
             ActionManager.Request<MailRequest>().SendMailFriendPanel(1);
