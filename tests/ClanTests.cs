@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -407,12 +406,12 @@ public class ClanTests
         using (var game = Start(replies.Folder))
         {
             var requests = Requests();
-            string kept = replies.Remove("api/clanDragon.json");
+            replies.Remove("api/clanDragon.json");
             game.Scene.State.GetSceneComponent<UIBackground>().OnDragonTreasure();
             Assert.True(game.Scene.RunUntil(() => requests.Any(r => r.StartsWith("GET /api/clanDragon ") && r.EndsWith("-> 404")), 5f));
 
             // The server answers again: the request goes out once more and the lair opens.
-            File.WriteAllText(Path.Combine(replies.Folder, "api/clanDragon.json"), kept);
+            replies.Answer("api/clanDragon.json", "clan/api/clanDragon.json");
             Assert.True(game.RunUntilState(StateMachine.GameState.ClanDragonEnter, 10f));
             Assert.Equal("Fire cave", game.Scene.State.GetSceneComponent<UIClanDragonEnter>().CaveName.text);
         }
