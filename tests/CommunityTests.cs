@@ -140,6 +140,10 @@ public class CommunityTests
             Assert.Equal("Grim", profile.L_name.text);
             Assert.EndsWith("Grim, level 18", UIProfileMain.CharInfoAbout.L_info_name.text);
             Assert.Equal(new[] { "200", "450", "150" }, new[] { profile.L_str.text, profile.L_health.text, profile.L_armor.text });
+
+            // The found player's training is asked for by the id in the reply.
+            EventDelegate.Execute(UIProfileMain.CharInfoAbout.Button_info_training.onClick);
+            Assert.True(game.Scene.RunUntil(() => server.Has("/api/player/train query={id=77}"), 10f));
         }
     }
 

@@ -14,8 +14,8 @@ namespace GameCore.Net
     public class OtherProfileRequest : MonoBehaviour
     {
         /// <summary>
-        /// Only SendOtherProfile sets this. A search by name leaves the id from the last
-        /// SendOtherProfile call, or 0 if there was none.
+        /// Only SendOtherProfile sets this. A search by name takes the found player's id from the
+        /// reply instead.
         /// </summary>
         public int saved_id;
 
@@ -55,7 +55,7 @@ namespace GameCore.Net
                 {
                     JSONObject player_json = response.GetObject("player_profile");
 
-                    data.profile_id = saved_id;
+                    data.profile_id = player_json.ContainsKey("id") ? player_json.GetInt("id") : saved_id;
                     data.name = player_json.GetString("name");
                     data.avatar_str = player_json.GetString("avatar");
                     data.level = player_json.GetInt("level");
