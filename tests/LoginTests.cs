@@ -239,6 +239,13 @@ public class LoginTests
             UIMainMenu menu = game.Scene.State.GetSceneComponent<UIMainMenu>();
             menu.SettingsShowPushNotificationsList();
             Assert.Contains("tournament [Tournament]", NotificationsLabel(menu).text);
+            Assert.Contains("arena [Arena]", NotificationsLabel(menu).text);
+
+            // Turning the arena reminder off keeps the tournament one.
+            UISettingsPanel.inst.SwitchArenaPushStat();
+            menu.SettingsShowPushNotificationsList();
+            Assert.DoesNotContain("arena", NotificationsLabel(menu).text);
+            Assert.Contains("tournament [Tournament]", NotificationsLabel(menu).text);
 
             UISettingsPanel.inst.SwitchTornPushStat();
             menu.SettingsShowPushNotificationsList();

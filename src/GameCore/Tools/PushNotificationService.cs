@@ -112,6 +112,11 @@ namespace GameCore.Tools
             Remove(TournamentId);
         }
 
+        public static void CancelArenaPush()
+        {
+            notifications.RemoveAll(n => n.type == pushType.Arena);
+        }
+
         /// <summary>
         /// Schedules the reminder under its key. With warnAhead it comes two minutes before the
         /// start, otherwise at it. A start already too close, or a switched-off setting, cancels

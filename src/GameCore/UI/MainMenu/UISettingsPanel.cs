@@ -400,7 +400,7 @@ namespace GameCore.UI.MainMenu
             var arena = PushNotificationService.isPushDeviceSettingsActive && PushNotificationService.isArenaPushGameSettingsActive;
             GeneralPrefs.SetObjActive(this.CheckboxArenaPush.transform.Find("Checkmark"), arena); 
             if (!arena)
-                PushNotificationService.CancelTournamentPush();
+                PushNotificationService.CancelArenaPush();
         }
 
         private bool CheckCanTornPush()
