@@ -608,7 +608,7 @@ namespace GameCore.Net
 							newClanInfo.tournamentLink = clan.GetBoolean("tournament_link");
 							
 							newClanInfo.settingsLink = clan.GetBoolean("settings_link");
-							newClanInfo.buildsLink = clan.GetBoolean("budget_link");
+							newClanInfo.budgetLink = clan.GetBoolean("budget_link");
 							newClanInfo.portalLink = clan.GetBoolean("portal_link");
 							newClanInfo.clanGold = clan.GetInt("clan_gold");
 							newClanInfo.clanSilver = clan.GetLong("clan_silver");

@@ -42,6 +42,7 @@ namespace GameCore.UI.Clan
         public bool forceShowHeader;
         public bool bonusLink;
         public bool buildsLink;
+        public bool budgetLink;
         public bool historyLink;
         public bool tournamentLink;
         public bool settingsLink;
