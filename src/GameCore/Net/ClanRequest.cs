@@ -899,11 +899,11 @@ namespace GameCore.Net
 						pdata.can_budget_time_left = clan_budget.GetInt("can_budget_time_left");
 						pdata.gold_limit = clan_budget.GetInt("gold_limit");
 
-						ActionManager.Instance.State.GetSceneComponent<UI.Clan.UIClanTreasury>().Set(pdata);
-
 						StateMachine.LoadScene("UIClanTreasury", true);
 						while (!ActionManager.Instance.State.SceneReady("UIClanTreasury", Request_number, true))
 							yield return new WaitForSeconds(StateMachine.V_waitfor_scene);
+
+						ActionManager.Instance.State.GetSceneComponent<UI.Clan.UIClanTreasury>().Set(pdata);
 						
 						ActionManager.Instance.State.state = StateMachine.GameState.ClanTreasury;
 					}
