@@ -215,9 +215,9 @@ public class UITutorial : MonoBehaviour
     /// </summary>
     void InitTutorial(int num, int stage)
     {
-        UISliceTrail.is_tutorial_lock = true;
-
         if (!ActionManager.Instance.Show_tutorial) return;
+
+        UISliceTrail.is_tutorial_lock = true;
 
         Tutor_num = num;
         Tutor_stage = stage;
