@@ -55,6 +55,7 @@ namespace EvnoNor
             timerDT = System.DateTime.Now;
             UpdateTimer();
 
+            labelName.text = data.response.GetString("name");
             string _message = data.response.GetString("msg");
             // Messages with card markup go through labelBBCodes, and the plain label is emptied
             // but sized to match it.
